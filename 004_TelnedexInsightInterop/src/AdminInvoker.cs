@@ -1,0 +1,59 @@
+using System;
+
+namespace Telnedex.Insight.Interop
+{
+    /// <summary>
+    /// Singleton invoker for Admindll.dll. Its command delegate is named doAdminCmd, so Invoke
+    /// skips the error-variable checks.
+    /// </summary>
+    internal class AdminInvoker : UnmInvoker
+    {
+        protected override String SourceDLL
+        {
+            get
+            {
+                return "Admindll.dll";
+            }
+        }
+
+
+        protected override APIDelegates.CommandResultDelegate DoCmdDelegate
+        {
+            get
+            {
+                // A new delegate is created on each access and used at once by PutString; native
+                // code does not keep it.
+                return new APIDelegates.CommandResultDelegate(AdminInterop.doAdminCmd);
+            }
+        }
+
+
+        protected override APIDelegates.CommandResultDelegate GetStringDelegate
+        {
+            get
+            {
+                return new APIDelegates.CommandResultDelegate(AdminInterop.getAdminString);
+            }
+        }
+
+
+        public static AdminInvoker Instance
+        {
+            get
+            {
+                return instance;
+            }
+        }
+
+
+        private AdminInvoker()
+        {}
+
+
+        /// <summary>
+        /// Created when the type is first used; the private constructor keeps this the only
+        /// instance.
+        /// </summary>
+        private static readonly AdminInvoker instance = new AdminInvoker();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telnedex
+{
+	/// <summary>
+	/// Raised for job-level processing events.
+	/// </summary>
+	public delegate void JobProcessingEventHandler(object sender, JobProcessingEventArgs e);
+}

@@ -1,0 +1,11 @@
+namespace Telnedex
+{
+	public enum MaterialTypes
+	{
+		/// <summary>
+		/// Model is 0 and is the default.
+		/// </summary>
+		Model, 
+		Support
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+
+namespace Telnedex
+{
+    public static class PrinterTypesExtensions
+    {
+        public static string ToUnmString(this PrinterTypes type)
+        {
+            var s = type.ToString();
+            // Strips one leading underscore, e.g. _200mc becomes "200mc".
+            if (s[0] == '_')
+            {
+                s = s.Substring(1,s.Length-1);
+            }
+
+            return s;
+        }
+
+
+        public static PrinterTypes Parse(string printerType)
+        {
+            PrinterTypes pType = PrinterTypes.hana;
+
+            // An enum name cannot start with a digit, so "200mc" is stored as _200mc.
+            if (printerType == "200mc")
+            {
+                printerType = "_200mc";
+            }
+            // The check is case-sensitive. An unknown name falls back to hana rather than
+            // throwing, and a null string throws ArgumentNullException.
+            if (System.Enum.IsDefined(typeof(PrinterTypes), printerType) == true)
+            {
+                pType = (PrinterTypes)Enum.Parse(typeof(PrinterTypes), printerType);
+            }
+            
+            return pType;
+        }
+
+        public static bool PrinterTypeInDictionary(string printerType, IDictionary<PrinterTypes, string> dictionary)
+        {
+            if (printerType == "200mc")
+            {
+                printerType = "_200mc";
+            }
+            bool inDictionary = false;
+
+            // Unlike Parse, an unknown name gives false instead of being treated as hana.
+            if (System.Enum.IsDefined(typeof(PrinterTypes), printerType) != false)
+            {
+                inDictionary = dictionary.ContainsKey((PrinterTypes)Enum.Parse(typeof(PrinterTypes), printerType));
+            }
+
+            return inDictionary;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telnedex
+{
+	/// <summary>
+	/// Raised when processing completes.
+	/// </summary>
+	public delegate void ProcessingCompletedEventHandler(object sender, ProcessingCompletedEventArgs e);
+}
