@@ -45,8 +45,8 @@ namespace Telnedex
         {
             dynamic v = value;
             return
-                (MinIncl ? v >= Min : v > Min) &&
-                (MaxIncl ? v <= Max : v < Max);
+                (MinIncl ? v >= (dynamic)Min : v > (dynamic)Min) &&
+                (MaxIncl ? v <= (dynamic)Max : v < (dynamic)Max);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Telnedex
 	{
 		#region Constructors
 
-		public SupportStyleItem(SupportTypes supportType, string name, string description, Uri image, bool isDefault)
+		public SupportStyleItem(SupportTypes supportType, string name, string description, Uri image, bool isDefault = false)
 		{
 			this.SupportType = supportType;
 			this.Name = name;

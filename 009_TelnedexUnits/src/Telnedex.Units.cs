@@ -40,6 +40,12 @@ namespace Telnedex.Units
         Internal,
 
         SI,
-        English
+        English,
+
+        // The spellings other parts use for the same systems.
+        Base = Internal,
+        Metric = SI,
+        USA = English,
+        US = English
     }
 }

@@ -71,7 +71,8 @@ namespace Telnedex.IO.CMB
                 // FileStream. Both streams are disposed together when the block ends.
                 using (GZipStream gzipStream = new GZipStream(fs, CompressionMode.Decompress))
                 {
-                    // Check the first 4 bytes for a GZip header.
+                    // GZipStream refuses a file without a GZip header: InvalidDataException on
+                    // .NET, IOException on Mono.
                     Stream strToRead = gzipStream;
                     int nRead = 0;
                     byte[] b = new byte[2];
@@ -81,7 +82,7 @@ namespace Telnedex.IO.CMB
                         // recognised only by GZipStream accepting it, not by comparing the bytes.
                         nRead = strToRead.Read(b, 0, 2);
                     }
-                    catch (InvalidDataException)
+                    catch (Exception e) when (e is InvalidDataException || e is IOException)
                     {
                         //this exception may occur when the file is not compressed but valid
                         // so, lets shut this exception down and see if we're valid
