@@ -121,6 +121,11 @@ namespace Telnedex.Insight.Interop
                 new APIDelegates.MainDelegate(AdminInterop.adminMain),
                 new object[] { adminMainArgs.Length, adminMainArgs });
 
+            InsightUnits.InsightDisplayUnits = new DisplayUnitTable<InsightUnitTypes>
+            {
+                { InsightUnitTypes.ProgressLengthUnits, new DisplayUnitCollection { { UnitSystems.Internal, InsightUnits.InternalUnits[InsightUnitTypes.ProgressLengthUnits] }, { UnitSystems.English, "in" }, { UnitSystems.SI, "mm" } } },
+                { InsightUnitTypes.ProgressVolumeUnits, new DisplayUnitCollection { { UnitSystems.Internal, InsightUnits.InternalUnits[InsightUnitTypes.ProgressVolumeUnits] }, { UnitSystems.English, "in³" }, { UnitSystems.SI, "cm³" } } },
+            };
             InsightProgress.ForceInit();
 
             vars = new InsightVars();

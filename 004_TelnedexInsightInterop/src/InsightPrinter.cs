@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using Telnedex.Insight.Primitives;
 using System.IO;
 using System.Diagnostics;
 namespace Telnedex.Insight.Interop

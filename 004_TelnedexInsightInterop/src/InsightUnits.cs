@@ -12,9 +12,9 @@ namespace Telnedex.Insight.Interop
     {
         public static void InternalToDisplay(double value, InsightUnitTypes unitType, out double convValue, out string convUnits)
         {
-            // Stored values are SI, so SI is the source unit and the user's unit system is the
-            // target. InsightDisplayUnits must be set before any call, or this dereferences null.
-            Unit srcUnit = InsightDisplayUnits[unitType][UnitSystems.SI];
+            // Stored values are in internal units, so Internal is the source unit and the user's
+            // unit system is the target. InsightDisplayUnits is set when the engines start.
+            Unit srcUnit = InsightDisplayUnits[unitType][UnitSystems.Internal];
             Unit trgUnit = InsightDisplayUnits[unitType][InsightUnitSystem];
 
             convValue = converter.Convert(value, srcUnit, trgUnit);

@@ -76,6 +76,10 @@ namespace Telnedex.Insight.Interop
                         AdminInterop.getAdminString((String)args[0], (StringBuilder)args[1], (Int32)args[2]);
                         break;
 
+                    case "getSpdqString":
+                        SpdqInterop.getSpdqString((String)args[0], (StringBuilder)args[1], (Int32)args[2]);
+                        break;
+
                     case "doSpdqCmd":
                         SpdqInterop.doSpdqCmd((String)args[0], (StringBuilder)args[1], (Int32)args[2]);
                         break;

@@ -13,6 +13,16 @@ namespace Telnedex
 		FindInteriorArea,
 		GenerateToolpaths,
 		SaveCMBFile,
-		SendCMB
+		SendCMB,
+
+		// The spellings the engine interop uses for the same operations.
+		None = UNKNOWN,
+		SliceModel = Slice,
+		CreateBuildSupport = GenerateSupports,
+		AutoDetectSupports = DetectSupportBottom,
+		AutoFillShell = FindInteriorArea,
+		CreateToolpath = GenerateToolpaths,
+		SaveToolpath = SaveCMBFile,
+		ToolpathOptimization = SendCMB
 	}
 }

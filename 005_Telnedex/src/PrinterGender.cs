@@ -91,7 +91,10 @@ namespace Telnedex
 				new PrinterGender(PrinterTypes.vt2l,			"Fortus 400mc Large",				"400mc Large",		"400mcl"),
 				new PrinterGender(PrinterTypes.vt2s,			"Fortus 400mc Small",				"400mc Small",		"400mcs"),
 				new PrinterGender(PrinterTypes.waikiki,		"Fortus 450mc",							"450mc",					"telnedex2"),
-				new PrinterGender(PrinterTypes._200mc,		"Fortus 200mc",							"200mc",					"200mc")
+				new PrinterGender(PrinterTypes._200mc,		"Fortus 200mc",							"200mc",					"200mc"),
+				new PrinterGender(PrinterTypes.UnknownPrinterType,	"Unknown printer",		"Unknown",				"unknown"),
+				new PrinterGender(PrinterTypes.Spectrum,	"Spectrum",									"Spectrum",				"spectrum"),
+				new PrinterGender(PrinterTypes.SLICER,		"Slicer",										"Slicer",					"slicer")
 			};
 			// have fast look-up in the dictionary for these guys
 			allGendersDictionary = new Dictionary<PrinterTypes, PrinterGender>();

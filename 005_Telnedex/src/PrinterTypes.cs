@@ -53,7 +53,16 @@ namespace Telnedex
 		/// <summary>
 		/// The underscore is there because a C# identifier cannot start with a digit.
 		/// </summary>
-		_200mc
+		_200mc,
+		UnknownPrinterType,
+		Spectrum,
+		SLICER,
+
+		// The spellings other parts use for the members above.
+		Connex = connex,
+		MARINER = mariner,
+		SOLO = solo,
+		Solo = solo
 	}
 
 }

@@ -7,7 +7,8 @@ namespace Telnedex
     {
         public static string ToUnmString(this PrinterTypes type)
         {
-            var s = type.ToString();
+            // The engine's names are lower case; ToString may give an alias such as Connex.
+            var s = type.ToString().ToLowerInvariant();
             // Strips one leading underscore, e.g. _200mc becomes "200mc".
             if (s[0] == '_')
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Telnedex.Insight.Interop;
-using Telnedex.Insight.Interop.InsightAPI;
+using static Telnedex.Insight.Interop.InsightAPI;
 
 namespace Telnedex.Printers
 {

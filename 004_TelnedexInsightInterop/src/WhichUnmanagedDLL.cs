@@ -1,0 +1,12 @@
+namespace Telnedex.Insight.Interop
+{
+    /// <summary>
+    /// The engine library a command runs in.
+    /// </summary>
+    public enum WhichUnmanagedDLL
+    {
+        Insight,
+        Spdq,
+        Admin,
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for the entry points of the Spdq engine library (see Engine.cs).
+using System.Text;
+
+namespace Telnedex.Insight.Interop
+{
+    public static class SpdqInterop
+    {
+        public delegate void SpdqInteropProgressHandler(int percentage, string message);
+        public delegate bool SpdqInteropInterruptHandler();
+
+        public static int spdqMain(int argc, string[] argv)
+        {
+            Engine.Spdq.Start(argv);
+            return 0;
+        }
+
+        public static void doSpdqCmd(string cmd, StringBuilder result, int capacity)
+        {
+            Engine.Spdq.Do(cmd, result, capacity);
+        }
+
+        public static void getSpdqString(string name, StringBuilder result, int capacity)
+        {
+            Engine.Put(Engine.Spdq[Engine.VarName(name)], result, capacity);
+        }
+
+        public static void spdqExit()
+        {
+        }
+
+        public static void SetSpdqProgressCallback(SpdqInteropProgressHandler handler)
+        {
+            Engine.Spdq.Progress = (p, m) => handler(p, m);
+        }
+
+        public static void SetSpdqInterruptedCallback(SpdqInteropInterruptHandler handler)
+        {
+            Engine.Spdq.InterruptedCallback = () => handler();
+        }
+    }
+}
