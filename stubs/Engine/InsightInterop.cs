@@ -47,7 +47,11 @@ namespace Telnedex.Insight.Interop
             out int numContour, out IntPtr contourCounts, out int numPts, out IntPtr contourPts,
             out int numLayers, out int errCode)
         {
-            CmbFile cmb = CmbFile.Read(cmbPath);
+            // A file that cannot be read gives errCode 1 and empty values, as the native call does
+            // not throw.
+            CmbFile cmb;
+            try { cmb = CmbFile.Read(cmbPath); errCode = 0; }
+            catch (Exception) { cmb = new CmbFile { Version = 0, Increment = 0 }; errCode = 1; }
             packString = Marshal.StringToBSTR("{" + string.Join(" ", cmb.PackList) + "}");
             Engine.Put(cmb.Comment, comment, comment.Capacity);
             Engine.Put(cmb.MachineType, machineType, machineType.Capacity);
@@ -75,7 +79,6 @@ namespace Telnedex.Insight.Interop
             contourPts = Marshal.AllocCoTaskMem(sizeof(float) * pts.Length);
             Marshal.Copy(pts, 0, contourPts, pts.Length);
             numLayers = cmb.NumLayers;
-            errCode = 0;
         }
     }
 }
