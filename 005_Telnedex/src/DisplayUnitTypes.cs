@@ -14,6 +14,9 @@ namespace Telnedex
 		/// <summary>
 		/// Distance units in which slice heights are displayed.
 		/// </summary>
-		SliceHeightUnits
+		SliceHeightUnits,
+
+		// The spelling the service layer uses for STL lengths.
+		Length = STLUnits
 	}
 }

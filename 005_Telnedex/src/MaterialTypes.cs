@@ -6,6 +6,9 @@ namespace Telnedex
 		/// Model is 0 and is the default.
 		/// </summary>
 		Model, 
-		Support
+		Support,
+
+		// The spelling the service layer uses.
+		SUPPORT = Support
 	}
 }

@@ -25,6 +25,13 @@ namespace Telnedex
 		Maintenance,
 		Error,
 		NA,
-		UNKNOWN
+		UNKNOWN,
+
+		// The spellings the service layer uses for the same states.
+		DISCONNECTED = Disconnected,
+		ERROR = Error,
+		OUT_OF_MATERIAL = OutOfMaterial,
+		PAUSED = Pause,
+		READY_TO_BUILD = PendingStart
 	}
 }

@@ -19,7 +19,7 @@ namespace Telnedex
         }
 
 
-        public static PrinterTypes Parse(string printerType)
+        public static PrinterTypes Parse(this string printerType)
         {
             PrinterTypes pType = PrinterTypes.hana;
 
@@ -38,7 +38,7 @@ namespace Telnedex
             return pType;
         }
 
-        public static bool PrinterTypeInDictionary(string printerType, IDictionary<PrinterTypes, string> dictionary)
+        public static bool PrinterTypeInDictionary(this string printerType, IDictionary<PrinterTypes, string> dictionary)
         {
             if (printerType == "200mc")
             {

@@ -13,6 +13,11 @@ namespace Telnedex
 		FDMCC,
 		PrintWizard,
 		FDMTeam,
-		TelnedexUpdater
+		TelnedexUpdater,
+
+		// The spellings the service layer uses: the updater, and the print wizard whose updater
+		// (PWupdater.exe) the general service starts.
+		Updater = TelnedexUpdater,
+		ModelWorks = PrintWizard
 	}
 }

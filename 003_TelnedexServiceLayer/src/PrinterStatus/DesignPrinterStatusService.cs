@@ -4,15 +4,11 @@ namespace Telnedex.ServiceLayer.PrinterStatus
     using Telnedex.ServiceTypes.PrinterStatus;
     using System.Collections.ObjectModel;
     using System.Windows.Media.Imaging;
-    using Telnedex.ModelerBaseTypes;
     using System.Net;
     using Telnedex.Units;
     using ModelServerTypes;
-    using Telnedex.Parts.STLUtility.Utility;
     using Telnedex.Printers;
-    using Telnedex.Printers.Utility;
     using Telnedex.ServiceTypes;
-    using Telnedex.ServiceTypes.ViewModel;
 
     public class DesignPrinterStatusService : IPrinterStatusService
     {

@@ -20,7 +20,6 @@ using Telnedex;
 using Telnedex.ServiceTypes.PrinterStatus;
 using Telnedex.Units;
 using Telnedex.Printers;
-using Telnedex.Support;
 using Telnedex.ServiceTypes;
 using Telnedex.ServiceLayer;
 using Telnedex.Media3D;
@@ -249,7 +248,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
             try
             {
                 //Find out which printer is at the specified IP address. (Also validates that it IS a printer)
-                bool verifyPrinterSuccess = PrinterInfo.VerifyPrinter(newIPAddress, ref printerType, ref serialNumber);
+                bool verifyPrinterSuccess = PrinterInfo.VerifyPrinter(newIPAddress, out printerType, out serialNumber);
                 if (verifyPrinterSuccess)
                 {
                     // Polling is stopped synchronously so that no status callback reads statusList
@@ -581,13 +580,13 @@ namespace Telnedex.ServiceLayer.PrinterStatus
             psi.Printer.Gender.Envelope = PrinterInfo.GetBuildEnvelope(printerType);
 
             SupportTypes supportTypes = default(SupportTypes);
-            IDictionary<SupportTypes, string> supportTypesList = PrinterInfo.GetSupportTypeList(printerType, ref supportTypes);
+            IDictionary<SupportTypes, string> supportTypesList = PrinterInfo.GetSupportTypeList(printerType, out supportTypes);
             SupportStyleItem defaultSupportStyle;
             psi.Printer.Gender.ValidSupportStyles = SupportStyleItemFactory.CreateSupportStyleList(supportTypesList, supportTypes, out defaultSupportStyle);
             psi.Printer.Gender.DefaultSupportStyle = defaultSupportStyle;
 
             PartInteriorStyles partInteriorStyles = default(PartInteriorStyles);
-            IDictionary<PartInteriorStyles, string> partInteriorStylesList = PrinterInfo.GetPartInteriorStyleList(printerType, ref partInteriorStyles);
+            IDictionary<PartInteriorStyles, string> partInteriorStylesList = PrinterInfo.GetPartInteriorStyleList(printerType, out partInteriorStyles);
             PartInteriorStyleItem defaultPartInteriorStyle;
             psi.Printer.Gender.ValidPartInteriorStyles = PartInteriorStyleItemFactory.CreatePartInteriorStyleList(partInteriorStylesList, partInteriorStyles, out defaultPartInteriorStyle);
             psi.Printer.Gender.DefaultPartInteriorStyle = defaultPartInteriorStyle;
@@ -1009,7 +1008,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                                             spool = j;
                                         }
                                         CassetteItem cassette = new CassetteItem(spool,
-                                                                                 Telnedex.ServiceTypes.PrinterStatus.CassetteStatusExtensions.Parse((string)cassetteRow["status"]),
+                                                                                 Telnedex.CassetteStatusExtensions.Parse((string)cassetteRow["status"]),
                                                                                  cassetteRowCount);
                                         if (cassetteRow.Table.Columns.Contains("status"))
                                         {

@@ -1,0 +1,10 @@
+namespace Telnedex.ServiceLayer
+{
+    /// <summary>
+    /// Event ids of the service layer's trace output.
+    /// </summary>
+    public enum TelnedexServiceLayerTraceCodes
+    {
+        Main
+    }
+}
