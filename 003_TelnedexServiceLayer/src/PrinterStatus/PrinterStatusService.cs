@@ -1005,7 +1005,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                                         else
                                         {
                                             //For compatibility with 5.3.0 controllers, map the attributes by index
-                                            spool = j;
+                                            spool = j + 1;
                                         }
                                         CassetteItem cassette = new CassetteItem(spool,
                                                                                  Telnedex.CassetteStatusExtensions.Parse((string)cassetteRow["status"]),
