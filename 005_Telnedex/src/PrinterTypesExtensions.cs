@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace Telnedex
 {
@@ -7,8 +9,9 @@ namespace Telnedex
     {
         public static string ToUnmString(this PrinterTypes type)
         {
-            // The engine's names are lower case; ToString may give an alias such as Connex.
-            var s = type.ToString().ToLowerInvariant();
+            // ToString may give an alias such as Connex; the member declared first is the name.
+            var s = typeof(PrinterTypes).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .OrderBy(f => f.MetadataToken).First(f => type.Equals(f.GetValue(null))).Name;
             // Strips one leading underscore, e.g. _200mc becomes "200mc".
             if (s[0] == '_')
             {
