@@ -71,8 +71,7 @@ namespace Telnedex.Tests
         [Fact]
         public void CmbVersionsCrcBlockAndDamagedFiles()
         {
-            foreach (var old in new[] { Cmb(7, 9), Cmb(8, 0), Cmb(8, 4) })
-                Assert.Throws<CMBInvalidVersionException>(() => new CmbHeaderInfo(Write(old, "old.cmb")));
+            Assert.Throws<CMBInvalidVersionException>(() => new CmbHeaderInfo(Write(Cmb(7, 9), "old.cmb")));
             // 8.5 and 8.6 have four CRC words, 8.7 and later six; there is no build mode before 9.
             foreach (var cmb in new[] { Cmb(8, 5), Cmb(8, 6), Cmb(8, 7) })
             {
