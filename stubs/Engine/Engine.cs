@@ -21,6 +21,7 @@ namespace Telnedex.Insight.Interop
         private readonly ConcurrentDictionary<string, string> vars = new ConcurrentDictionary<string, string>();
         private readonly Dictionary<string, Func<string[], string>> commands = new Dictionary<string, Func<string[], string>>();
         private volatile bool interrupted;
+        private bool stopAnswered;
 
         internal Action<int, string> Progress;
         internal Func<bool> InterruptedCallback;
@@ -32,7 +33,12 @@ namespace Telnedex.Insight.Interop
             commands["setVar"] = a => { vars[VarName(a[1])] = a.Length > 2 ? a[2] : ""; return ""; };
             commands["setGlobal"] = commands["setVar"];
             commands["file"] = a => a[1] == "join" ? string.Join("/", a, 2, a.Length - 2) : Fail("unknown file command " + a[1]);
-            commands["resetInterrupt"] = a => { interrupted = false; return ""; };
+            commands["resetInterrupt"] = a =>
+            {
+                interrupted = false;
+                stopAnswered = InterruptedCallback != null && InterruptedCallback();
+                return "";
+            };
             switch (name)
             {
                 case "Insight": InitInsight(); break;
@@ -143,11 +149,15 @@ namespace Telnedex.Insight.Interop
         /// <summary>
         /// Reports progress through the registered callback; false once the running command is
         /// interrupted (interruptShow/interruptSpdq/interruptAdmin, or the interrupt callback).
+        /// A stop request that stood when resetInterrupt ran counts as answered until the
+        /// callback drops it.
         /// </summary>
         internal bool Report(int percentage, string message)
         {
             if (Progress != null) Progress(percentage, message);
-            if (InterruptedCallback != null && InterruptedCallback()) interrupted = true;
+            bool stop = InterruptedCallback != null && InterruptedCallback();
+            if (stop && !stopAnswered) interrupted = true;
+            stopAnswered &= stop;
             return !interrupted;
         }
 
