@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using Telnedex.Insight.Interop;
 using Xunit;
 
@@ -31,6 +33,44 @@ namespace Telnedex.Tests
         internal static PrinterStandIn Printer(string address, string type = "hana", string serial = "S100", string name = "printer1")
         {
             return PrinterStandIn.Install(address, type, serial, name);
+        }
+
+        // Corners of the box's 12 facets (bit 0 = x, 1 = y, 2 = z), counter-clockwise seen from
+        // outside, two per face; each face's outward normal as axis and sign.
+        internal static readonly int[] Corners = { 0, 2, 3, 0, 3, 1, 4, 5, 7, 4, 7, 6, 0, 1, 5, 0, 5, 4, 2, 6, 7, 2, 7, 3, 0, 4, 6, 0, 6, 2, 1, 3, 7, 1, 7, 5 };
+        internal static readonly int[] Normals = { -3, 3, -2, 2, -1, 1 };
+
+        /// <summary>
+        /// Writes a box STL of the given size at the origin, ASCII or binary.
+        /// </summary>
+        internal static string Box(string path, double x, double y, double z, bool binary)
+        {
+            var facets = Enumerable.Range(0, 12).Select(f =>
+                Enumerable.Range(0, 3).Select(k => Normals[f / 2] == (k + 1) ? 1f : Normals[f / 2] == -(k + 1) ? -1f : 0f)
+                .Concat(Enumerable.Range(0, 9).Select(i => (Corners[3 * f + i / 3] >> (i % 3) & 1) == 0 ? 0f : (float)new[] { x, y, z }[i % 3]))
+                .ToArray()).ToList();
+            if (binary)
+            {
+                using (var w = new BinaryWriter(File.Create(path)))
+                {
+                    w.Write(new byte[80]);
+                    w.Write(facets.Count);
+                    foreach (float[] f in facets)
+                    {
+                        foreach (float v in f) w.Write(v);
+                        w.Write((short)0);
+                    }
+                }
+            }
+            else
+            {
+                Func<float[], int, string> xyz = (f, at) => string.Join(" ", f.Skip(at).Take(3).Select(v => v.ToString(CultureInfo.InvariantCulture)));
+                File.WriteAllLines(path, new[] { "solid box" }.Concat(facets.SelectMany(f => new[]
+                {
+                    "facet normal " + xyz(f, 0), "outer loop", "vertex " + xyz(f, 3), "vertex " + xyz(f, 6), "vertex " + xyz(f, 9), "endloop", "endfacet"
+                })).Concat(new[] { "endsolid box" }));
+            }
+            return path;
         }
     }
 }

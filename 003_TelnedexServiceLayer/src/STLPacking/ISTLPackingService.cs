@@ -3,7 +3,6 @@ namespace Telnedex.ServiceLayer.STLPacking
     using Telnedex.Media3D;
     using Telnedex.Parts.STLPacking;
     using Telnedex.Parts.STLUtility;
-    using Telnedex.Parts.STLUtility.Utility;
     using Telnedex.ServiceTypes.PrinterStatus;
     using Telnedex.Units;
     using System.Net;
