@@ -31,6 +31,7 @@ namespace Telnedex.Tests
             Vars.PartInteriorStyle = PartInteriorStyles.sparse;
             Vars.SupportType = SupportTypes.basic;
             Vars.CheckStlSize = true;
+            Vars.DefaultStlUnits = StlUnitStringTypes.AutoDetect;
             Vars.ClearInterrupts();
         }
 
