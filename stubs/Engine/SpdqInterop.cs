@@ -37,5 +37,24 @@ namespace Telnedex.Insight.Interop
         {
             Engine.Spdq.InterruptedCallback = () => handler();
         }
+
+        /// <summary>
+        /// Sets flags[k] to 1 when the job with model number modelNumbers[k] comes within the
+        /// gutter of another of the n listed jobs, else to 0.
+        /// </summary>
+        public static void PackCmbOverlapAll(int n, int[] modelNumbers, int[] flags)
+        {
+            Engine.Spdq.OverlapAll(n, modelNumbers, flags);
+        }
+
+        /// <summary>
+        /// Writes a sacrificial tower CMB of the given layers for the first job and puts its path
+        /// in outPath.
+        /// </summary>
+        public static void makeSacrificeCMB(string firstJobPath, int layers, int mode, double sliceHeight, double zFirstLayer,
+            double zSecondLayer, double zShrink, double firstLayerBeadArea, StringBuilder outPath)
+        {
+            Engine.Spdq.MakeTower(firstJobPath, layers, mode, sliceHeight, zFirstLayer, zSecondLayer, zShrink, firstLayerBeadArea, outPath);
+        }
     }
 }

@@ -1,0 +1,8 @@
+namespace commonnet
+{
+    public enum CmbFileNameValid
+    {
+        valid,
+        makeValid
+    }
+}

@@ -1,0 +1,8 @@
+namespace commonnet
+{
+    public enum StatusMsgType
+    {
+        status,
+        error
+    }
+}
