@@ -32,7 +32,8 @@ namespace Telnedex.Insight.Interop
             {
                 case "Insight": InitInsightJob(); break;
                 case "Spdq":
-                    commands["sendFileCMB"] = a => Send(a[1], a[2], "jobs", a[4] + ".cmb", "Sending file");
+                    commands["sendFileCMB"] = a => Send(a[1], a[2], "jobs",
+                        a[4] + (a[2].EndsWith(".gz", StringComparison.OrdinalIgnoreCase) ? ".cmb.gz" : ".cmb"), "Sending file");
                     break;
                 case "Admin":
                     commands["sendFile"] = a => Send(a[1], a[2], a[4], Path.GetFileName(a[2]), "Sending software");

@@ -77,7 +77,7 @@ namespace Telnedex.Tests
             try
             {
                 Directory.CreateDirectory(folder);
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PWupdater.exe"), Path.Combine(folder, "PWupdater.exe"), true);
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ServiceTests).Assembly.Location), "PWupdater.exe"), Path.Combine(folder, "PWupdater.exe"), true);
                 GeneralService service = NewGeneralService();
                 service.CheckForUpdates(true);
                 WaitForLines(record, 1);
