@@ -137,7 +137,13 @@ namespace Telnedex.Tests
             Assert.Equal(5f, contours[0][2, 1]);
             Assert.Equal(100, numLayers);
 
+            // AddCmb registers the job on the engine's tray, where it fits.
             InsightAPI.API.CMB.AddCmb(path, 7);
+            var reply = new StringBuilder(200);
+            SpdqInterop.doSpdqCmd("SetEnvelopeSize 10 10", reply, reply.Capacity);
+            SpdqInterop.doSpdqCmd("CmbFits 7", reply, reply.Capacity);
+            Assert.Equal("cmbPackSuccess", reply.ToString());
+            SpdqInterop.doSpdqCmd("RemoveCmb \"7\"", null, 0);
         }
     }
 }
