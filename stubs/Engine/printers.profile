@@ -79,3 +79,21 @@ modelMaterials = ABS ABSplus
 supportMaterials = SR10 SR30
 modelTips = T10 T12
 supportTips = T10 T12
+
+[solo]
+name = Printer E
+envelope = 5 5 5
+buildLimit = 0 5 5
+packGutterX = 0.2
+packGutterY = 0.2
+timeEstFactor = 1.0
+sliceHeight.values = 0.007
+sliceHeight.default = 0.007
+supportType.modes = basic {Basic}
+supportType.default = basic
+partInteriorStyle.modes = solid {Solid} sparse {Low density}
+partInteriorStyle.default = sparse
+modelMaterials = ABS
+supportMaterials = SR30
+modelTips = T10
+supportTips = T10
