@@ -50,6 +50,8 @@ namespace ButtonPanel
 
         #region declarations
 
+        private static readonly SpdqInterop.SpdqInteropProgressHandler _spdqProgress = spdqProgress;
+
         /// <summary>
         /// The program's button panel: the one made last.
         /// </summary>
@@ -63,6 +65,7 @@ namespace ButtonPanel
         private CommandContext _context = CommandContext.PackingTab;
         private string _cmbPath = "";
         private bool _printEnabled;
+        private bool _packEnabled;
         private bool _cancelEnabled;
         private bool _blocked;
         private volatile bool _printCanceled;
@@ -84,9 +87,9 @@ namespace ButtonPanel
             bcSchedule = new Button();
             bcCancel = new Button();
             SuspendLayout();
-            Button[] buttons = { bcAddToPack, bcDownload, bcSchedule, bcCancel };
-            string[] names = { "bcAddToPack", "bcDownload", "bcSchedule", "bcCancel" };
-            string[] texts = { "Add to Pack", "Download", "Schedule", "Cancel" };
+            Button[] buttons = { bcDownload, bcSchedule, bcCancel, bcAddToPack };
+            string[] names = { "bcDownload", "bcSchedule", "bcCancel", "bcAddToPack" };
+            string[] texts = { "Download", "Schedule", "Cancel", "Add to Pack" };
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].Name = names[i];
@@ -179,7 +182,7 @@ namespace ButtonPanel
         /// </summary>
         public bool isPackEnabled()
         {
-            return bcAddToPack.Enabled;
+            return _packEnabled;
         }
 
         /// <summary>
@@ -193,12 +196,34 @@ namespace ButtonPanel
         }
 
         /// <summary>
-        /// Enables Cancel for an operation that can be cancelled (true) or ends it (false).
+        /// Enables Cancel for an operation that can be cancelled (true) or ends it (false). While
+        /// Cancel is on, the engine's progress reports let the window answer, so that a click on
+        /// Cancel reaches it; each operation starts and ends with no cancel standing.
         /// </summary>
         public void cancel_Enable(bool enable)
         {
-            _cancelEnabled = enable;
+            if (enable != _cancelEnabled)
+            {
+                _cancelEnabled = enable;
+                if (enable)
+                {
+                    _printCanceled = false;
+                    SpdqInterop.SetSpdqProgressCallback(_spdqProgress);
+                }
+                SpdqInterop.doSpdqCmd("resetInterrupt", null, 0);
+            }
             updateButtons();
+        }
+
+        /// <summary>
+        /// The Spdq engine reports progress on the thread that runs its command: while Cancel is
+        /// on, the window answers its messages there.
+        /// </summary>
+        private static void spdqProgress(int percentage, string message)
+        {
+            ButtonPanelControl panel = _buttons;
+            if (panel != null && panel._cancelEnabled && panel.IsHandleCreated && !panel.InvokeRequired)
+                Application.DoEvents();
         }
 
         #endregion
@@ -235,31 +260,98 @@ namespace ButtonPanel
             packingOp(PackOperation.scheduleBuild);
         }
 
+        /// <summary>
+        /// Stops the running operation: the flag the packing tab reads, and the engine's command
+        /// stops at its next progress report.
+        /// </summary>
         private void bcCancel_Click(object sender, EventArgs e)
         {
             _printCanceled = true;
+            SpdqInterop.doSpdqCmd("interruptSpdq", null, 0);
         }
 
+        /// <summary>
+        /// Runs a pack operation that Cancel can stop. With an empty pack, the job the job tab
+        /// offers is added first, so that it is what is downloaded or scheduled.
+        /// </summary>
         private bool packingOp(PackOperation operation)
         {
+            if (_packEnabled && partsInPack() == 0)
+                AddToPack(_cmbPath, 1, PartID);
             PrinterPackingEventHandler handler = PrinterPackingEvent;
-            return handler != null && handler(operation);
+            if (handler == null)
+                return false;
+            cancel_Enable(true);
+            try
+            {
+                return handler(operation);
+            }
+            finally
+            {
+                cancel_Enable(false);
+            }
         }
 
+        private static int partsInPack()
+        {
+            PartsInPackEventHandler handler = PartsInPackEvent;
+            return handler == null ? 0 : handler();
+        }
+
+        private static bool packCompatible()
+        {
+            PackCompatibleEventHandler handler = PackCompatibleEvent;
+            return handler == null || handler();
+        }
+
+        private static bool cmbInPack(string cmbPath)
+        {
+            CmbInPackEventHandler handler = CmbInPackEvent;
+            return handler != null && handler(cmbPath);
+        }
+
+        /// <summary>
+        /// Add to Pack: on the job tab, for an offered job the pack does not hold yet. Download
+        /// and schedule: when the packing tab enabled them and the pack builds at the printer's
+        /// settings. Nothing but Cancel while the program is blocked.
+        /// </summary>
         private void updateButtons()
         {
-            bcAddToPack.Enabled = false;
-            bcDownload.Enabled = !_blocked && _printEnabled;
+            bool jobTab = _context == CommandContext.JobTab;
+            _packEnabled = !_blocked && jobTab && _cmbPath.Length > 0 && !cmbInPack(_cmbPath);
+            bcAddToPack.Visible = jobTab;
+            bcAddToPack.Enabled = _packEnabled;
+            bcDownload.Enabled = !_blocked && _printEnabled && (partsInPack() == 0 || packCompatible());
             bcSchedule.Enabled = bcDownload.Enabled;
             bcCancel.Enabled = _cancelEnabled;
         }
 
+        /// <summary>
+        /// Disables everything in the window but the panel (and the containers it sits in), so
+        /// that only Cancel answers while the program is blocked.
+        /// </summary>
         private void blockOthers()
         {
+            _blockedControls.Clear();
+            Control inner = this;
+            for (Control parent = Parent; parent != null; inner = parent, parent = parent.Parent)
+            {
+                foreach (Control sibling in parent.Controls)
+                {
+                    if (sibling != inner && sibling.Enabled)
+                    {
+                        sibling.Enabled = false;
+                        _blockedControls.Add(sibling);
+                    }
+                }
+            }
         }
 
         private void unblockOthers()
         {
+            foreach (Control control in _blockedControls)
+                control.Enabled = true;
+            _blockedControls.Clear();
         }
 
         #endregion
