@@ -25,6 +25,9 @@ namespace Telnedex.Tests
 
         public PackTests()
         {
+            // As the button panel does before an operation Cancel can stop: no interrupt left by
+            // an earlier test's cancel stops this test's merge or send.
+            Module1.doSpdqCmd("resetInterrupt", null, 0);
             Printer("kona", 10, 10, 0.2);
             pack.RndOptions = options;
             pack.ImportSubjects(new ArrayList { printer, options, new commonnet.DisplayUnits() });
