@@ -2941,9 +2941,10 @@ namespace PrinterPacking
 
         Module1.doInsightCmd(_printerEnvelopeCmd, printerModelerResponse, printerModelerResponse.Capacity);
         string[] cmdparms = printerModelerResponse.ToString().Split(cmdseparator);
-        // Tokens 1 and 2 of the envelope reply are X and Y in inches before unit conversion.
-        envelopeXRes = double.Parse(cmdparms[1], CultureInfo.InvariantCulture);
-        envelopeYRes = double.Parse(cmdparms[2], CultureInfo.InvariantCulture);
+        // The envelope reply is width, depth and height: tokens 0 and 1 are X and Y in inches
+        // before unit conversion.
+        envelopeXRes = double.Parse(cmdparms[0], CultureInfo.InvariantCulture);
+        envelopeYRes = double.Parse(cmdparms[1], CultureInfo.InvariantCulture);
         envelopeXRes = _displayUnits.LengthToDisplayUnits(envelopeXRes);
         envelopeYRes = _displayUnits.LengthToDisplayUnits(envelopeYRes);
         DisplayUnits unit = _displayUnits;
@@ -3054,13 +3055,16 @@ namespace PrinterPacking
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlCMB"), packInfo.CMBActual);
             break;
           case (int)(PackErrorCode.incompatibleLayer) - 1:
-            double prereq = double.Parse(packInfo.CMBPrereq, CultureInfo.InvariantCulture);
+            // A printer type that refuses the job's layer height names no height of its own.
+            double prereq;
+            bool prereqKnown = double.TryParse(packInfo.CMBPrereq, NumberStyles.Float, CultureInfo.InvariantCulture, out prereq);
             double cmbActual = double.Parse(packInfo.CMBActual, CultureInfo.InvariantCulture);
             err.WriteLine(rstr.GetString("PrinterPacking.LayerIncompatible"));
             err.WriteLine();
             {
               double preRequ = _displayUnits.LengthToDisplayUnits(prereq);;
-              err.WriteLine(rstr.GetString("PrinterPacking.LayerPack"), preRequ.ToString("f3"), unittype);
+              if (prereqKnown)
+                err.WriteLine(rstr.GetString("PrinterPacking.LayerPack"), preRequ.ToString("f3"), unittype);
               double calactual = _displayUnits.LengthToDisplayUnits(cmbActual);;
               err.WriteLine(rstr.GetString("PrinterPacking.LayerCMB"), calactual.ToString("f3"), unittype);
             }
