@@ -97,7 +97,7 @@ namespace Telnedex.Tests
             {
                 foreach (Form dialog in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (dialog == Form || !dialog.Visible || !answered.Add(dialog))
+                    if (dialog == Form || !dialog.Visible || !dialog.Modal || !answered.Add(dialog))
                         continue;
                     lock (Dialogs)
                         Dialogs.Add(Describe(dialog));
@@ -469,6 +469,55 @@ namespace Telnedex.Tests
             Assert.Equal(2, Rows().Count);
             Assert.Equal(3, Dialogs().Count);
             window.Do(() => Tab.AutoPrint = false);
+        }
+
+        [Fact]
+        public void DownloadAndScheduleThroughTheButtonPanel()
+        {
+            PrinterStandIn printer = PrinterStandIn.At(Window.Address);
+            AddToPack(Job("alpha", 4, 3));
+            AddToPack(Job("beta", 2, 2));
+
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            Assert.Equal("Pack Pack_alpha sent to the printer.", DuluthStatusBar.StatusText);
+            string received = printer.Files("jobs").Single(f => Path.GetFileName(f) == "Pack_alpha.cmb.gz");
+            Assert.Equal(new[] { "alpha.cmb.gz", "beta.cmb.gz" }, CmbFile.Read(received).PackList);
+
+            string scheduled = null;
+            PrinterPackingControl.AddToScheduleHandler schedule = path => scheduled = path;
+            window.Do(() => Tab.AddToScheduleEvent += schedule);
+            window.Do(() => Find<Button>("bcSchedule", window.Form).PerformClick());
+            window.Do(() => Tab.AddToScheduleEvent -= schedule);
+            Assert.EndsWith("/pack.cmb.gz", scheduled);
+            Assert.Equal(File.ReadAllBytes(received), File.ReadAllBytes(scheduled));
+            Assert.Empty(Dialogs());
+        }
+
+        [Fact]
+        public void PrintScreenAfterADownload()
+        {
+            string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "", "PDF");
+            string[] before = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs, "*.pdf") : new string[0];
+            Options(0.2m, false, false, false, true, true);
+            AddToPack(Job("alpha", 4, 3));
+
+            string printerName = null;
+            Answer(dialog =>
+            {
+                printerName = All(dialog).OfType<ComboBox>().First().Text;
+                PressIn(dialog, "OK");
+            });
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            Assert.Equal(new[] { "Pack options", "Print" }, Dialogs());
+            Assert.Equal("PDF", printerName);
+            string pdf = null;
+            for (int i = 0; i < 100 && pdf == null; i++)
+            {
+                Thread.Sleep(200);
+                pdf = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs, "*.pdf").Except(before).FirstOrDefault() : null;
+            }
+            Assert.NotNull(pdf);
+            Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
         }
 
         private static byte[] Png(int width, int height)
