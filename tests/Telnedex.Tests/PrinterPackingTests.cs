@@ -114,8 +114,23 @@ namespace Telnedex.Tests
                 return message == null ? dialog.Text : dialog.Text + ": " + message.GetValue(dialog);
             }
 
+            /// <summary>
+            /// The window closes and its tab stops answering the sibling controls' static events.
+            /// </summary>
             public void Dispose()
             {
+                foreach (Type type in new[] { typeof(ButtonPanelControl), typeof(PackingGrid.PackingGridControl), typeof(PrinterOptions.PrinterOptionsControl), typeof(PrinterSelect.PrinterSelectControl) })
+                {
+                    foreach (EventInfo e in type.GetEvents(BindingFlags.Public | BindingFlags.Static))
+                    {
+                        var handlers = (Delegate)type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                        foreach (Delegate handler in handlers == null ? new Delegate[0] : handlers.GetInvocationList())
+                        {
+                            if (handler.Target == Tab)
+                                e.RemoveEventHandler(null, handler);
+                        }
+                    }
+                }
                 Do(() => Form.Close());
                 ui.Join(10000);
                 InsightInterop.doInsightCmd("setVar modelerType {" + engineType + "}", null, 0);
@@ -251,6 +266,25 @@ namespace Telnedex.Tests
             });
         }
 
+        private PackingGrid.PackingGridControl Grid
+        {
+            get { return window.Get(() => Find<PackingGrid.PackingGridControl>("packingGridControl1")); }
+        }
+
+        /// <summary>
+        /// What the system does for a mouse press, move or release on a control.
+        /// </summary>
+        private void Mouse(Control control, string what, PointF at)
+        {
+            window.Do(() => typeof(Control).GetMethod("OnMouse" + what, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, what == "Move" ? 0 : 1, (int)at.X, (int)at.Y, 0) }));
+        }
+
+        private List<int> Selected()
+        {
+            return window.Get(() => Find<ListView>("lvPackList").SelectedIndices.Cast<int>().ToList());
+        }
+
         private List<CmbInfo> Jobs()
         {
             return window.Get(() => Tab.GetCmbList().ToList());
@@ -342,6 +376,64 @@ namespace Telnedex.Tests
             Assert.Equal("", Text("tbPackName"));
             Assert.False(window.Get(() => Find<Button>("bcCopyModel").Enabled));
         }
+        [Fact]
+        public void RotateCentreSelectDragRepackAndReorder()
+        {
+            AddToPack(Job("alpha", 4, 2));
+            AddToPack(Job("beta", 3, 3));
+            Select(0);
+            Click("bcRotateModelCCW");
+            Assert.Equal(90, Jobs()[0].rotateAngle);
+            Assert.Equal(4, Jobs()[0].footprintBbox[1, 1] - Jobs()[0].footprintBbox[0, 1], 5);
+            Click("bcRotateModelCW");
+            Assert.Equal(0, Jobs()[0].rotateAngle);
+
+            Click("bcCenterPack");
+            double minX = Jobs().Min(j => j.footprintBbox[0, 0]), maxX = Jobs().Max(j => j.footprintBbox[1, 0]);
+            double minY = Jobs().Min(j => j.footprintBbox[0, 1]), maxY = Jobs().Max(j => j.footprintBbox[1, 1]);
+            Assert.Equal(5, (minX + maxX) / 2, 5);
+            Assert.Equal(5, (minY + maxY) / 2, 5);
+
+            // A click on a job's outline selects it in the list; the list's selection is the grid's.
+            PackingGrid.PackingGridControl grid = Grid;
+            PointF beta = window.Get(() => grid.findCurrentLocation(2));
+            Mouse(grid, "Down", beta);
+            Mouse(grid, "Up", beta);
+            Assert.Equal(new[] { 1 }, Selected());
+            Select(0, 1);
+            double[,] before = (double[,])Jobs()[0].footprintBbox.Clone();
+            Mouse(grid, "Down", beta);
+            Mouse(grid, "Move", new PointF(beta.X + 20, beta.Y));
+            Mouse(grid, "Up", new PointF(beta.X + 40, beta.Y - 20));
+            float scale = window.Get(() => Tab.SizingFactor);
+            Assert.Equal(before[0, 0] + 40 / scale, Jobs()[0].footprintBbox[0, 0], 4);
+            Assert.Equal(before[0, 1] + 20 / scale, Jobs()[0].footprintBbox[0, 1], 4);
+
+            // Dragged onto the other job, beta overlaps it until the pack is repacked.
+            Select(1);
+            PointF alpha = window.Get(() => grid.findCurrentLocation(1));
+            beta = window.Get(() => grid.findCurrentLocation(2));
+            Mouse(grid, "Down", beta);
+            Mouse(grid, "Up", alpha);
+            Assert.True(Jobs().All(j => j.overlap));
+            Click("bcRepack");
+            Assert.False(Jobs().Any(j => j.overlap));
+
+            // Dropped on the first row, the selected beta goes first in the list and the pack.
+            window.Do(() =>
+            {
+                ListView list = Find<ListView>("lvPackList");
+                Rectangle row = list.GetItemRect(0);
+                Point over = list.PointToScreen(new Point(row.X + row.Width / 2, row.Y + row.Height / 2));
+                var drag = new DragEventArgs(new DataObject(list.Items[1]), 0, over.X, over.Y, DragDropEffects.Move, DragDropEffects.Move);
+                foreach (string what in new[] { "OnDragOver", "OnDragDrop" })
+                    typeof(Control).GetMethod(what, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { drag });
+            });
+            Assert.Equal(new[] { "beta", "alpha" }, Rows());
+            Assert.Equal(new[] { 2, 1 }, Jobs().Select(j => j.modelNumber));
+            Assert.Equal(new[] { 0 }, Selected());
+        }
+
         [Fact]
         public void SaveEstimateJobInfoCommentAndOptions()
         {
@@ -490,6 +582,18 @@ namespace Telnedex.Tests
             window.Do(() => Tab.AddToScheduleEvent -= schedule);
             Assert.EndsWith("/pack.cmb.gz", scheduled);
             Assert.Equal(File.ReadAllBytes(received), File.ReadAllBytes(scheduled));
+
+            // Cancel, clicked as the merge begins, stops it: nothing more reaches the printer.
+            AddToPack(Job("gamma", 1, 1));
+            int sent = printer.Files("jobs").Length;
+            window.Do(() =>
+            {
+                window.Form.BeginInvoke(new MethodInvoker(() => Find<Button>("bcCancel", window.Form).PerformClick()));
+                Find<Button>("bcDownload", window.Form).PerformClick();
+            });
+            Assert.Equal("Merge canceled.", DuluthStatusBar.StatusText);
+            Assert.Equal(sent, printer.Files("jobs").Length);
+            Assert.True(window.Get(() => Find<Button>("bcDownload", window.Form).Enabled));
             Assert.Empty(Dialogs());
         }
 
@@ -518,6 +622,77 @@ namespace Telnedex.Tests
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
+        }
+
+        [Fact]
+        public void SacrificialTowerReachesTheLastLayerWhereThePackChanges()
+        {
+            Options(0.2m, true, false, false, true, false);
+            AddToPack(Job("tall", 2, 2));
+            Assert.Equal(new[] { "tall" }, Rows());
+            AddToPack(Job("low", 2, 2, c => { c.MaxZ = 1; c.NumLayers = 100; }));
+            Assert.StartsWith("sacrifice", Rows()[0]);
+            Assert.Equal(100, Jobs()[0].numLayers);
+            Assert.Equal(0.01 * 98 + 0.02, Jobs()[0].boundingBox[1, 2], 5);
+
+            Options(0.2m, true, true, false, true, false);
+            Assert.Equal(200, Jobs()[0].numLayers);
+            Assert.Equal(1, Rows().Count(r => r.StartsWith("sacrifice")));
+
+            // The copy is made of the job selected, not of the tower in front of it.
+            Select(1);
+            Answer(dialog => PressIn(dialog, "OK"));
+            Click("bcCopyModel");
+            Assert.Equal(new[] { "tall", "tall", "low" }, Rows().Skip(1).OrderByDescending(r => r));
+            Assert.Equal(1, Rows().Count(r => r.StartsWith("sacrifice")));
+
+            Options(0.2m, false, false, false, true, false);
+            Assert.Equal(new[] { "tall", "low", "tall" }, Rows());
+        }
+
+        [Fact]
+        public void RefusalsTheTabExplains()
+        {
+            // A printer type that does not offer the job's layer height names none of its own.
+            window.PrinterType("lffs");
+            Answer(Button("OK"));
+            AddToPack(Job("mercury", 1, 1, c => { c.MachineType = "mercury"; c.PartTip = "T12"; c.SupportTip = "T12"; c.SliceHeight = 0.009; }));
+            Assert.Empty(Rows());
+            Assert.Equal("Could not add the job: The job's layer height does not match." + Environment.NewLine + Environment.NewLine
+                + "Job layer height: 0.009 in" + Environment.NewLine, Dialogs().Single());
+
+            // Overlapping jobs are not sent unless the options allow it.
+            window.PrinterType("kona");
+            AddToPack(Job("alpha", 4, 4));
+            Answer(Button("Yes"));
+            AddToPack(Job("big", 9, 9));
+            Answer(Button("OK"));
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            Assert.Equal("Jobs overlap; the pack was not sent.", DuluthStatusBar.StatusText);
+            Assert.StartsWith("Overlapping jobs: Some jobs overlap.", Dialogs().Last());
+
+            window.Do(() => window.Printer.ModelerState = ModelerState.Disconnected);
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            window.Do(() => window.Printer.ModelerState = ModelerState.Idle);
+            Assert.Equal("The printer is not connected; the pack was not sent.", DuluthStatusBar.StatusText);
+            Assert.Equal(3, Dialogs().Count);
+        }
+
+        [Fact]
+        public void NewTipsOnAPrinterRemindOfItsTipWipe()
+        {
+            AddToPack(Job("first", 2, 2));
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            Click("bcClearPack");
+            AddToPack(Job("same", 2, 2));
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            Assert.Empty(Dialogs());
+
+            Click("bcClearPack");
+            Answer(Button("OK"));
+            AddToPack(Job("newtips", 2, 2, c => { c.PartTip = "T12"; c.SupportTip = "T12"; }));
+            window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
+            Assert.Equal(new[] { "Maintenance: packer now builds with tips T12 T12. Replace its tip wipe assembly." }, Dialogs());
         }
 
         private static byte[] Png(int width, int height)
