@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -66,7 +65,8 @@ namespace Telnedex.Tests
                 ui.SetApartmentState(ApartmentState.STA);
                 ui.IsBackground = true;
                 ui.Start();
-                ready.WaitOne();
+                if (!ready.WaitOne(60000))
+                    throw new TimeoutException("The packing window did not open.");
                 PrinterType("kona");
             }
 
@@ -101,7 +101,10 @@ namespace Telnedex.Tests
                         continue;
                     lock (Dialogs)
                         Dialogs.Add(Describe(dialog));
-                    (Answers.Count > 0 ? Answers.Dequeue() : d => d.Close())(dialog);
+                    Action<Form> answer;
+                    lock (Answers)
+                        answer = Answers.Count > 0 ? Answers.Dequeue() : d => d.Close();
+                    answer(dialog);
                 }
             }
 
@@ -144,7 +147,7 @@ namespace Telnedex.Tests
         public PrinterPackingTests(Window window)
         {
             this.window = window;
-            window.Answers.Clear();
+            lock (window.Answers) window.Answers.Clear();
             lock (window.Dialogs) window.Dialogs.Clear();
             PrinterPacking.Module1.doSpdqCmd("resetInterrupt", null, 0);
         }
@@ -154,7 +157,7 @@ namespace Telnedex.Tests
         /// </summary>
         public void Dispose()
         {
-            window.Answers.Clear();
+            lock (window.Answers) window.Answers.Clear();
             window.PrinterType("kona");
             window.Do(() => window.Units.SetUnits(this, Telnedex.Units.UnitSystems.USA));
             Options(0.2m, false, false, false, true, false);
@@ -200,8 +203,11 @@ namespace Telnedex.Tests
 
         private void Answer(params Action<Form>[] answers)
         {
-            foreach (Action<Form> answer in answers)
-                window.Answers.Enqueue(answer);
+            lock (window.Answers)
+            {
+                foreach (Action<Form> answer in answers)
+                    window.Answers.Enqueue(answer);
+            }
         }
 
         private List<string> Dialogs()
