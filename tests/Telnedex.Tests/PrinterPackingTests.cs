@@ -122,6 +122,18 @@ namespace Telnedex.Tests
             /// </summary>
             public void Dispose()
             {
+                Detach(Tab);
+                Do(() => Form.Close());
+                ui.Join(10000);
+                InsightInterop.doInsightCmd("setVar modelerType {" + engineType + "}", null, 0);
+                InsightInterop.doInsightCmd("confirmModelerSetup dontCheck", new System.Text.StringBuilder(200), 200);
+            }
+
+            /// <summary>
+            /// The tab stops answering the sibling controls' static events.
+            /// </summary>
+            internal static void Detach(PrinterPackingControl tab)
+            {
                 foreach (Type type in new[] { typeof(ButtonPanelControl), typeof(PackingGrid.PackingGridControl), typeof(PrinterOptions.PrinterOptionsControl), typeof(PrinterSelect.PrinterSelectControl) })
                 {
                     foreach (EventInfo e in type.GetEvents(BindingFlags.Public | BindingFlags.Static))
@@ -129,15 +141,11 @@ namespace Telnedex.Tests
                         var handlers = (Delegate)type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                         foreach (Delegate handler in handlers == null ? new Delegate[0] : handlers.GetInvocationList())
                         {
-                            if (handler.Target == Tab)
+                            if (handler.Target == tab)
                                 e.RemoveEventHandler(null, handler);
                         }
                     }
                 }
-                Do(() => Form.Close());
-                ui.Join(10000);
-                InsightInterop.doInsightCmd("setVar modelerType {" + engineType + "}", null, 0);
-                InsightInterop.doInsightCmd("confirmModelerSetup dontCheck", new System.Text.StringBuilder(200), 200);
             }
         }
 

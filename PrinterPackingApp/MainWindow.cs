@@ -1,0 +1,99 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using ButtonPanel;
+using commonnet;
+using PrinterPacking;
+using Telnedex;
+using Telnedex.Insight.Interop;
+using Telnedex.Units;
+
+namespace PrinterPackingApp
+{
+    /// <summary>
+    /// The program's main window: the command buttons, the packing tab and the status bar.
+    /// </summary>
+    public class MainWindow : Form
+    {
+        private readonly ButtonPanelControl buttons;
+        private readonly TabControl tabs;
+        private readonly DuluthStatusBar statusBar;
+        private readonly ModelerInfo modelerInfo = new ModelerInfo();
+        private readonly commonnet.DisplayUnits displayUnits = new commonnet.DisplayUnits();
+        private readonly LayerResolution layerResolution = new LayerResolution();
+
+        public MainWindow(Dictionary<string, string> settings)
+        {
+            Text = "Printer Packing";
+            ClientSize = new Size(1000, 720);
+            KeyPreview = true;
+
+            PackingControl = new PrinterPackingControl { Dock = DockStyle.Fill };
+            var packingTab = new TabPage("Packing");
+            packingTab.Controls.Add(PackingControl);
+            tabs = new TabControl { Dock = DockStyle.Fill };
+            tabs.TabPages.Add(packingTab);
+            buttons = new ButtonPanelControl { Dock = DockStyle.Top, Context = CommandContext.PackingTab };
+            statusBar = new DuluthStatusBar();
+            Controls.Add(tabs);
+            Controls.Add(buttons);
+            Controls.Add(statusBar);
+
+            modelerInfo.ModelerName = settings["name"];
+            modelerInfo.ModelerIP = settings["address"];
+            string materials;
+            if (settings.TryGetValue("materials", out materials)) modelerInfo.Materials = materials;
+            string units;
+            displayUnits.SetUnits(this, settings.TryGetValue("units", out units) && units == "Metric" ? UnitSystems.Metric : UnitSystems.USA);
+            PackingControl.ImportSubjects(new ArrayList { modelerInfo, displayUnits, layerResolution, new RandDOptions(), new ModelerStatusData() });
+            PackingControl.AddToScheduleEvent += AddToSchedule;
+            RestorePackingSettings();
+
+            // The engine works for the printer's type, at its layer height; the tab then reads
+            // the envelope and gutters.
+            InsightAPI.API.Vars.PrinterType = PrinterTypesExtensions.Parse(settings["type"]);
+            layerResolution.layerResolution = displayUnits.LengthToDisplayUnits(InsightAPI.API.Vars.SliceHeight).ToString();
+            modelerInfo.SetModelerType(this, settings["type"]);
+            FormClosing += (s, e) => SavePackingSettings();
+        }
+
+        public PrinterPackingControl PackingControl { get; private set; }
+
+        /// <summary>
+        /// The merged pack the tab schedules; the program has no schedule of its own to add it to,
+        /// so it tells where the file is.
+        /// </summary>
+        private void AddToSchedule(string cmbPath)
+        {
+            DuluthStatusBar.SetStatusText("Scheduled: " + cmbPath, StatusMsgType.status);
+        }
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            return PackingControl.ProcessAccelKey(ref msg, keyData) || base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        private static string SettingsFile
+        {
+            get { return Path.Combine(DuluthUtil.StrataDatadir, "PrinterPacking.settings"); }
+        }
+
+        private void RestorePackingSettings()
+        {
+            if (!File.Exists(SettingsFile)) return;
+            using (FileStream fs = File.OpenRead(SettingsFile))
+                PackingControl.RestoreSettings(new BinaryFormatter(), fs);
+        }
+
+        private void SavePackingSettings()
+        {
+            Directory.CreateDirectory(DuluthUtil.StrataDatadir);
+            using (FileStream fs = File.Create(SettingsFile))
+                PackingControl.SaveSettings(new BinaryFormatter(), fs);
+        }
+    }
+}
