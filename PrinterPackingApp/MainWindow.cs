@@ -34,7 +34,9 @@ namespace PrinterPackingApp
 
             PackingControl = new PrinterPackingControl { Dock = DockStyle.Fill };
             var packingTab = new TabPage("Packing");
-            packingTab.Controls.Add(PackingControl);
+            // Added once the window is laid out: grown from its own size, never shrunk below it,
+            // the tab keeps its anchored layout under Mono.
+            Load += (s, e) => packingTab.Controls.Add(PackingControl);
             tabs = new TabControl { Dock = DockStyle.Fill };
             tabs.TabPages.Add(packingTab);
             buttons = new ButtonPanelControl { Dock = DockStyle.Top, Context = CommandContext.PackingTab };
