@@ -20,6 +20,10 @@ namespace Telnedex.Tests
         static TestEnvironment()
         {
             Directory.CreateDirectory(Root);
+            // Mono's file dialog reopens the folder it was last in (kept in ~/.mono/mwf_config)
+            // and hangs when that folder is gone, so each run starts without it.
+            string dialogConfig = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
+            if (File.Exists(dialogConfig)) File.Delete(dialogConfig);
             Environment.SetEnvironmentVariable("TELNEDEX_PRINTERS", Path.Combine(Root, "printers"));
         }
 
