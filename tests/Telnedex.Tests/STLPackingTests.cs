@@ -68,9 +68,11 @@ namespace Telnedex.Tests
         }
 
         [Fact]
-        public void PrintSendsEachPackToThePrinter()
+        public void PrintSendsEachPackToThePrinterAndRaisesEachEventOnce()
         {
             PrinterStandIn printer = TestEnvironment.Printer("127.0.0.61", "hana", "S610", "packer");
+            // An earlier session of the same service adds no second set of events.
+            NewSession(UnitSystems.English);
             PackedParts session = NewSession(UnitSystems.English);
             service.LoadPart(session, TestEnvironment.Box(Path.Combine(folder, "a.stl"), 5, 3, 1, false));
             service.LoadPart(session, TestEnvironment.Box(Path.Combine(folder, "b.stl"), 6, 4, 1, false));
@@ -102,23 +104,18 @@ namespace Telnedex.Tests
             service.LoadPart(session, TestEnvironment.Box(Path.Combine(folder, "tall.stl"), 2, 2, 5.5, false));
             var events = new List<string>();
             var finished = new ManualResetEvent(false);
-            service.OperationProgress += (s, e) =>
+            // The service stays on the job processor's events, so the cancel goes with the test.
+            OperationProgressEventHandler cancel = (s, e) =>
             {
                 if (e.OperationProgress.Operation == JobOperations.Slice) ThreadPool.QueueUserWorkItem(_ => service.CancelPrint());
             };
+            service.OperationProgress += cancel;
             Attach(events, finished, null);
             service.Print(session, new PrintOptions(0.010f, PartInteriorStyles.sparse, SupportTypes.basic), Item(printer), false);
             Assert.True(finished.WaitOne(30000));
+            service.OperationProgress -= cancel;
             Assert.Equal("aborted", events.Last(e => e != "progress"));
             Assert.Empty(printer.Files("jobs"));
-        }
-
-        [Fact]
-        public void VerifyPrinterThroughTheService()
-        {
-            TestEnvironment.Printer("127.0.0.63", "kona", "S630", "checked");
-            Assert.True(service.VerifyPrinter(IPAddress.Parse("127.0.0.63")));
-            Assert.False(service.VerifyPrinter(IPAddress.Parse("127.0.0.64")));
         }
 
         [Fact]

@@ -62,6 +62,8 @@ namespace Telnedex.ServiceLayer.STLPacking
         public event ProcessingStartedEventHandler ProcessingStarted;
         #endregion ISTLPackingService Events
 
+        private bool processJobHandlersAttached;
+
         #region Methods
 
         #region ISTLPackingService Methods
@@ -111,10 +113,14 @@ namespace Telnedex.ServiceLayer.STLPacking
             // The viewpoint is fitted to the build envelope size, so it does not follow the parts
             // that are loaded later.
             viewpoint = Viewpoint.GetViewpointRelativeToBoundingBox(benv.Width, benv.Depth, benv.Height);
-            // Each new session adds another set of handlers to the static JobProcessor events and
-            // none are ever removed, so after several sessions every JobProcessor event is raised
-            // again once per session on every service that started one.
-            AttachProcessJobHandlers();
+            // The handlers on the static JobProcessor events are attached once per service, at its
+            // first session, so each JobProcessor event is raised once on every service that
+            // started one.
+            if (!processJobHandlersAttached)
+            {
+                AttachProcessJobHandlers();
+                processJobHandlersAttached = true;
+            }
             return packedParts;
         }
 
