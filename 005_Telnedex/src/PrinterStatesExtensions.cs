@@ -71,6 +71,11 @@ namespace Telnedex
                 { "error", PrinterStates.Error },
                 { "error loss of position", PrinterStates.Error },
                 { "", PrinterStates.NA },
+                // The words the status display shows, as the design-time samples give them.
+                { "printing", PrinterStates.Building },
+                { "paused", PrinterStates.Pause },
+                { "offline", PrinterStates.Disconnected },
+                { "part canceled", PrinterStates.PartDone },
             };
 
         /// <summary>

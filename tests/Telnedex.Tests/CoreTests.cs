@@ -110,6 +110,9 @@ namespace Telnedex.Tests
             Assert.Equal(PrinterTypes._200mc, PrinterTypesExtensions.Parse("200mc"));
             Assert.Equal("200mc", PrinterTypes._200mc.ToUnmString());
             Assert.Equal(PrinterStates.PartDone, "Part Done".ToPrinterState(""));
+            // The status display's words, which the design-time printer samples pass.
+            Assert.Equal(new[] { PrinterStates.Building, PrinterStates.Pause, PrinterStates.Disconnected, PrinterStates.PartDone },
+                new[] { "Printing", "Paused", "Offline", "Part Canceled" }.Select(state => state.ToPrinterState("")).ToArray());
             Assert.Equal("Part Done", PrinterStates.PartDone.ToLocalizedString());
             Assert.Equal("OOM", PrinterStates.OutOfMaterial.IconSuffix());
             Assert.Equal("Slicing", JobOperations.Slice.ToLocalizedString());
