@@ -80,6 +80,12 @@ namespace Telnedex.Insight.Interop
                 foreach (string f in Directory.GetFiles(scratchDir)) File.Delete(f);
                 return "";
             };
+            Func<string[], string> setVar = commands["setVar"];
+            commands["setVar"] = a =>
+            {
+                if (VarName(a[1]) == "stlUnits" && a.Length > 2) Units(a[2]);
+                return setVar(a);
+            };
             commands["rotateSTL"] = a => Rotate(a[1], Dbl(a[2]));
             commands["StlFitsInEnvelope"] = a =>
             {
@@ -291,6 +297,21 @@ namespace Telnedex.Insight.Interop
             mesh = rotated;
             SetSize();
             return Drop(0);
+        }
+
+        /// <summary>
+        /// New units for the loaded STL's numbers: the model is rescaled between inches and
+        /// millimetres, and its slices, supports and toolpath are dropped.
+        /// </summary>
+        private void Units(string units)
+        {
+            string from = this["stlUnits"];
+            if (mesh == null || from == units || (units != "English" && units != "Metric")) return;
+            double factor = units == "Metric" ? 1 / 25.4 : 25.4;
+            mesh = mesh.Select(c => c * factor).ToArray();
+            loadedMesh = loadedMesh.Select(c => c * factor).ToArray();
+            SetSize();
+            Drop(0);
         }
 
         private void SetSize()

@@ -12,15 +12,12 @@ namespace Telnedex.Insight.Interop
         partial void InitJob();
         partial void InitPack();
 
-        internal string[] StartArguments { get; private set; }
-
         /// <summary>
         /// The main call: the product and version come from the environment variables the caller
         /// set (STRATAPROD, STRATAVER).
         /// </summary>
         internal void Start(string[] argv)
         {
-            StartArguments = argv;
             this["productName"] = Environment.GetEnvironmentVariable("STRATAPROD") ?? "";
             this["productVersion"] = Environment.GetEnvironmentVariable("STRATAVER") ?? "";
             int app = Array.IndexOf(argv, "-applicationName");
@@ -80,9 +77,9 @@ namespace Telnedex.Insight.Interop
                 this["sliceHeight"] = Profiles.Value(type, "sliceHeight.default");
             foreach (string name in new[] { "supportType", "partInteriorStyle" })
             {
-                string[] modes = Profiles.List(type, name + ".modes");
+                List<string> modes = Words(Profiles.Value(type, name + ".modes") ?? "");
                 bool offered = false;
-                for (int i = 0; i < modes.Length; i += 2) offered |= modes[i] == this[name];
+                for (int i = 0; i < modes.Count; i += 2) offered |= modes[i] == this[name];
                 if (!offered) this[name] = Profiles.Value(type, name + ".default");
             }
         }

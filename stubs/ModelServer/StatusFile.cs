@@ -2,7 +2,8 @@
 // written as XML with its schema, so the reader gets typed columns back. What it reports comes
 // from the printer stand-in: type, serial and name, and these optional printer.txt keys:
 // state (default Idle), version, modelMaterial, supportMaterial, modelTip, supportTip,
-// modelRemaining and supportRemaining (cubic inches left of a full cartridge, default full).
+// modelRemaining and supportRemaining (cubic inches left of a full cartridge, default full) and
+// jobProgress (percent of the current job built, default 0).
 // Each CMB file in the printer's jobs/ folder, oldest first, is a queued job; while the state is
 // Building the first one is the current job instead.
 using System;
@@ -39,7 +40,7 @@ namespace ModelServer
                 "partName", current.Value == null ? "" : JobName(current.Key), "controllerVersion", printer.Setting("version"),
                 "modelMatlRemainingSpool", Percent(remaining[0]), "supportMatlRemainingSpool", Percent(remaining[1]),
                 "modelMatlRemainingPart", Percent(needed[0]), "supportMatlRemainingPart", Percent(needed[1]),
-                "jobProgress", "0", "timeRemaining", current.Value == null ? "" : Hours(current.Value.TimeEstimate));
+                "jobProgress", Or(printer.Setting("jobProgress"), "0"), "timeRemaining", current.Value == null ? "" : Hours(current.Value.TimeEstimate));
             Row(ds, "General", "modelerType", type, "serverTime", DateTime.Now, "partTip", modelTip, "supportTip", supportTip);
             Row(ds, type, "productSerialNumber", printer.Setting("serial"), "productVersion", printer.Setting("version"),
                 "materials", string.Join(" ", materials.Where(m => m != "")));
