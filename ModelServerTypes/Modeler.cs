@@ -24,7 +24,7 @@ namespace ModelServerTypes
         public string Location { get; set; } = "";
 
         /// <summary>
-        /// The short label of the printer's type, for example "uPrint".
+        /// The short label of the printer's type, as PrinterGender names it.
         /// </summary>
         public string ShortDisplayType
         {

@@ -33,7 +33,7 @@ namespace commonnet
 
         /// <summary>
         /// The product the engines were started for (the STRATAPROD setting they read): a
-        /// product named after an ApplicationID is that one, any other is Catalyst.
+        /// product named after an ApplicationID is that one, any other the first ApplicationID.
         /// </summary>
         public static ApplicationID GetApplicationID()
         {

@@ -12,13 +12,9 @@ namespace Telnedex.Units
         {
             { "in", new Unit("in", DimensionTypes.Length, 0.0254) },
             { "mm", new Unit("mm", DimensionTypes.Length, 0.001) },
-            { "cm", new Unit("cm", DimensionTypes.Length, 0.01) },
-            { "m", new Unit("m", DimensionTypes.Length, 1.0) },
             { "in³", new Unit("in³", DimensionTypes.Volume, 0.0254 * 0.0254 * 0.0254) },
             { "in^3", new Unit("in^3", DimensionTypes.Volume, 0.0254 * 0.0254 * 0.0254) },
             { "cm³", new Unit("cm³", DimensionTypes.Volume, 1e-6) },
-            { "cm^3", new Unit("cm^3", DimensionTypes.Volume, 1e-6) },
-            { "mm³", new Unit("mm³", DimensionTypes.Volume, 1e-9) },
         };
 
         private Unit(string name, DimensionTypes dimension, double siFactor)

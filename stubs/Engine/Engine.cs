@@ -1,6 +1,6 @@
 // Stand-in for the three native engine libraries (Insight.dll, Spdqdll.dll, Admindll.dll), which
 // cannot be had here. Each engine is a variable table and a small interpreter for the command
-// forms the code sends (see shared ENGINE.md): words, {braces}, "quotes", $var and $::var,
+// forms the code sends: words, {braces}, "quotes", $var and $::var,
 // [nested commands] and \-escapes. It does no slicing or toolpath geometry; every value it
 // answers is computed from what it was told.
 using System;

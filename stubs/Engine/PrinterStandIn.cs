@@ -98,7 +98,6 @@ namespace Telnedex.Insight.Interop
                 "-modelerName : {" + Setting("name") + "}",
                 "-modelerType : " + Setting("type"),
                 "-productSerialNumber : {" + Setting("serial") + "}",
-                "-jobsReceived : " + Files("jobs").Length,
             };
         }
 
