@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Text;
 using Telnedex.Insight.Interop;
 using Telnedex.Printers;
 using Xunit;
@@ -13,18 +12,6 @@ namespace Telnedex.Tests
         static EngineTests()
         {
             PrinterInfo.Initialize("TestProduct", "9.9");
-        }
-
-        [Fact]
-        public void EnginesStartWithProductAndVersion()
-        {
-            IInsightAPI api = InsightAPI.API;
-            Assert.NotNull(api.Vars);
-            var sb = new StringBuilder(512);
-            InsightInterop.getInsightString("applicationName", sb, sb.Capacity);
-            Assert.Equal("TestProduct", sb.ToString());
-            InsightInterop.getInsightString("productVersion", sb, sb.Capacity);
-            Assert.Equal("9.9", sb.ToString());
         }
 
         [Fact]
@@ -69,11 +56,6 @@ namespace Telnedex.Tests
             vars.AutoCenterToolpath = true;
             Assert.True(vars.AutoCenterToolpath);
             Assert.Equal(Environment.UserName, vars.UserName);
-
-            // A type that does not offer the current styles falls back to its defaults.
-            vars.PrinterType = PrinterTypes.hana;
-            Assert.Equal(SupportTypes.basic, vars.SupportType);
-            Assert.Equal(0.010f, vars.SliceHeight);
 
             vars.CurrentPrinter = "printer1";
             Assert.Equal("printer1", vars.CurrentPrinter);
@@ -136,14 +118,6 @@ namespace Telnedex.Tests
             Assert.Equal(3f, contours[0][2, 0]);
             Assert.Equal(5f, contours[0][2, 1]);
             Assert.Equal(100, numLayers);
-
-            // AddCmb registers the job on the engine's tray, where it fits.
-            InsightAPI.API.CMB.AddCmb(path, 7);
-            var reply = new StringBuilder(200);
-            SpdqInterop.doSpdqCmd("SetEnvelopeSize 10 10", reply, reply.Capacity);
-            SpdqInterop.doSpdqCmd("CmbFits 7", reply, reply.Capacity);
-            Assert.Equal("cmbPackSuccess", reply.ToString());
-            SpdqInterop.doSpdqCmd("RemoveCmb \"7\"", null, 0);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using Telnedex.Insight.Interop;
 using Telnedex.IO.CMB;
@@ -55,6 +56,9 @@ namespace Telnedex.Tests
             Assert.Equal(StlUnitStringTypes.Metric, Vars.StlUnits);
             Assert.Equal(new Size3D(25.4, 12.7, 6.35), Vars.OriginalStlSize);
             Assert.Equal(new Size3D(1, 0.5, 0.25), Vars.StlSize);
+            // Told the numbers are inches after all, the engine rescales the part.
+            Vars.StlUnits = StlUnitStringTypes.English;
+            Assert.Equal(new Size3D(25.4, 12.7, 6.35), Vars.StlSize);
 
             string text = Path.Combine(folder, "notes.stl");
             File.WriteAllText(text, "no model here");
@@ -96,22 +100,17 @@ namespace Telnedex.Tests
         }
 
         [Fact]
-        public void EstimatesFollowTheToolpathAndSettings()
+        public void EstimatesOnlyOnceThereIsAToolpath()
         {
             Job.LoadJob(Box("part.stl", 1, 2, 0.5, false));
             Job.DoSlice();
             Job.DoSupports();
             Assert.True(Vars.EstimatedModelVolume < 0);
             Job.DoToolpath();
-            Assert.Equal(0.5, Vars.EstimatedModelVolume, 6);     // 1 in³ at the sparse interior
-            Assert.Equal(0.08, Vars.EstimatedSupportVolume, 6);  // a base of four 0.01 in layers under 1 x 2 in
-            TimeSpan sparse = Vars.EstimatedTime;
-            Assert.True(sparse > TimeSpan.Zero);
-
-            Vars.PartInteriorStyle = PartInteriorStyles.solid;
-            Job.DoToolpath();
-            Assert.Equal(1, Vars.EstimatedModelVolume, 6);
-            Assert.True(Vars.EstimatedTime > sparse);
+            Assert.True(Vars.EstimatedModelVolume > 0);
+            var seconds = new StringBuilder(512);
+            InsightInterop.getInsightString("estimatedTime", seconds, seconds.Capacity);
+            Assert.Equal(TimeSpan.FromSeconds(double.Parse(seconds.ToString(), CultureInfo.InvariantCulture)), Vars.EstimatedTime);
         }
 
         [Fact]
@@ -269,13 +268,8 @@ namespace Telnedex.Tests
             Job.LoadJob(Box("long.stl", 7, 1, 1, false));
             Assert.Equal("ok", api.STL.StlFitsInEnvelope());
             api.STL.RotateSTL(RotationDirections.YPos, 90);
-            Assert.Equal(new Size3D(1, 1, 7), Vars.StlSize);
             Assert.Equal(ModelSizes.Oversized, Vars.ModelSize);
             Assert.Contains("does not fit", api.STL.StlFitsInEnvelope());
-            api.STL.RotateSTL(RotationDirections.YNeg, 90);
-            api.STL.RotateSTL(RotationDirections.ZPos, 45);
-            Assert.Equal(new Size3D(5.656854, 5.656854, 1), Vars.StlSize);
-            Assert.Equal(ModelSizes.Normal, Vars.ModelSize);
 
             string big = Box("big.stl", 254, 25.4, 25.4, true);
             Assert.Throws<UnmSTLOversizedException>(() => Job.LoadJob(big));

@@ -50,21 +50,6 @@ namespace Telnedex.Tests
             pack.printerDimensions(depth, width, gutter, gutter);
         }
 
-        private string Job(string name, double width, double depth, Action<CmbFile> change = null)
-        {
-            var cmb = new CmbFile
-            {
-                MachineType = "kona", PartMaterial = "ABS", SupportMaterial = "SR10", PartTip = "T10", SupportTip = "T10",
-                SliceHeight = 0.01, MinX = 1, MinY = 1, MinZ = 0, MaxX = 1 + width, MaxY = 1 + depth, MaxZ = 2,
-                PartVolume = width * depth, SupportVolume = 1, TimeEstimate = 600 * width, NumLayers = 200,
-                BuildVersion = "9.0.1234", Comment = "made by hand!!!!!" + name,
-            };
-            if (change != null) change(cmb);
-            string path = Path.Combine(folder, name + ".cmb.gz");
-            cmb.Write(path);
-            return path;
-        }
-
         /// <summary>
         /// The tab's AddModel: restricted packing, then the job added to the pack.
         /// </summary>
@@ -115,8 +100,8 @@ namespace Telnedex.Tests
         [Fact]
         public void AddJobsChecksPlacesAndRegistersThem()
         {
-            Assert.Equal(PackErrorCode.Success, Add(Job("a", 4, 3)).PackStatus);
-            Assert.Equal(PackErrorCode.Success, Add(Job("b", 5, 2)).PackStatus);
+            Assert.Equal(PackErrorCode.Success, Add(TestEnvironment.Job(folder, "a", 4, 3)).PackStatus);
+            Assert.Equal(PackErrorCode.Success, Add(TestEnvironment.Job(folder, "b", 5, 2)).PackStatus);
 
             Assert.Equal(2, pack.PartCount());
             Assert.Equal(new[] { 1, 2 }, new[] { pack.ModelNumberAt(0), pack.ModelNumberAt(1) });
@@ -133,11 +118,11 @@ namespace Telnedex.Tests
         [Fact]
         public void CopyRemoveReorderAndClearJobs()
         {
-            Add(Job("a", 3, 3));
+            Add(TestEnvironment.Job(folder, "a", 3, 3));
             CmbInfo copy = pack.DeepCopyCmb(pack._cmbList[0]);
             Assert.False(copy.packString.ToString().StartsWith("{"));
             Assert.Equal(PackErrorCode.Success, pack.addModelToGrid(copy, true).PackStatus);
-            Add(Job("b", 2, 2));
+            Add(TestEnvironment.Job(folder, "b", 2, 2));
             Assert.Equal(3, pack.PartCount());
             Assert.Equal(2, pack.ModelNumberAt(1));
             Assert.True(Apart(Box(0), Box(1), 0.2));
@@ -151,15 +136,15 @@ namespace Telnedex.Tests
             pack.RemovePart("3");
             pack.RemovePart("2");
             Assert.Equal(0, pack.PartCount());
-            Add(Job("c", 1, 1));
+            Add(TestEnvironment.Job(folder, "c", 1, 1));
             Assert.Equal(1, pack.ModelNumberAt(0));
         }
 
         [Fact]
         public void OverlapCentreRepackRotateAndMove()
         {
-            Add(Job("a", 4, 2));
-            Add(Job("b", 3, 3));
+            Add(TestEnvironment.Job(folder, "a", 4, 2));
+            Add(TestEnvironment.Job(folder, "b", 3, 3));
             Drag(1, Box(0)[0, 0] - Box(1)[0, 0] + 1, Box(0)[0, 1] - Box(1)[0, 1]);
             Assert.Equal(1, pack.partsOverlap());
             Assert.True(pack.overlapAt(0) && pack.overlapAt(1));
@@ -191,7 +176,7 @@ namespace Telnedex.Tests
         [Fact]
         public void MergeEstimateReuseAndChangedInput()
         {
-            string a = Job("a", 4, 3), b = Job("b", 2, 1);
+            string a = TestEnvironment.Job(folder, "a", 4, 3), b = TestEnvironment.Job(folder, "b", 2, 1);
             Add(a);
             Add(b);
             pack.UnrestrictedPack = true;
@@ -236,8 +221,8 @@ namespace Telnedex.Tests
         {
             DuluthUtil.StrataDatadir = folder;
             PrinterStandIn standIn = TestEnvironment.Printer("127.0.0.40", "kona", "S40", "printer1");
-            Add(Job("a", 4, 3), 5);
-            Add(Job("b", 2, 2), -3);
+            Add(TestEnvironment.Job(folder, "a", 4, 3), 5);
+            Add(TestEnvironment.Job(folder, "b", 2, 2), -3);
             string jobName = pack.findJobName(true, "x!!!!!y");
             Save(jobName, "x!!!!!y");
             pack.PackName = "tray1";
@@ -252,7 +237,7 @@ namespace Telnedex.Tests
         [Fact]
         public void SacrificialTowerGoesFrontRight()
         {
-            Add(Job("a", 4, 4));
+            Add(TestEnvironment.Job(folder, "a", 4, 4));
             CmbInfo first = pack._cmbList[0];
             var towerPath = new StringBuilder(200);
             Module1.makeSacrificeCMB(first.fullPath, 102, 0, first.sliceHeight, first.zFirstLayer, first.zSecondLayer, first.zShrink, first.firstLayerBeadArea, towerPath);
@@ -275,47 +260,47 @@ namespace Telnedex.Tests
             string garbage = Path.Combine(folder, "garbage.cmb");
             File.WriteAllText(garbage, "not a toolpath");
             Assert.Equal(PackErrorCode.ReadCMBFailed, Add(garbage).PackStatus);
-            Assert.Equal(PackErrorCode.FutureCMBVersion, Add(Job("future", 1, 1, c => c.Version = 10)).PackStatus);
+            Assert.Equal(PackErrorCode.FutureCMBVersion, Add(TestEnvironment.Job(folder, "future", 1, 1, c => c.Version = 10)).PackStatus);
 
-            PackCompatInfo other = Add(Job("lffs", 1, 1, c => c.MachineType = "lffs"));
+            PackCompatInfo other = Add(TestEnvironment.Job(folder, "lffs", 1, 1, c => c.MachineType = "lffs"));
             Assert.Equal(PackErrorCode.IncompatibleModeler, other.PackStatus);
             Assert.Equal("kona", other.ModelerPrereq);
             Assert.Equal("lffs", other.CMBActual);
             printer.ModelerIP = "";
-            Assert.Equal(PackErrorCode.IncompatibleModeler, Add(Job("noprinter", 1, 1)).PackStatus);
+            Assert.Equal(PackErrorCode.IncompatibleModeler, Add(TestEnvironment.Job(folder, "noprinter", 1, 1)).PackStatus);
             printer.ModelerIP = "127.0.0.40";
 
-            PackCompatInfo large = Add(Job("large", 10.5, 2));
+            PackCompatInfo large = Add(TestEnvironment.Job(folder, "large", 10.5, 2));
             Assert.Equal(PackErrorCode.PartLargerThanEnvelope, large.PackStatus);
             Assert.Equal(10.5, large.CmbXSize, 5);
 
             pack.DisallowCmbPriorVersionEvent += version => version == "old";
-            Assert.Equal(PackErrorCode.PriorSWVersion, Add(Job("old", 1, 1, c => c.BuildVersion = "old")).PackStatus);
+            Assert.Equal(PackErrorCode.PriorSWVersion, Add(TestEnvironment.Job(folder, "old", 1, 1, c => c.BuildVersion = "old")).PackStatus);
             Assert.Equal(0, pack.PartCount());
         }
 
         [Fact]
         public void JobsMustMatchThePackSettings()
         {
-            Add(Job("a", 1, 1));
-            Assert.Equal(PackErrorCode.IncompatibleLayerResolution, Add(Job("slice", 1, 1, c => c.SliceHeight = 0.013)).PackStatus);
-            Assert.Equal(PackErrorCode.IncompatiblePartMaterial, Add(Job("mat", 1, 1, c => c.PartMaterial = "ABSplus")).PackStatus);
-            Assert.Equal(PackErrorCode.IncompatibleSupportMaterial, Add(Job("sup", 1, 1, c => c.SupportMaterial = "SR20")).PackStatus);
-            Assert.Equal(PackErrorCode.IncompatiblePartTip, Add(Job("tip", 1, 1, c => c.PartTip = "T12")).PackStatus);
-            PackCompatInfo tip = Add(Job("suptip", 1, 1, c => c.SupportTip = "T12"));
+            Add(TestEnvironment.Job(folder, "a", 1, 1));
+            Assert.Equal(PackErrorCode.IncompatibleLayerResolution, Add(TestEnvironment.Job(folder, "slice", 1, 1, c => c.SliceHeight = 0.013)).PackStatus);
+            Assert.Equal(PackErrorCode.IncompatiblePartMaterial, Add(TestEnvironment.Job(folder, "mat", 1, 1, c => c.PartMaterial = "ASA")).PackStatus);
+            Assert.Equal(PackErrorCode.IncompatibleSupportMaterial, Add(TestEnvironment.Job(folder, "sup", 1, 1, c => c.SupportMaterial = "SR20")).PackStatus);
+            Assert.Equal(PackErrorCode.IncompatiblePartTip, Add(TestEnvironment.Job(folder, "tip", 1, 1, c => c.PartTip = "T12")).PackStatus);
+            PackCompatInfo tip = Add(TestEnvironment.Job(folder, "suptip", 1, 1, c => c.SupportTip = "T12"));
             Assert.Equal(PackErrorCode.IncompatibleSupportTip, tip.PackStatus);
             Assert.Equal("T10", tip.CMBPrereq);
             // This printer type takes no build mode, so modes need not match.
-            Assert.Equal(PackErrorCode.Success, Add(Job("mode", 1, 1, c => c.BuildMode = "draft")).PackStatus);
+            Assert.Equal(PackErrorCode.Success, Add(TestEnvironment.Job(folder, "mode", 1, 1, c => c.BuildMode = "draft")).PackStatus);
 
             Dispose();
             Printer("lffs", 36, 24, 0.5);
             Func<CmbFile, CmbFile> lffs = c => { c.MachineType = "lffs"; c.PartTip = "T12"; c.SupportTip = "T12"; c.BuildMode = "fine"; return c; };
             printer.Materials = "PC";
-            Assert.Equal(PackErrorCode.UnavailableMaterial, Add(Job("abs", 1, 1, c => lffs(c))).PackStatus);
+            Assert.Equal(PackErrorCode.UnavailableMaterial, Add(TestEnvironment.Job(folder, "abs", 1, 1, c => lffs(c))).PackStatus);
             printer.Materials = "ABS PC";
-            Assert.Equal(PackErrorCode.Success, Add(Job("fine", 1, 1, c => lffs(c))).PackStatus);
-            Assert.Equal(PackErrorCode.IncompatibleBuildMode, Add(Job("draft", 1, 1, c => lffs(c).BuildMode = "draft")).PackStatus);
+            Assert.Equal(PackErrorCode.Success, Add(TestEnvironment.Job(folder, "fine", 1, 1, c => lffs(c))).PackStatus);
+            Assert.Equal(PackErrorCode.IncompatibleBuildMode, Add(TestEnvironment.Job(folder, "draft", 1, 1, c => lffs(c).BuildMode = "draft")).PackStatus);
         }
 
         [Fact]
@@ -323,7 +308,7 @@ namespace Telnedex.Tests
         {
             Printer("lffs", 36, 24, 0.5);
             printer.Materials = "ABS";
-            Func<string, string, string> job = (type, tip) => Job(type + tip, 1, 1, c => { c.MachineType = type; c.PartTip = tip; c.SupportTip = "T12"; });
+            Func<string, string, string> job = (type, tip) => TestEnvironment.Job(folder, type + tip, 1, 1, c => { c.MachineType = type; c.PartTip = tip; c.SupportTip = "T12"; });
 
             Assert.Equal(PackErrorCode.IncompatibleModeler, Add(job("200mc", "T12")).PackStatus);
             options.AllowVT2Sharing = true;
@@ -339,10 +324,10 @@ namespace Telnedex.Tests
         [Fact]
         public void PlacementRefusals()
         {
-            Add(Job("a", 7, 10));
-            Assert.Equal(PackErrorCode.PartDoesNotFit, Add(Job("wide", 2.9, 2)).PackStatus);
+            Add(TestEnvironment.Job(folder, "a", 7, 10));
+            Assert.Equal(PackErrorCode.PartDoesNotFit, Add(TestEnvironment.Job(folder, "wide", 2.9, 2)).PackStatus);
             pack.AllowAutoRotate = true;
-            Assert.Equal(PackErrorCode.Success, Add(Job("wide", 2.9, 2)).PackStatus);
+            Assert.Equal(PackErrorCode.Success, Add(TestEnvironment.Job(folder, "wide", 2.9, 2)).PackStatus);
             Assert.Equal(90, pack._cmbList[1].rotateAngle);
             Assert.Equal(PackErrorCode.Success, pack.jobFits(2));
 
@@ -350,7 +335,7 @@ namespace Telnedex.Tests
             Assert.Equal(0, pack._cmbList[0].rotateAngle);
 
             Dispose();
-            Add(Job("small", 0.5, 0.5));
+            Add(TestEnvironment.Job(folder, "small", 0.5, 0.5));
             pack.UnrestrictedPack = true;
             for (int i = 1; i < PackMethod.MaxPackCount; i++)
                 Assert.Equal(PackErrorCode.Success, pack.addModelToGrid(pack.DeepCopyCmb(pack._cmbList[0]), true).PackStatus);
@@ -360,11 +345,11 @@ namespace Telnedex.Tests
         [Fact]
         public void SendRefusals()
         {
-            string outside = Job("outside", 2, 2, c => { c.MinX = -1; c.MaxX = 1; });
+            string outside = TestEnvironment.Job(folder, "outside", 2, 2, c => { c.MinX = -1; c.MaxX = 1; });
             Assert.Equal(PackErrorCode.EnvelopeMinX, pack.sendToModeler(true, outside, "127.0.0.40").PackStatus);
-            Assert.Equal(PackErrorCode.EnvelopeMaxY, pack.sendToModeler(true, Job("far", 2, 12), "127.0.0.40").PackStatus);
+            Assert.Equal(PackErrorCode.EnvelopeMaxY, pack.sendToModeler(true, TestEnvironment.Job(folder, "far", 2, 12), "127.0.0.40").PackStatus);
 
-            string job = Job("a", 2, 2);
+            string job = TestEnvironment.Job(folder, "a", 2, 2);
             Assert.Equal(PackErrorCode.UnableToConnect, pack.sendToModeler(true, job, "127.0.0.41").PackStatus);
             TestEnvironment.Printer("127.0.0.41", "kona", "S41", "printer2");
             File.Delete(job);

@@ -309,27 +309,12 @@ namespace Telnedex.Tests
             return window.Get(() => ButtonPanelControl._buttons.AddToPack(path, copies, partID));
         }
 
-        private string Job(string name, double width, double depth, Action<CmbFile> change = null)
-        {
-            var cmb = new CmbFile
-            {
-                MachineType = "kona", PartMaterial = "ABS", SupportMaterial = "SR10", PartTip = "T10", SupportTip = "T10",
-                SliceHeight = 0.01, MinX = 1, MinY = 1, MinZ = 0, MaxX = 1 + width, MaxY = 1 + depth, MaxZ = 2,
-                PartVolume = width * depth, SupportVolume = 1, TimeEstimate = 600 * width, NumLayers = 200,
-                BuildVersion = "9.0.1234", Comment = "made by hand!!!!!" + name,
-            };
-            if (change != null) change(cmb);
-            string path = Path.Combine(folder, name + ".cmb.gz");
-            cmb.Write(path);
-            return path;
-        }
-
         #endregion
 
         [Fact]
         public void AddJobsFromTheFileDialogAndTheButtonPanel()
         {
-            Answer(FileName(Job("alpha", 4, 3)));
+            Answer(FileName(TestEnvironment.Job(folder, "alpha", 4, 3)));
             Click("bcAddModel");
             Assert.Equal(new[] { "alpha" }, Rows());
             Assert.Equal("alpha", Text("tbPackName"));
@@ -338,22 +323,22 @@ namespace Telnedex.Tests
             Assert.Equal("12.00 in³", Text("lbPartVolume"));
             Assert.Equal("Added " + Path.Combine(folder, "alpha.cmb.gz") + " to the pack.", DuluthStatusBar.StatusText);
 
-            Assert.True(AddToPack(Job("beta", 2, 2)));
+            Assert.True(AddToPack(TestEnvironment.Job(folder, "beta", 2, 2)));
             Assert.Equal(new[] { "alpha", "beta" }, Rows());
             Assert.Equal("Pack_alpha", Text("tbPackName"));
             Assert.Equal("1:00", Text("lcTimeEstimate"));
 
             // A job that does not fit: the overlap question, answered No, and the reason.
             Answer(Button("No"), Button("OK"), Button("No"));
-            AddToPack(Job("wide", 9, 9));
+            AddToPack(TestEnvironment.Job(folder, "wide", 9, 9));
             Assert.Equal(2, Rows().Count);
             Answer(Button("Yes"));
-            AddToPack(Job("wide", 9, 9));
+            AddToPack(TestEnvironment.Job(folder, "wide", 9, 9));
             Assert.Equal(3, Rows().Count);
             Assert.True(Jobs()[2].overlap);
 
             Answer(Button("OK"));
-            AddToPack(Job("fine", 1, 1, c => c.SliceHeight = 0.013));
+            AddToPack(TestEnvironment.Job(folder, "fine", 1, 1, c => c.SliceHeight = 0.013));
             Assert.Equal(3, Rows().Count);
             List<string> seen = Dialogs();
             Assert.Equal(6, seen.Count);
@@ -364,7 +349,7 @@ namespace Telnedex.Tests
         [Fact]
         public void CopyRemoveAndClear()
         {
-            AddToPack(Job("alpha", 2, 2));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 2, 2));
             Answer(dialog =>
             {
                 Find<NumericUpDown>("numericUpDown1", dialog).Value = 2;
@@ -393,8 +378,8 @@ namespace Telnedex.Tests
         [Fact]
         public void RotateCentreSelectDragRepackAndReorder()
         {
-            AddToPack(Job("alpha", 4, 2));
-            AddToPack(Job("beta", 3, 3));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 4, 2));
+            AddToPack(TestEnvironment.Job(folder, "beta", 3, 3));
             Select(0);
             Click("bcRotateModelCCW");
             Assert.Equal(90, Jobs()[0].rotateAngle);
@@ -451,8 +436,8 @@ namespace Telnedex.Tests
         [Fact]
         public void SaveEstimateJobInfoCommentAndOptions()
         {
-            AddToPack(Job("alpha", 4, 3, c => c.Thumbnail = Png(16, 12)));
-            AddToPack(Job("beta", 2, 2));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 4, 3, c => c.Thumbnail = Png(16, 12)));
+            AddToPack(TestEnvironment.Job(folder, "beta", 2, 2));
             Assert.Equal("1:00", Text("lcTimeEstimate"));
 
             string saved = Path.Combine(folder, "tray.cmb.gz");
@@ -514,7 +499,7 @@ namespace Telnedex.Tests
         [Fact]
         public void PrinterTypeAndUnitsChange()
         {
-            AddToPack(Job("alpha", 4, 3));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 4, 3));
             Assert.Equal(new[] { "10.00 in", "10.00 in" }, new[] { Text("xEnvSize"), Text("yEnvSize") });
 
             window.PrinterType("lffs");
@@ -536,14 +521,14 @@ namespace Telnedex.Tests
 
             window.Do(() => window.Units.SetUnits(this, Telnedex.Units.UnitSystems.Metric));
             Assert.Equal(new[] { "914.40 mm", "609.60 mm" }, new[] { Text("xEnvSize"), Text("yEnvSize") });
-            AddToPack(Job("metric", 4, 3, c => { c.MachineType = "lffs"; c.PartTip = "T12"; c.SupportTip = "T12"; }));
+            AddToPack(TestEnvironment.Job(folder, "metric", 4, 3, c => { c.MachineType = "lffs"; c.PartTip = "T12"; c.SupportTip = "T12"; }));
             Assert.Equal((12 * 16.387064).ToString("N2") + " cm³", Text("lbPartVolume"));
         }
 
         [Fact]
         public void SettingsAndThePriorVersionPrompt()
         {
-            string old = Job("old", 1, 1, c => c.BuildVersion = "old build");
+            string old = TestEnvironment.Job(folder, "old", 1, 1, c => c.BuildVersion = "old build");
             Answer(dialog => PressIn(dialog, "Leave out"), Button("OK"));
             AddToPack(old);
             Assert.Empty(Rows());
@@ -571,7 +556,7 @@ namespace Telnedex.Tests
                     Tab.RestoreSettings(new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter(), file);
             });
             Assert.True(window.Get(() => Tab.AutoPrint));
-            AddToPack(Job("older", 1, 1, c => c.BuildVersion = "old build"));
+            AddToPack(TestEnvironment.Job(folder, "older", 1, 1, c => c.BuildVersion = "old build"));
             Assert.Equal(2, Rows().Count);
             Assert.Equal(3, Dialogs().Count);
             window.Do(() => Tab.AutoPrint = false);
@@ -581,8 +566,8 @@ namespace Telnedex.Tests
         public void DownloadAndScheduleThroughTheButtonPanel()
         {
             PrinterStandIn printer = PrinterStandIn.At(Window.Address);
-            AddToPack(Job("alpha", 4, 3));
-            AddToPack(Job("beta", 2, 2));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 4, 3));
+            AddToPack(TestEnvironment.Job(folder, "beta", 2, 2));
 
             window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
             Assert.Equal("Pack Pack_alpha sent to the printer.", DuluthStatusBar.StatusText);
@@ -598,7 +583,7 @@ namespace Telnedex.Tests
             Assert.Equal(File.ReadAllBytes(received), File.ReadAllBytes(scheduled));
 
             // Cancel, clicked as the merge begins, stops it: nothing more reaches the printer.
-            AddToPack(Job("gamma", 1, 1));
+            AddToPack(TestEnvironment.Job(folder, "gamma", 1, 1));
             int sent = printer.Files("jobs").Length;
             window.Do(() =>
             {
@@ -617,7 +602,7 @@ namespace Telnedex.Tests
             string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "", "PDF");
             string[] before = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs, "*.pdf") : new string[0];
             Options(0.2m, false, false, false, true, true);
-            AddToPack(Job("alpha", 4, 3));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 4, 3));
 
             string printerName = null;
             Answer(dialog =>
@@ -642,9 +627,9 @@ namespace Telnedex.Tests
         public void SacrificialTowerReachesTheLastLayerWhereThePackChanges()
         {
             Options(0.2m, true, false, false, true, false);
-            AddToPack(Job("tall", 2, 2));
+            AddToPack(TestEnvironment.Job(folder, "tall", 2, 2));
             Assert.Equal(new[] { "tall" }, Rows());
-            AddToPack(Job("low", 2, 2, c => { c.MaxZ = 1; c.NumLayers = 100; }));
+            AddToPack(TestEnvironment.Job(folder, "low", 2, 2, c => { c.MaxZ = 1; c.NumLayers = 100; }));
             Assert.StartsWith("sacrifice", Rows()[0]);
             Assert.Equal(100, Jobs()[0].numLayers);
             Assert.Equal(0.01 * 98 + 0.02, Jobs()[0].boundingBox[1, 2], 5);
@@ -670,16 +655,16 @@ namespace Telnedex.Tests
             // A printer type that does not offer the job's layer height names none of its own.
             window.PrinterType("lffs");
             Answer(Button("OK"));
-            AddToPack(Job("mercury", 1, 1, c => { c.MachineType = "mercury"; c.PartTip = "T12"; c.SupportTip = "T12"; c.SliceHeight = 0.009; }));
+            AddToPack(TestEnvironment.Job(folder, "mercury", 1, 1, c => { c.MachineType = "mercury"; c.PartTip = "T12"; c.SupportTip = "T12"; c.SliceHeight = 0.009; }));
             Assert.Empty(Rows());
             Assert.Equal("Could not add the job: The job's layer height does not match." + Environment.NewLine + Environment.NewLine
                 + "Job layer height: 0.009 in" + Environment.NewLine, Dialogs().Single());
 
             // Overlapping jobs are not sent unless the options allow it.
             window.PrinterType("kona");
-            AddToPack(Job("alpha", 4, 4));
+            AddToPack(TestEnvironment.Job(folder, "alpha", 4, 4));
             Answer(Button("Yes"));
-            AddToPack(Job("big", 9, 9));
+            AddToPack(TestEnvironment.Job(folder, "big", 9, 9));
             Answer(Button("OK"));
             window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
             Assert.Equal("Jobs overlap; the pack was not sent.", DuluthStatusBar.StatusText);
@@ -695,16 +680,16 @@ namespace Telnedex.Tests
         [Fact]
         public void NewTipsOnAPrinterRemindOfItsTipWipe()
         {
-            AddToPack(Job("first", 2, 2));
+            AddToPack(TestEnvironment.Job(folder, "first", 2, 2));
             window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
             Click("bcClearPack");
-            AddToPack(Job("same", 2, 2));
+            AddToPack(TestEnvironment.Job(folder, "same", 2, 2));
             window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
             Assert.Empty(Dialogs());
 
             Click("bcClearPack");
             Answer(Button("OK"));
-            AddToPack(Job("newtips", 2, 2, c => { c.PartTip = "T12"; c.SupportTip = "T12"; }));
+            AddToPack(TestEnvironment.Job(folder, "newtips", 2, 2, c => { c.PartTip = "T12"; c.SupportTip = "T12"; }));
             window.Do(() => Find<Button>("bcDownload", window.Form).PerformClick());
             Assert.Equal(new[] { "Maintenance: packer now builds with tips T12 T12. Replace its tip wipe assembly." }, Dialogs());
         }

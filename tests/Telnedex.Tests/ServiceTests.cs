@@ -97,29 +97,29 @@ namespace Telnedex.Tests
             string file = Path.Combine(TestEnvironment.NewFolder("setup"), "modelers", "modeler.setup");
             var setup = new ModelerSetupCollection(file);
             Assert.Empty(setup.ModelersIList);
-            setup.ModelerList.Add(new Modeler { Name = "uPrintS2", InternalModel = "hana", IPAddress = "127.0.0.2", SerialNumber = "S2", UDN = "uPrintS2" });
-            setup.ModelerList.Add(new Modeler { Name = "200mc_1", InternalModel = "200mc", IPAddress = "127.0.0.3" });
+            setup.ModelerList.Add(new Modeler { Name = "shop", InternalModel = "hana", IPAddress = "127.0.0.2", SerialNumber = "S2", UDN = "shop" });
+            setup.ModelerList.Add(new Modeler { Name = "bench", InternalModel = "200mc", IPAddress = "127.0.0.3" });
             setup.SaveModelerList(file);
 
             var loaded = new ModelerSetupCollection(file);
-            Assert.Equal(new[] { "200mc_1", "uPrintS2" }, loaded.ModelersIList.Select(m => m.Name));
+            Assert.Equal(new[] { "bench", "shop" }, loaded.ModelersIList.Select(m => m.Name));
             Modeler m2 = loaded.ModelerList.GetByIndex(1);
-            Assert.Equal(("hana", "127.0.0.2", "S2", "uPrintS2", "", "uPrint"), (m2.InternalModel, m2.IPAddress, m2.SerialNumber, m2.UDN, m2.Location, m2.ShortDisplayType));
+            Assert.Equal(("hana", "127.0.0.2", "S2", "shop", "", "uPrint"), (m2.InternalModel, m2.IPAddress, m2.SerialNumber, m2.UDN, m2.Location, m2.ShortDisplayType));
 
             // A merge adds only printers whose name and address are both new.
             var other = new ModelerSetupCollection(Path.Combine(TestEnvironment.Root, "none.setup"));
-            other.ModelerList.Add(new Modeler { Name = "uPrintS2", InternalModel = "hana", IPAddress = "127.0.0.9" });
+            other.ModelerList.Add(new Modeler { Name = "shop", InternalModel = "hana", IPAddress = "127.0.0.9" });
             other.ModelerList.Add(new Modeler { Name = "copy", InternalModel = "hana", IPAddress = "127.0.0.3" });
             other.ModelerList.Add(new Modeler { Name = "new", InternalModel = "kona", IPAddress = "127.0.0.4" });
             loaded.MergeFrom(other);
-            Assert.Equal(new[] { "200mc_1", "new", "uPrintS2" }, loaded.ModelersIList.Select(m => m.Name));
-            Assert.Equal("127.0.0.2", loaded.ModelerList["uPrintS2"].IPAddress);
+            Assert.Equal(new[] { "bench", "new", "shop" }, loaded.ModelersIList.Select(m => m.Name));
+            Assert.Equal("127.0.0.2", loaded.ModelerList["shop"].IPAddress);
         }
 
         [Fact]
         public void MachineAndJobMatchingRules()
         {
-            Assert.True(ServiceLayerExtensions.MachineModelMaterialMatchesJobModelMaterial("ABS plus", "absplus"));
+            Assert.True(ServiceLayerExtensions.MachineModelMaterialMatchesJobModelMaterial("Model 1", "model1"));
             Assert.False(ServiceLayerExtensions.MachineModelMaterialMatchesJobModelMaterial("ABS", "PC"));
             Assert.True(ServiceLayerExtensions.MachineSupportMaterialMatchesJobSupportMaterial("SR-100", "sr100"));
             Assert.False(ServiceLayerExtensions.MachineSupportMaterialMatchesJobSupportMaterial("", "SR30"));

@@ -39,6 +39,25 @@ namespace Telnedex.Tests
             return PrinterStandIn.Install(address, type, serial, name);
         }
 
+        /// <summary>
+        /// Writes a kona job named name into folder: a CMB whose box is width x depth x 2 in at
+        /// (1, 1), as change leaves it.
+        /// </summary>
+        internal static string Job(string folder, string name, double width, double depth, Action<CmbFile> change = null)
+        {
+            var cmb = new CmbFile
+            {
+                MachineType = "kona", PartMaterial = "ABS", SupportMaterial = "SR10", PartTip = "T10", SupportTip = "T10",
+                SliceHeight = 0.01, MinX = 1, MinY = 1, MinZ = 0, MaxX = 1 + width, MaxY = 1 + depth, MaxZ = 2,
+                PartVolume = width * depth, SupportVolume = 1, TimeEstimate = 600 * width, NumLayers = 200,
+                BuildVersion = "9.0.1234", Comment = "made by hand!!!!!" + name,
+            };
+            if (change != null) change(cmb);
+            string path = Path.Combine(folder, name + ".cmb.gz");
+            cmb.Write(path);
+            return path;
+        }
+
         // Corners of the box's 12 facets (bit 0 = x, 1 = y, 2 = z), counter-clockwise seen from
         // outside, two per face; each face's outward normal as axis and sign.
         internal static readonly int[] Corners = { 0, 2, 3, 0, 3, 1, 4, 5, 7, 4, 7, 6, 0, 1, 5, 0, 5, 4, 2, 6, 7, 2, 7, 3, 0, 4, 6, 0, 6, 2, 1, 3, 7, 1, 7, 5 };
