@@ -7,7 +7,10 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
+using ModelServerTypes;
+using PrinterOptions;
 using PrinterPacking;
+using PrinterSelect;
 using Telnedex;
 using Telnedex.Insight.Interop;
 using Telnedex.Units;
@@ -15,11 +18,14 @@ using Telnedex.Units;
 namespace PrinterPackingApp
 {
     /// <summary>
-    /// The program's main window: the command buttons, the packing tab and the status bar.
+    /// The program's main window: the command buttons with the printer and layer resolution
+    /// choices, the packing tab and the status bar.
     /// </summary>
     public class MainWindow : Form
     {
         private readonly ButtonPanelControl buttons;
+        private readonly PrinterSelectControl printerSelect = new PrinterSelectControl();
+        private readonly PrinterOptionsControl printerOptions = new PrinterOptionsControl();
         private readonly TabControl tabs;
         private readonly DuluthStatusBar statusBar;
         private readonly ModelerInfo modelerInfo = new ModelerInfo();
@@ -39,10 +45,12 @@ namespace PrinterPackingApp
             Load += (s, e) => packingTab.Controls.Add(PackingControl);
             tabs = new TabControl { Dock = DockStyle.Fill };
             tabs.TabPages.Add(packingTab);
-            buttons = new ButtonPanelControl { Dock = DockStyle.Top, Context = CommandContext.PackingTab };
+            buttons = new ButtonPanelControl { Context = CommandContext.PackingTab };
+            var commands = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 34, WrapContents = false };
+            commands.Controls.AddRange(new Control[] { buttons, printerSelect, printerOptions });
             statusBar = new DuluthStatusBar();
             Controls.Add(tabs);
-            Controls.Add(buttons);
+            Controls.Add(commands);
             Controls.Add(statusBar);
 
             modelerInfo.ModelerName = settings["name"];
@@ -51,7 +59,11 @@ namespace PrinterPackingApp
             if (settings.TryGetValue("materials", out materials)) modelerInfo.Materials = materials;
             string units;
             displayUnits.SetUnits(this, settings.TryGetValue("units", out units) && units == "Metric" ? UnitSystems.Metric : UnitSystems.USA);
-            PackingControl.ImportSubjects(new ArrayList { modelerInfo, displayUnits, layerResolution, new RandDOptions(), new ModelerStatusData() });
+            AddToPrinterList(settings);
+            var subjects = new ArrayList { modelerInfo, displayUnits, layerResolution, new RandDOptions(), new ModelerStatusData() };
+            PackingControl.ImportSubjects(subjects);
+            printerSelect.ImportSubjects(subjects);
+            printerOptions.ImportSubjects(subjects);
             PackingControl.AddToScheduleEvent += AddToSchedule;
             RestorePackingSettings();
 
@@ -64,6 +76,21 @@ namespace PrinterPackingApp
         }
 
         public PrinterPackingControl PackingControl { get; private set; }
+
+        /// <summary>
+        /// The printer the settings name joins the program's printer list (its modeler.setup),
+        /// which the printer choice offers, when the list does not hold it yet.
+        /// </summary>
+        private static void AddToPrinterList(Dictionary<string, string> settings)
+        {
+            string setupFile = Path.Combine(DuluthUtil.StrataDatadir, "modelers", "modeler.setup");
+            using (var setup = new ModelerSetupCollection(setupFile))
+            {
+                if (setup.ModelerList.ContainsKey(settings["name"])) return;
+                setup.ModelerList.Add(new Modeler { Name = settings["name"], InternalModel = settings["type"], IPAddress = settings["address"] });
+                setup.SaveModelerList(setupFile);
+            }
+        }
 
         /// <summary>
         /// The merged pack the tab schedules; the program has no schedule of its own to add it to,
