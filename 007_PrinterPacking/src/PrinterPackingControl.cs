@@ -1374,6 +1374,8 @@ namespace PrinterPacking
             if (packJobName != null && !String.Equals(packJobName, "")) {
               Module1.doSpdqCmd(String.Format("set modelerType {0}", _modelerInfo.ModelerType), null, 0);
               error = SaveAndUpdatePack(packJobName, buildCmbComment(), false, false);
+              if (error != PackErrorCode.none || ButtonPanel.ButtonPanelControl._buttons.PeekPrintCanceled())
+                _pm.resetListPck();
 
               if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
                 commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceledShort"), (StatusMsgType)StatusMsgType.status);
@@ -3521,7 +3523,7 @@ namespace PrinterPacking
       // dialog suppressed, prior-version jobs are always kept.
       if (!_dontShowPriorVersionDlg) {
         PriorVersionDlg priorVersionForm = new PriorVersionDlg();
-        if (priorVersionForm.ShowDialog() == DialogResult.No)
+        if (priorVersionForm.ShowDialog(this) == DialogResult.No)
           ret = true;
         else
           ret = false;
@@ -3713,11 +3715,11 @@ namespace PrinterPacking
     #endregion
     private void MoveSelectedItemTo(int selectedIndex, int insertIndex)
     {
-      // The item is cloned before RemoveAt because an item already removed from the collection
-      // cannot be re-inserted as the same instance without side effects on selection. Inserting
-      // the clone at insertIndex is done after removal, so insertIndex refers to the list that is
-      // already shortened.
-      ListViewItem dragItem = (ListViewItem)lvPackList.Items[selectedIndex].Clone();
+      // The row is built anew before RemoveAt because an item already removed from the collection
+      // cannot be re-inserted as the same instance without side effects on selection (and Mono
+      // draws a cloned row without its name). Inserting it at insertIndex is done after removal,
+      // so insertIndex refers to the list that is already shortened.
+      ListViewItem dragItem = new ListViewItem(new[] { lvPackList.Items[selectedIndex].Text, lvPackList.Items[selectedIndex].SubItems[1].Text });
       lvPackList.Items.RemoveAt(selectedIndex);
       lvPackList.Items.Insert(insertIndex, dragItem);
 
