@@ -17,9 +17,10 @@ namespace PackMethods
 	public class CmbInfo
 	{
 		/// <summary>
-		/// The comment the engine gives the sacrificial tower it writes.
+		/// The comment the engine gives the sacrificial tower it writes: like every job's comment,
+		/// the text shown follows the !!!!! marker.
 		/// </summary>
-		public const string SacrificeComment = "sacrificial tower";
+		public const string SacrificeComment = "!!!!!sacrificial tower";
 
 		public CmbInfoStatus infoStatus;
 

@@ -15,9 +15,10 @@ namespace Telnedex.Insight.Interop
     internal partial class Engine
     {
         /// <summary>
-        /// Comment of the tower CMB that makeSacrificeCMB writes.
+        /// Comment of the tower CMB that makeSacrificeCMB writes: the text shown follows the
+        /// !!!!! marker, as in every job's comment.
         /// </summary>
-        internal const string SacrificeComment = "sacrificial tower";
+        internal const string SacrificeComment = "!!!!!sacrificial tower";
 
         /// <summary>
         /// Side of the tower's square footprint, in inches.
@@ -188,9 +189,10 @@ namespace Telnedex.Insight.Interop
         /// list line is "{path} footprintMinX footprintMinY angle shiftX shiftY"; a job is turned
         /// by angle about its box centre, which then lies at (shiftX, shiftY) from the footprint's
         /// corner. Times and volumes add up (times scaled by buildTimeEstFactor), the box is the
-        /// union of the placed boxes. Estimate only sets cumulativeBuildTime, cmbModelAmount and
-        /// cmbSupportAmount; otherwise the merged CMB is written at jobName, with the first job's
-        /// materials, tips, layer height and build mode, the controller's version and the comment.
+        /// union of the placed boxes, each from its footprint corner to its turned far corner.
+        /// Estimate only sets cumulativeBuildTime, cmbModelAmount and cmbSupportAmount; otherwise
+        /// the merged CMB is written at jobName, with the first job's materials, tips, layer
+        /// height and build mode, the controller's version and the comment.
         /// </summary>
         private string PackCmbs(string[] a)
         {
@@ -215,8 +217,10 @@ namespace Telnedex.Insight.Interop
                 double[] p = jobs[i].Item2;
                 double[] box = Turned(cmb.MinX, cmb.MinY, cmb.MaxX, cmb.MaxY, p[2]);
                 double cx = p[0] + p[3], cy = p[1] + p[4];
-                minX = Math.Min(minX, cx + box[0]);
-                minY = Math.Min(minY, cy + box[1]);
+                // The low corner is the footprint's, as the list gives it: the shift is a rounded
+                // float, so the centre less the half size would miss it by that rounding.
+                minX = Math.Min(minX, p[0]);
+                minY = Math.Min(minY, p[1]);
                 maxX = Math.Max(maxX, cx + box[2]);
                 maxY = Math.Max(maxY, cy + box[3]);
                 minZ = Math.Min(minZ, cmb.MinZ);
