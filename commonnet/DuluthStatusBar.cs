@@ -22,6 +22,10 @@ namespace commonnet
             _label.Spring = true;
             _label.TextAlign = ContentAlignment.MiddleLeft;
             Items.Add(_label);
+            // One line of text high, with or without a message.
+            AutoSize = false;
+            Height = Font.Height + 10;
+            Renderer = new LineRenderer();
             _bar = this;
             Display();
         }
@@ -51,6 +55,19 @@ namespace commonnet
         public static void ClearAll()
         {
             SetStatusText("", StatusMsgType.status);
+        }
+
+        /// <summary>
+        /// Draws the message in the label's whole height: Mono clips a text to the height it
+        /// measures, which leaves out underscores.
+        /// </summary>
+        private class LineRenderer : ToolStripSystemRenderer
+        {
+            protected override void OnRenderItemText(ToolStripItemTextRenderEventArgs e)
+            {
+                e.TextRectangle = new Rectangle(e.TextRectangle.X, 0, e.TextRectangle.Width, e.Item.Height);
+                base.OnRenderItemText(e);
+            }
         }
 
         private void Display()
