@@ -8,9 +8,9 @@ using Telnedex.Insight.Interop;
 namespace ButtonPanel
 {
     /// <summary>
-    /// The program's command buttons: download and schedule the pack, cancel the running
-    /// operation, and add the job the job tab offers to the pack. The packing tab answers the
-    /// panel's static events; the panel itself is the one instance _buttons.
+    /// The program's command buttons: download and schedule the pack and cancel the running
+    /// operation. The packing tab answers the panel's static events; the panel itself is the one
+    /// instance _buttons.
     /// </summary>
     public class ButtonPanelControl : UserControl
     {
@@ -57,15 +57,12 @@ namespace ButtonPanel
         /// </summary>
         public static ButtonPanelControl _buttons = new ButtonPanelControl();
 
-        private Button bcAddToPack;
         private Button bcDownload;
         private Button bcSchedule;
         private Button bcCancel;
 
         private CommandContext _context = CommandContext.PackingTab;
-        private string _cmbPath = "";
         private bool _printEnabled;
-        private bool _packEnabled;
         private bool _cancelEnabled;
         private bool _blocked;
         private volatile bool _printCanceled;
@@ -82,14 +79,13 @@ namespace ButtonPanel
 
         private void InitializeComponent()
         {
-            bcAddToPack = new Button();
             bcDownload = new Button();
             bcSchedule = new Button();
             bcCancel = new Button();
             SuspendLayout();
-            Button[] buttons = { bcDownload, bcSchedule, bcCancel, bcAddToPack };
-            string[] names = { "bcDownload", "bcSchedule", "bcCancel", "bcAddToPack" };
-            string[] texts = { "Download", "Schedule", "Cancel", "Add to Pack" };
+            Button[] buttons = { bcDownload, bcSchedule, bcCancel };
+            string[] names = { "bcDownload", "bcSchedule", "bcCancel" };
+            string[] texts = { "Download", "Schedule", "Cancel" };
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].Name = names[i];
@@ -99,12 +95,11 @@ namespace ButtonPanel
                 buttons[i].UseVisualStyleBackColor = true;
                 Controls.Add(buttons[i]);
             }
-            bcAddToPack.Click += new EventHandler(bcAddToPack_Click);
             bcDownload.Click += new EventHandler(bcDownload_Click);
             bcSchedule.Click += new EventHandler(bcSchedule_Click);
             bcCancel.Click += new EventHandler(bcCancel_Click);
             Name = "ButtonPanelControl";
-            Size = new Size(376, 34);
+            Size = new Size(284, 34);
             ResumeLayout(false);
         }
 
@@ -116,22 +111,8 @@ namespace ButtonPanel
         public CommandContext Context
         {
             get { return _context; }
-            set { _context = value; updateButtons(); }
+            set { _context = value; }
         }
-
-        /// <summary>
-        /// The CMB the job tab offers to the pack; empty for none.
-        /// </summary>
-        public string CmbPath
-        {
-            get { return _cmbPath; }
-            set { _cmbPath = value ?? ""; updateButtons(); }
-        }
-
-        /// <summary>
-        /// The part the offered CMB was made for.
-        /// </summary>
-        public int PartID { get; set; }
 
         #endregion
 
@@ -178,11 +159,12 @@ namespace ButtonPanel
         }
 
         /// <summary>
-        /// Whether the job the job tab offers can be added to the pack.
+        /// Whether a job another tab offers can be added to the pack: this program has no tab
+        /// that offers one.
         /// </summary>
         public bool isPackEnabled()
         {
-            return _packEnabled;
+            return false;
         }
 
         /// <summary>
@@ -245,11 +227,6 @@ namespace ButtonPanel
 
         #region buttons
 
-        private void bcAddToPack_Click(object sender, EventArgs e)
-        {
-            AddToPack(_cmbPath, 1, PartID);
-        }
-
         private void bcDownload_Click(object sender, EventArgs e)
         {
             packingOp(PackOperation.download);
@@ -271,13 +248,10 @@ namespace ButtonPanel
         }
 
         /// <summary>
-        /// Runs a pack operation that Cancel can stop. With an empty pack, the job the job tab
-        /// offers is added first, so that it is what is downloaded or scheduled.
+        /// Runs a pack operation that Cancel can stop.
         /// </summary>
         private bool packingOp(PackOperation operation)
         {
-            if (_packEnabled && partsInPack() == 0)
-                AddToPack(_cmbPath, 1, PartID);
             PrinterPackingEventHandler handler = PrinterPackingEvent;
             if (handler == null)
                 return false;
@@ -304,23 +278,12 @@ namespace ButtonPanel
             return handler == null || handler();
         }
 
-        private static bool cmbInPack(string cmbPath)
-        {
-            CmbInPackEventHandler handler = CmbInPackEvent;
-            return handler != null && handler(cmbPath);
-        }
-
         /// <summary>
-        /// Add to Pack: on the job tab, for an offered job the pack does not hold yet. Download
-        /// and schedule: when the packing tab enabled them and the pack builds at the printer's
-        /// settings. Nothing but Cancel while the program is blocked.
+        /// Download and schedule: when the packing tab enabled them and the pack builds at the
+        /// printer's settings. Nothing but Cancel while the program is blocked.
         /// </summary>
         private void updateButtons()
         {
-            bool jobTab = _context == CommandContext.JobTab;
-            _packEnabled = !_blocked && jobTab && _cmbPath.Length > 0 && !cmbInPack(_cmbPath);
-            bcAddToPack.Visible = jobTab;
-            bcAddToPack.Enabled = _packEnabled;
             bcDownload.Enabled = !_blocked && _printEnabled && (partsInPack() == 0 || packCompatible());
             bcSchedule.Enabled = bcDownload.Enabled;
             bcCancel.Enabled = _cancelEnabled;
