@@ -4,6 +4,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Telnedex.Insight.Interop;
@@ -143,6 +145,13 @@ namespace Telnedex.Tests
             IPAddress ip = IPAddress.Parse("127.0.0.21"), nobody = IPAddress.Parse("127.0.0.22");
             string cmb = Saved("send.cmb");
             Job.SendCMB(ip, cmb, "first");
+            // The engine keeps one progress callback, and the packing program's button panel takes
+            // it when its Cancel turns on: tests of that program may have run before in this
+            // process, so the interop's callback is put back as a fresh start leaves it.
+            Type spdqProgress = typeof(InsightAPI).Assembly.GetType("Telnedex.Insight.Interop.SpdqProgress");
+            RuntimeHelpers.RunClassConstructor(spdqProgress.TypeHandle);
+            SpdqInterop.SetSpdqProgressCallback((SpdqInterop.SpdqInteropProgressHandler)spdqProgress
+                .GetField("progDelegate", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 
             var reports = new ConcurrentQueue<InsightProgressChangedEventArgs>();
             EventHandler<InsightProgressChangedEventArgs> onProgress = (s, e) => reports.Enqueue(e);

@@ -20,11 +20,6 @@ namespace Telnedex.Tests
         private readonly string folder = TestEnvironment.NewFolder("stlpacking");
         private readonly STLPackingService service = new STLPackingService();
 
-        static STLPackingTests()
-        {
-            PrinterInfo.Initialize("TestProduct", "9.9");
-        }
-
         [Fact]
         public void ValidStlFiles()
         {

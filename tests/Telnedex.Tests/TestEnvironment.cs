@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Telnedex.Insight.Interop;
+using Telnedex.Printers;
 using Xunit;
 
 // The engines are one per process, so tests run one at a time.
@@ -25,6 +26,8 @@ namespace Telnedex.Tests
             string dialogConfig = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
             if (File.Exists(dialogConfig)) File.Delete(dialogConfig);
             Environment.SetEnvironmentVariable("TELNEDEX_PRINTERS", Path.Combine(Root, "printers"));
+            // The engines take the product at their first use, whichever test class comes first.
+            PrinterInfo.Initialize("TestProduct", "9.9");
         }
 
         internal static string NewFolder(string name)
