@@ -280,9 +280,10 @@ namespace ButtonPanel
 
         /// <summary>
         /// Download and schedule: when the packing tab enabled them and the pack builds at the
-        /// printer's settings. Nothing but Cancel while the program is blocked.
+        /// printer's settings. Nothing but Cancel while the program is blocked. Weighed again when
+        /// the panel's state or the printer's settings change.
         /// </summary>
-        private void updateButtons()
+        public void updateButtons()
         {
             bcDownload.Enabled = !_blocked && _printEnabled && (partsInPack() == 0 || packCompatible());
             bcSchedule.Enabled = bcDownload.Enabled;

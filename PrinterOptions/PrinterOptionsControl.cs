@@ -27,6 +27,11 @@ namespace PrinterOptions
         public delegate bool PackCompatibleEventHandler();
         public static event PackCompatibleEventHandler PackCompatibleEvent;
 
+        /// <summary>
+        /// The user chose a layer resolution, after the pack it leaves incompatible was cleared.
+        /// </summary>
+        public event EventHandler LayerResolutionChosen;
+
         #endregion
 
         private Label lcLayerResolution;
@@ -170,6 +175,8 @@ namespace PrinterOptions
                 if (clear != null)
                     clear();
             }
+            if (LayerResolutionChosen != null)
+                LayerResolutionChosen(this, EventArgs.Empty);
         }
     }
 }

@@ -64,6 +64,7 @@ namespace PrinterPackingApp
             PackingControl.ImportSubjects(subjects);
             printerSelect.ImportSubjects(subjects);
             printerOptions.ImportSubjects(subjects);
+            printerOptions.LayerResolutionChosen += (s, e) => buttons.updateButtons();
             PackingControl.AddToScheduleEvent += AddToSchedule;
             RestorePackingSettings();
 

@@ -51,8 +51,13 @@ namespace Telnedex.Tests
                 On(window, () => ButtonPanelControl._buttons.AddToPack(TestEnvironment.Job(folder, "b", 2, 1), 1, 1));
                 On(window, () => layers.SelectedIndex = layers.Items.IndexOf(0.007.ToString("0.000")));
                 Assert.Equal(0, On(window, window.PackingControl.getPackCount));
-                // The engine is the process's: later tests find the type's own layer height.
+                // A job made at 0.010 is taken at 0.007 but can't be sent until 0.010 is chosen
+                // again; the engine is the process's, and later tests find the type's own height.
+                On(window, () => ButtonPanelControl._buttons.AddToPack(TestEnvironment.Job(folder, "c", 2, 1), 1, 1));
+                Button download = On(window, () => (Button)Find(window, "bcDownload"));
+                Assert.False(On(window, () => download.Enabled));
                 On(window, () => layers.SelectedIndex = layers.Items.IndexOf(0.010.ToString("0.000")));
+                Assert.True(On(window, () => download.Enabled));
             });
         }
 
