@@ -101,7 +101,8 @@ namespace Telnedex
 
         public static bool operator <=(BuildEnvelope b1, BuildEnvelope b2)
         {
-            if (b1 < b2 || b1 == b2)
+            // CompareTo also gives 0 for unequal envelopes of the same volume and base area.
+            if (b1 == b2 || (!Object.ReferenceEquals(b1, null) && b1.CompareTo(b2) <= 0))
             {
                 return true;
             }
@@ -111,7 +112,7 @@ namespace Telnedex
 
         public static bool operator >=(BuildEnvelope b1, BuildEnvelope b2)
         {
-            if (b1 > b2 || b1 == b2)
+            if (b1 == b2 || (!Object.ReferenceEquals(b1, null) && b1.CompareTo(b2) >= 0))
             {
                 return true;
             }

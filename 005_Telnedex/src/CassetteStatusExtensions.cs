@@ -14,7 +14,7 @@ namespace Telnedex
         {
             CassetteStatus cabState;
 
-            switch (status.ToLower().Replace(" ", String.Empty))
+            switch (status.ToLowerInvariant().Replace(" ", String.Empty))
             {
                 case "active":
                     cabState = CassetteStatus.Active;

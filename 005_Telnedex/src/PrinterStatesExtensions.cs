@@ -157,7 +157,7 @@ namespace Telnedex
                 // Matching is exact on the whole lowercased string, not a prefix match. "Building
                 // part" gives UNKNOWN, and so does a null state, because the exception is caught.
                 // An empty string maps to NA.
-                return printerStateLookup[state.ToLower()];
+                return printerStateLookup[state.ToLowerInvariant()];
             }
             catch
             {

@@ -191,8 +191,8 @@ namespace Telnedex
 			this.installedVersions = new List<InstalledTelnedexApplication>();
 			this.mostRecentInstalledCopy = null;
 			Version mostRecentVersion = null;
-			// Any exception ends the scan without notice. Copies found before it are kept, and the
-			// most recent copy can stay null.
+			// An exception while reading one copy skips that copy; any other ends the scan without
+			// notice. Copies found before it are kept, and the most recent copy can stay null.
 			try
 			{
 				//path to Brisavia application from Program Files for 32-bit OS - there can only be one...
@@ -223,46 +223,53 @@ namespace Telnedex
 
 				foreach (string subDir in subDirs)
 				{
-					// This is the last path segment, for example "CatalystEX 4.1" from
-					// "...\Brisavia\CatalystEX 4.1".
-					string dirName = subDir.Substring(subDir.LastIndexOf("\\")+1);
-					// This is a case-sensitive prefix match, so "CatalystEX 4.1" matches the root
-					// "CatalystEX".
-					if (dirName.StartsWith(this.RootProgFilesDirectoryName))                                 //get the directories in ProgramFiles\Brisavia\
+					try
 					{
-						string appPath = Path.Combine(subDir, "nt", this.ExecutableName);
-						//Check if the product is still installed (the folder still exists)
-						if (File.Exists(appPath))
+						// This is the last path segment, for example "CatalystEX 4.1" from
+						// "...\Brisavia\CatalystEX 4.1".
+						string dirName = subDir.Substring(subDir.LastIndexOf("\\")+1);
+						// This is a case-sensitive prefix match, so "CatalystEX 4.1" matches the root
+						// "CatalystEX".
+						if (dirName.StartsWith(this.RootProgFilesDirectoryName))                                 //get the directories in ProgramFiles\Brisavia\
 						{
-							string version = "";
-							// Figure out which installation (catalystex x.x.x.x) directory is the highest version by seeing how the text ends
-							// (i.e. 9 or 10.0 not 8)
-							if (Char.IsDigit(dirName.Last()))
+							string appPath = Path.Combine(subDir, "nt", this.ExecutableName);
+							//Check if the product is still installed (the folder still exists)
+							if (File.Exists(appPath))
 							{
-								version = dirName.Substring(dirName.LastIndexOf(" ") + 1);
-							}
-							else
-							{
-								version = Assembly.ReflectionOnlyLoadFrom(appPath).GetName().Version.ToString();
-							}
-							var directoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), this.Brand, this.rootProgDataDirectoryName, version);
-							// The copy is listed before its version text is parsed, so it stays in
-							// InstalledVersions even if parsing throws.
-							var installedApp = new InstalledTelnedexApplication(this, subDir, version, appPath, directoryPath);
-							this.installedVersions.Add(installedApp);
-							// Version needs at least major.minor. Text such as "9", or a name with
-							// no space such as "CatalystEX4", throws here and stops the scan
-							// through the catch.
-							var currentAppVersion = new Version(version);
-							// Versions are compared numerically, so 10.0 beats 9.1. On a tie, the
-							// first folder found wins.
-							if (mostRecentVersion == null ||
-								currentAppVersion.CompareTo(mostRecentVersion) > 0)
-							{
-								mostRecentVersion = currentAppVersion;
-								this.mostRecentInstalledCopy = installedApp;
+								string version = "";
+								// Figure out which installation (catalystex x.x.x.x) directory is the highest version by seeing how the text ends
+								// (i.e. 9 or 10.0 not 8)
+								if (Char.IsDigit(dirName.Last()))
+								{
+									version = dirName.Substring(dirName.LastIndexOf(" ") + 1);
+								}
+								else
+								{
+									version = Assembly.ReflectionOnlyLoadFrom(appPath).GetName().Version.ToString();
+								}
+								var directoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), this.Brand, this.rootProgDataDirectoryName, version);
+								// The copy is listed before its version text is parsed, so it stays in
+								// InstalledVersions even if parsing throws.
+								var installedApp = new InstalledTelnedexApplication(this, subDir, version, appPath, directoryPath);
+								this.installedVersions.Add(installedApp);
+								// Version needs at least major.minor. Text such as "9", or a name with
+								// no space such as "CatalystEX4", throws here, and only this copy is
+								// skipped.
+								var currentAppVersion = new Version(version);
+								// Versions are compared numerically, so 10.0 beats 9.1. On a tie, the
+								// first folder found wins.
+								if (mostRecentVersion == null ||
+									currentAppVersion.CompareTo(mostRecentVersion) > 0)
+								{
+									mostRecentVersion = currentAppVersion;
+									this.mostRecentInstalledCopy = installedApp;
+								}
 							}
 						}
+					}
+					catch
+					{
+						// A copy whose version cannot be read is skipped, and the scan goes on.
 					}
 				}
 			}

@@ -65,8 +65,8 @@ namespace Telnedex.ProcessingHistory
         public ProcHistHostPC HostPC { get; set; }
 
         /// <summary>
-        /// Opens the file with FileMode.Open, so a missing file throws here. If deserialization
-        /// throws, the stream is never closed because it is not in a using block.
+        /// Opens the file with FileMode.Open, so a missing file throws here. The stream is closed
+        /// even if deserialization throws.
         /// </summary>
         public static ProcHistPrintOperation ReadFromXML(string fullPath)
         {
@@ -74,19 +74,20 @@ namespace Telnedex.ProcessingHistory
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(ProcHistPrintOperation));
 
             // open a stream
-            Stream stream = new FileStream(fullPath, FileMode.Open);
+            using (Stream stream = new FileStream(fullPath, FileMode.Open))
+            {
+                // do the deserialization, without resolving DTDs or external entities
+                var settings = new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Prohibit, XmlResolver = null };
+                // The reader forbids DTDs and resolves no external entities, so a history file cannot
+                // pull in outside content while it is read.
+                ProcHistPrintOperation phpo = (ProcHistPrintOperation)serializer.Deserialize(System.Xml.XmlReader.Create(stream, settings));
 
-            // do the deserialization, without resolving DTDs or external entities
-            var settings = new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Prohibit, XmlResolver = null };
-            // The reader forbids DTDs and resolves no external entities, so a history file cannot
-            // pull in outside content while it is read.
-            ProcHistPrintOperation phpo = (ProcHistPrintOperation)serializer.Deserialize(System.Xml.XmlReader.Create(stream, settings));
+                // close the stream
+                stream.Close();
 
-            // close the stream
-            stream.Close();
-
-            // return the data
-            return phpo;
+                // return the data
+                return phpo;
+            }
         }
 
         /// <summary>

@@ -107,7 +107,8 @@ namespace Telnedex.ProcessingHistory
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // The name is one of the values Equals compares, so equal printers hash alike.
+            return (Name ?? "").GetHashCode();
         }
     }
 }

@@ -90,11 +90,11 @@ namespace Telnedex.ProcessingHistory
             return !(php1 == php2);
         }
         /// <summary>
-        /// This is the reference-based hash, so value-equal parts can hash differently.
+        /// Hashes the name and path that Equals compares, so value-equal parts hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Name ?? "").GetHashCode() ^ (FullPath ?? "").GetHashCode();
         }
         #endregion Equals and GetHashCode implementation
     }
@@ -187,11 +187,15 @@ namespace Telnedex.ProcessingHistory
             Is64BitOS = System.Environment.Is64BitOperatingSystem;
             ProcessorCount = System.Environment.ProcessorCount;
 
-            ManagementObject myWin32Comp = new ManagementObject("Win32_ComputerSystem.Name=\"" + System.Net.Dns.GetHostName() + "\"");
-            Model = (string)myWin32Comp["Model"];
-            SystemType = (string)myWin32Comp["SystemType"];
-            // Bytes are converted to MB by integer division, e.g. 8589934592 / 1024 / 1024 = 8192.
-            PhysicalMemory = (UInt64)myWin32Comp["TotalPhysicalMemory"]/1024/1024;
+            // Win32_ComputerSystem is keyed by the NetBIOS name, which Name holds; the DNS host name
+            // can differ from it.
+            using (ManagementObject myWin32Comp = new ManagementObject("Win32_ComputerSystem.Name=\"" + Name + "\""))
+            {
+                Model = (string)myWin32Comp["Model"];
+                SystemType = (string)myWin32Comp["SystemType"];
+                // Bytes are converted to MB by integer division, e.g. 8589934592 / 1024 / 1024 = 8192.
+                PhysicalMemory = (UInt64)myWin32Comp["TotalPhysicalMemory"]/1024/1024;
+            }
 
             #region Get IP Address
             // An empty host name returns the local machine's addresses. The first IPv4 address is
@@ -223,10 +227,10 @@ namespace Telnedex.ProcessingHistory
             try
             {
                 // Get video card info
-                ManagementClass mc = new ManagementClass("Win32_VideoController");
-                ManagementObjectCollection rr = mc.GetInstances();
                 // With several adapters or CPUs, each one overwrites the fields, so the last
                 // instance returned wins.
+                using (ManagementClass mc = new ManagementClass("Win32_VideoController"))
+                using (ManagementObjectCollection rr = mc.GetInstances())
                 foreach (ManagementObject o in rr)
                 {
                     if (o["Name"] != null)
@@ -256,9 +260,9 @@ namespace Telnedex.ProcessingHistory
             #endregion Get Video Card Info
 
                 #region Get CPU Info
-                ManagementClass cpuClass = new ManagementClass("Win32_Processor");
+                using (ManagementClass cpuClass = new ManagementClass("Win32_Processor"))
                 {
-                    ManagementObjectCollection moc = cpuClass.GetInstances();
+                    using (ManagementObjectCollection moc = cpuClass.GetInstances())
                     foreach (ManagementObject mo in moc)
                     {
                         if (mo["Description"] != null)
@@ -301,6 +305,8 @@ namespace Telnedex.ProcessingHistory
                 ProcessorName == other.ProcessorName &&
                 ProcessorCount == other.ProcessorCount &&
                 ClockSpeed == other.ClockSpeed &&
+                Description == other.Description &&
+                Model == other.Model &&
                 SystemType == other.SystemType &&
                 PhysicalMemory == other.PhysicalMemory &&
                 IPAddress == other.IPAddress &&
@@ -336,11 +342,11 @@ namespace Telnedex.ProcessingHistory
             return !(phhp1 == phhp2);
         }
         /// <summary>
-        /// This is the reference-based hash, so equal host records can hash differently.
+        /// Hashes the name that Equals compares, so equal host records hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Name ?? "").GetHashCode();
         }
         #endregion Equals and GetHashCode implementation
     }
