@@ -667,9 +667,9 @@ namespace Telnedex.IO.CMB
                     blockSize = seekOffset - bytesSeeked;
                 }
                 int zipRead = gstream.Read(tempBuffer, 0, blockSize);
-                // A short read is treated as end of data, even though Stream.Read may legally
-                // return fewer bytes; a GZipStream that does so mid-stream fails here.
-                if (zipRead != blockSize)
+                // Stream.Read may return fewer bytes than asked for, so only a read of nothing
+                // means the data ended early.
+                if (zipRead <= 0)
                 {
                     throw new CMBReadException("Error: GZip seek failure.");
                 }
@@ -695,6 +695,18 @@ namespace Telnedex.IO.CMB
 
         public cmbRecord() { }
         public abstract void Read(Stream rstream);
+
+        /// <summary>
+        /// Reads count bytes into b, calling Read again while a decompressing stream hands over
+        /// fewer bytes than asked for. Returns the number read, less than count only at the end.
+        /// </summary>
+        private static int ReadFully(Stream rstream, byte[] b, int count)
+        {
+            int nRead = 0, n;
+            while (nRead < count && (n = rstream.Read(b, nRead, count - nRead)) > 0)
+                nRead += n;
+            return nRead;
+        }
 
         /// <summary>
         /// ReadByte
@@ -756,7 +768,7 @@ namespace Telnedex.IO.CMB
         protected float ReadSingle(Stream rstream)
         {
             byte[] b = new byte[4];
-            int nRead = rstream.Read(b, 0, 4);
+            int nRead = ReadFully(rstream, b, 4);
             if (nRead != 4)
             {
                 throw new CMBReadException("Error: read CMB single failure.");
@@ -775,7 +787,7 @@ namespace Telnedex.IO.CMB
         protected Int32 ReadInt32(Stream rstream)
         {
             byte[] b = new byte[4];
-            int nRead = rstream.Read(b, 0, 4);
+            int nRead = ReadFully(rstream, b, 4);
             if (nRead != 4)
             {
                 throw new CMBReadException("Error: read CMB Int32 failure.");
@@ -792,7 +804,7 @@ namespace Telnedex.IO.CMB
         protected Int16 ReadInt16(Stream rstream)
         {
             byte[] b = new byte[2];
-            int nRead = rstream.Read(b, 0, 2);
+            int nRead = ReadFully(rstream, b, 2);
             if (nRead != 2)
             {
                 throw new CMBReadException("Error: read CMB Int16 failure.");
@@ -814,9 +826,7 @@ namespace Telnedex.IO.CMB
             }
 
             byte[] b = new byte[nStrLen];
-            // A single Read call must return the whole string; a stream that returns fewer bytes
-            // makes this fail even if more data follows.
-            int nRead = rstream.Read(b, 0, nStrLen);
+            int nRead = ReadFully(rstream, b, nStrLen);
             if (nRead != nStrLen)
             {
                 throw new CMBReadException("Error: read CMB string failure.");
