@@ -254,30 +254,34 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                     // Polling is stopped synchronously so that no status callback reads statusList
                     // or printerDictionary while they are being changed.
                     msStatus.UnsubscribeSynch();
-
-                    Modeler m = new Modeler();
-                    m.IPAddress = newIPAddress.ToString();
-                    m.InternalModel = printerType.ToUnmString();
-                    m.SerialNumber = serialNumber;
-                    // An empty serial number leaves UDN unset. GeneratePrinterName then falls back
-                    // to a model_number name.
-                    if (serialNumber != "")
+                    try
                     {
-                        m.UDN = string.Format("{0}{1}", PrinterGender.FromPrinterType(printerType).Model, serialNumber);
+                        Modeler m = new Modeler();
+                        m.IPAddress = newIPAddress.ToString();
+                        m.InternalModel = printerType.ToUnmString();
+                        m.SerialNumber = serialNumber;
+                        // An empty serial number leaves UDN unset. GeneratePrinterName then falls back
+                        // to a model_number name.
+                        if (serialNumber != "")
+                        {
+                            m.UDN = string.Format("{0}{1}", PrinterGender.FromPrinterType(printerType).Model, serialNumber);
+                        }
+                        m.Name = this.GeneratePrinterName(m.UDN, m.InternalModel);
+                        PrinterList.ModelerList.Add(m);
+                        //Save the modelerList to the modeler.setup
+                        PrinterList.SaveModelerList(modelerSetupFile);
+
+                        //Create a new status item and add it to the list so that it will start getting updated
+                        PrinterStatusItem psi = CreatePrinterStatusItem(printerType, m.Name, "", newIPAddress);
+                        psi.UnitSystem = unitSystem;
+                        AddToSortedStatusList(psi);
+                        success = true;
                     }
-                    m.Name = this.GeneratePrinterName(m.UDN, m.InternalModel);
-                    PrinterList.ModelerList.Add(m);
-                    //Save the modelerList to the modeler.setup
-                    PrinterList.SaveModelerList(modelerSetupFile);
-
-                    //Create a new status item and add it to the list so that it will start getting updated
-                    PrinterStatusItem psi = CreatePrinterStatusItem(printerType, m.Name, "", newIPAddress);
-                    AddToSortedStatusList(psi);
-                    success = true;
-
-                    // If anything above throws, this line is skipped and polling is not resumed by
-                    // this method.
-                    msStatus.Subscribe();
+                    finally
+                    {
+                        // Polling is resumed even when saving or adding the item throws.
+                        msStatus.Subscribe();
+                    }
                 }
                 else
                 {
@@ -315,20 +319,25 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         {
             //Remove from PrinterList and statusList
             msStatus.UnsubscribeSynch();
-            // The list is keyed by name here, while status callbacks index ModelerList by
-            // position. Both rely on ModelerList ordering matching statusList.
-            PrinterList.ModelerList.Remove(psi.Printer.Name);
-            PrinterList.SaveModelerList(modelerSetupFile);
-
-            statusList.Remove(psi);
-
-            printerDictionary.Remove(psi.Printer.Name);
-            for (int i = 0; i < statusList.Count; i++)
+            try
             {
-                printerDictionary[statusList[i].Printer.Name] = i;
-            }
+                // Both the list here and the status callbacks find the printer by name.
+                PrinterList.ModelerList.Remove(psi.Printer.Name);
+                PrinterList.SaveModelerList(modelerSetupFile);
 
-            msStatus.Subscribe();
+                statusList.Remove(psi);
+
+                printerDictionary.Remove(psi.Printer.Name);
+                for (int i = 0; i < statusList.Count; i++)
+                {
+                    printerDictionary[statusList[i].Printer.Name] = i;
+                }
+            }
+            finally
+            {
+                // Polling is resumed even when saving the list throws.
+                msStatus.Subscribe();
+            }
         }
 
 
@@ -364,7 +373,8 @@ namespace Telnedex.ServiceLayer.PrinterStatus
             set
             {
                 // Setting the same value again does nothing. A change is pushed to every existing
-                // item, because items created later do not read this field.
+                // item, because the items do not read this field; AddPrinter gives a new item the
+                // current value.
                 if (value != unitSystem)
                 {
                     unitSystem = value;
@@ -417,10 +427,9 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                     if (indx >= 0 && indx < statusList.Count)
                     {
                         PrinterStatusItem psi = statusList[indx];
-                        // This assumes ModelerList is in the same order and has the same count as
-                        // statusList. Printers skipped as unknown types would break that
-                        // alignment.
-                        Modeler m = PrinterList.ModelerList.GetByIndex(indx);
+                        // The printer is found by name, since printers of unknown types have no
+                        // item in statusList and its indexes need not match ModelerList's.
+                        Modeler m = PrinterList.ModelerList[PrinterName];
 
                         // These values are captured before UpdatePrinterStatusFromFile resets the
                         // item, so they can be put back if the state has not changed.
@@ -486,8 +495,8 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
         /// <summary>
         /// Replaces both collections. Printers whose type is not in validPrinterTypes are skipped,
-        /// so count, not i, is the index into statusList. The first exception ends the build, and
-        /// the printers added so far are kept.
+        /// so count, not i, is the index into statusList. A printer whose entry throws, such as a
+        /// malformed address, is skipped too.
         /// </summary>
         private void BuildPrinterDictionaryAndStatusList(ModelersByName printerCollection, IDictionary<PrinterTypes, string> validPrinterTypes)
         {
@@ -500,28 +509,37 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                 int count = 0;
                 for (int i = 0; i < printerCollection.Count; i++)
                 {
-                    Modeler m = printerCollection.GetByIndex(i);
-                    //test to see if modeler from the modeler.setup file is a printer type recognized by the running PW version
-                    //If not, it must have come from a different PW version, so just ignore it.
-                    if (m.InternalModel.PrinterTypeInDictionary(validPrinterTypes))
+                    try
                     {
-                        PrinterTypes printerType = m.InternalModel.Parse();
-                        PrinterStatusItem psi = CreatePrinterStatusItem(printerType, m.Name, m.Location, IPAddress.Parse(m.IPAddress));
-                        if (!string.IsNullOrEmpty(m.UDN))
+                        Modeler m = printerCollection.GetByIndex(i);
+                        //test to see if modeler from the modeler.setup file is a printer type recognized by the running PW version
+                        //If not, it must have come from a different PW version, so just ignore it.
+                        if (m.InternalModel.PrinterTypeInDictionary(validPrinterTypes))
                         {
-                            psi.Printer.UDN = m.UDN;
+                            PrinterTypes printerType = m.InternalModel.Parse();
+                            PrinterStatusItem psi = CreatePrinterStatusItem(printerType, m.Name, m.Location, IPAddress.Parse(m.IPAddress));
+                            if (!string.IsNullOrEmpty(m.UDN))
+                            {
+                                psi.Printer.UDN = m.UDN;
+                            }
+                            if (dispatcherForInvoke != null)
+                            {
+                                // Invoke is synchronous, so the item is in statusList before its
+                                // dictionary entry is added, and the indexes stay in step.
+                                dispatcherForInvoke.Invoke(DispatcherPriority.Normal, new Action(() => statusList.Add(psi)));
+                            }
+                            else
+                            {
+                                statusList.Add(psi);
+                            }
+                            printerDictionary.Add(m.Name, count++);
                         }
-                        if (dispatcherForInvoke != null)
-                        {
-                            // Invoke is synchronous, so the item is in statusList before its
-                            // dictionary entry is added, and the indexes stay in step.
-                            dispatcherForInvoke.Invoke(DispatcherPriority.Normal, new Action(() => statusList.Add(psi)));
-                        }
-                        else
-                        {
-                            statusList.Add(psi);
-                        }
-                        printerDictionary.Add(m.Name, count++);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A printer whose entry cannot be used is left out; the others still get
+                        // their status items.
+                        System.Diagnostics.Trace.WriteLine(string.Format("*** PW: Exception in PrinterStatusService.BuildPrinterDictionaryAndStatusList.  {0}", ex.ToString()));
                     }
                 }
             }
@@ -555,9 +573,10 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                     int number;
                     if (Int32.TryParse(sNumber, NumberStyles.None, CultureInfo.InvariantCulture, out number))
                     {
-                        // An InternalModel that is not in PrinterTypeList has no key here and
-                        // throws KeyNotFoundException.
-                        if (number > printerNumberDictionary[m.InternalModel])
+                        // An InternalModel that is not in PrinterTypeList has no key here and is
+                        // left out.
+                        int highest;
+                        if (printerNumberDictionary.TryGetValue(m.InternalModel, out highest) && number > highest)
                         {
                             printerNumberDictionary[m.InternalModel] = number;
                         }
@@ -675,9 +694,8 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                         }
                         //Save the merged list
                         printerList.SaveModelerList(Path.Combine(modelerSetupDir, "modeler.setup"));
-                        // The writer that is returned is never closed. Only the file's existence
-                        // matters here.
-                        File.CreateText(importModelerSetupFile);
+                        // Only the file's existence matters here, so the writer is closed at once.
+                        File.CreateText(importModelerSetupFile).Dispose();
                     }
                 }
             }
@@ -690,8 +708,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         /// <summary>
         /// Looks under CommonApplicationData\brand\product for version-named subfolders and returns
         /// the modeler.setup from the highest version that has one, or "" if none is found. A
-        /// folder name that is not a version throws, and that ends the whole search with the best
-        /// result found so far.
+        /// folder whose name is not a version is passed over.
         /// </summary>
         private string FindMostRecentModelersetup(string brand, string product)
         {
@@ -707,8 +724,8 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                         // Removing the root prefix leaves only the folder name. Example:
                         // "...\FDMControlCenter\4.2" gives "4.2".
                         string versionString = versionDir.Replace(rootDir + "\\", "");
-                        Version version = new Version(versionString);
-                        if (version > mccbVersion)
+                        Version version;
+                        if (Version.TryParse(versionString, out version) && version > mccbVersion)
                         {
                             string modelerSetupPath = Path.Combine(rootDir, versionString, "modelers", "modeler.setup");
                             if (File.Exists(modelerSetupPath))
@@ -1131,7 +1148,8 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                                         cassette.Name = (string)cassetteRow["name"];
                                         cassette.InitialMaterial = Convert.ToDouble((float)cassetteRow["initialMatl"]);
                                         cassette.RemainingMaterial = Convert.ToDouble((float)cassetteRow["remainingMatl"]);
-                                        DateTime? mfgDate = (DateTime?)cassetteRow["mfgDate"];
+                                        // A missing date is a database null, which gives no value here.
+                                        DateTime? mfgDate = cassetteRow["mfgDate"] as DateTime?;
                                         if (mfgDate.HasValue)
                                         {
                                             DateTime unspecifiedTime = mfgDate.Value;
@@ -1143,7 +1161,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
                                         if (cassetteRow.Table.Columns.Contains("_1stUsageDate"))
                                         {
-                                            DateTime? firstUsageDate = (DateTime?)cassetteRow["_1stUsageDate"];
+                                            DateTime? firstUsageDate = cassetteRow["_1stUsageDate"] as DateTime?;
                                             if (firstUsageDate.HasValue)
                                             {
                                                 DateTime unspecifiedTime = firstUsageDate.Value;
