@@ -85,10 +85,12 @@ namespace Telnedex.Insight.Interop
 
         private static void OnInsightProgressChanged(InsightProgressChangedEventArgs e)     // our subscribers (clients) can't fire this event; so we do it for them
         {
-            // Raising here with no subscribers would throw a null reference on the native thread.
-            if (InsightProgressChanged != null)
+            // Raising here with no subscribers would throw a null reference on the native thread,
+            // so the handlers are read once: a subscriber may detach meanwhile.
+            EventHandler<InsightProgressChangedEventArgs> handler = InsightProgressChanged;
+            if (handler != null)
             {
-                InsightProgressChanged(null, e);
+                handler(null, e);
             }
         }
 

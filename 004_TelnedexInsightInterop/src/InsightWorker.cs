@@ -32,6 +32,7 @@ namespace Telnedex.Insight.Interop
         SendOrPostCallback                               doAdminCommandCompletedDelegate;
 
         OperationStateManager                            operState; // keep track of the state our BackgroundWorker thread
+        WhichUnmanagedDLL                                unmanagedDLL; // the engine of the running command
         event EventHandler<DoInsightCommandProgressEventArgs> _doInsightCommandProgress;
         event EventHandler<DoInsightCommandCompletedEventArgs> _doInsightCommandCompleted;
         event EventHandler<DoAdminCommandProgressEventArgs>    _doAdminCommandProgress;
@@ -115,6 +116,7 @@ namespace Telnedex.Insight.Interop
             lock (this) {
                 operState.Start();
             }
+            this.unmanagedDLL = unmanagedDLL;
 
             // Set up the BackgroundWorker that does the actual job
             bgInsightCommandWorker = new BackgroundWorker();
@@ -212,14 +214,20 @@ namespace Telnedex.Insight.Interop
                     }
                     else
                         SpdqProgress.SpdqProgressChanged -= InsightProgress_InsightProgressChanged;
+                    // A cancel of an Insight or Spdq command also stops Spdq; that flag is cleared
+                    // after the command as well, so it does not stop the next Spdq command.
+                    if (iw.UnmanagedDLL != WhichUnmanagedDLL.Admin)
+                        SpdqProgress.ClearInterrupt();
                     // The result is stored even when the native call threw, so a partial buffer
                     // still reaches the completion handler.
                     iw.CmdResult = cmdResult.ToString();
                     e.Result = iw;
                     // Wakes CancelAsync only if it is still waiting; the null check covers a
-                    // cancel that already timed out.
-                    if (operState.InCanceledState && (arEventCancel != null))
-                        arEventCancel.Set();
+                    // cancel that already timed out. The field is read once, since a timed-out
+                    // cancel clears it meanwhile.
+                    AutoResetEvent cancelWaiter = arEventCancel;
+                    if (operState.InCanceledState && (cancelWaiter != null))
+                        cancelWaiter.Set();
                 }
             }
             Trace.WriteLine(String.Format("<= InsightWorker.bgInsightCommandWorker_DoWork for [{0}]", cmd));
@@ -229,10 +237,10 @@ namespace Telnedex.Insight.Interop
         {
             Trace.WriteLine(String.Format("=> InsightWorker.bgInsightCommandWorker_RunWorkerCompleted"));
 
-            // Stays empty when DoWork threw; the exception then reaches the caller through
-            // e.Error.
+            // Stays empty when DoWork threw, with the exception reaching the caller through
+            // e.Error, or when a cancel came before DoWork started the command.
             string result = "";
-            if (e.Error == null) {
+            if (e.Error == null && e.Result != null) {
                 var iw = (InsightWork)e.Result;
                 Trace.WriteLine(String.Format("- In InsightWorker.bgInsightCommandWorker_RunWorkerCompleted, cmd=[{0}], result=[{1}]", iw.Command, iw.CmdResult));
                 result = (string)iw.CmdResult;
@@ -253,8 +261,13 @@ namespace Telnedex.Insight.Interop
             Trace.WriteLine("* bgInsightCommandWorker_RunWorkerCompleted -> asyncOp.PostOperationCompleted");
             // Posting completion ends asyncOp; no further Post calls may be made for this command
             // after this line.
-            asyncOp.PostOperationCompleted(doInsightCommandCompletedDelegate, 
-                new DoInsightCommandCompletedEventArgs(result, e.Error, operState.InCanceledState, asyncOp.UserSuppliedState));
+            // An Admin command completes through the admin completion event.
+            if (unmanagedDLL == WhichUnmanagedDLL.Admin)
+                asyncOp.PostOperationCompleted(doAdminCommandCompletedDelegate,
+                    new DoAdminCommandCompletedEventArgs(result, e.Error, operState.InCanceledState, asyncOp.UserSuppliedState));
+            else
+                asyncOp.PostOperationCompleted(doInsightCommandCompletedDelegate, 
+                    new DoInsightCommandCompletedEventArgs(result, e.Error, operState.InCanceledState, asyncOp.UserSuppliedState));
             Trace.WriteLine(String.Format("<= InsightWorker.bgInsightCommandWorker_RunWorkerCompleted for {0}",
                 asyncOp.UserSuppliedState.ToString()));    
         }   // bgInsightCommandWorker_RunWorkerCompleted #

@@ -46,8 +46,7 @@ namespace Telnedex.Insight.Interop
 
         static SpdqProgress()
         {
-            // Stop requests start cleared. Nothing here clears them again after SetInterrupt, so
-            // every later poll keeps returning true for the rest of the process.
+            // Stop requests start cleared; ClearInterrupt clears them again after each command.
             interrupt = false;
 
             // create a permanent handle on the callback delegates so they won't be (or appear to be)
@@ -71,6 +70,12 @@ namespace Telnedex.Insight.Interop
         public static void SetInterrupt()
         {
             interrupt = true;
+        }
+
+
+        public static void ClearInterrupt()
+        {
+            interrupt = false;
         }
 
 

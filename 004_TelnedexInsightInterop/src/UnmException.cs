@@ -38,9 +38,8 @@ namespace Telnedex.Insight.Interop
                 // when a value is blank.
                 string[] fields = excString.Split(new String[]{FieldDelimiter}, StringSplitOptions.None);
 
-                // An unknown tag leaves uex null, and so does a missing field or a line number
-                // that will not parse, because the catch below swallows the exception. Callers
-                // that throw the result would then throw a NullReferenceException.
+                // An unknown tag, a missing field or a line number that will not parse leaves uex
+                // null; the text is then returned as a plain UnmException.
                 switch(fields[0])
                 {
                     case "Error":
@@ -76,7 +75,7 @@ namespace Telnedex.Insight.Interop
             catch
             {}
 
-            return uex;
+            return uex ?? new UnmException(excString);
         }
     }
 }

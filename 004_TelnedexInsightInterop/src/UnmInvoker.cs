@@ -39,7 +39,8 @@ namespace Telnedex.Insight.Interop
             try
             {
                 // prepare to detect unm errors
-                Boolean IsDoCmdCall = (del.Method.Name == "doInsightCmd");
+                // Each engine's own command function sets that engine's error variables.
+                Boolean IsDoCmdCall = (del.Method.Name == DoCmdDelegate.Method.Name);
                 if (IsDoCmdCall)
                 {
                     // Clears stale errors first, so text left over from an earlier command is not
@@ -126,6 +127,10 @@ namespace Telnedex.Insight.Interop
                     // The bare rethrow keeps the original stack trace.
                     throw;      // more specific handlers upstream can still identify the thrown exception
                 }
+            }
+            catch (System.Runtime.InteropServices.SEHException)         // the same fatal error from a direct call, unwrapped
+            {
+                throw UnmException.Parse(GetString("unmExceptionMsg"), SourceDLL);
             }
             catch (Exception exc)                                       // most likely a bad $env(INSIGHT_HOME) or other startup problem
             {

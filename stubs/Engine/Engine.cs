@@ -21,7 +21,6 @@ namespace Telnedex.Insight.Interop
         private readonly ConcurrentDictionary<string, string> vars = new ConcurrentDictionary<string, string>();
         private readonly Dictionary<string, Func<string[], string>> commands = new Dictionary<string, Func<string[], string>>();
         private volatile bool interrupted;
-        private bool stopAnswered;
 
         internal Action<int, string> Progress;
         internal Func<bool> InterruptedCallback;
@@ -36,7 +35,6 @@ namespace Telnedex.Insight.Interop
             commands["resetInterrupt"] = a =>
             {
                 interrupted = false;
-                stopAnswered = InterruptedCallback != null && InterruptedCallback();
                 return "";
             };
             switch (name)
@@ -149,15 +147,11 @@ namespace Telnedex.Insight.Interop
         /// <summary>
         /// Reports progress through the registered callback; false once the running command is
         /// interrupted (interruptShow/interruptSpdq/interruptAdmin, or the interrupt callback).
-        /// A stop request that stood when resetInterrupt ran counts as answered until the
-        /// callback drops it.
         /// </summary>
         internal bool Report(int percentage, string message)
         {
             if (Progress != null) Progress(percentage, message);
-            bool stop = InterruptedCallback != null && InterruptedCallback();
-            if (stop && !stopAnswered) interrupted = true;
-            stopAnswered &= stop;
+            if (InterruptedCallback != null && InterruptedCallback()) interrupted = true;
             return !interrupted;
         }
 
