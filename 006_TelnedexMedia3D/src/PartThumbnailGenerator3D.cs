@@ -53,6 +53,8 @@ namespace Telnedex.Media3D
             catch (Exception exc)
             {
                 System.Diagnostics.Trace.WriteLine(string.Format("*** Exception in static PartThumbnailGenerator3D constructor - {0}", exc.ToString()));
+                // A generator without its scene could only fail later, so the real error is passed on.
+                throw;
             }
         }
 
@@ -198,7 +200,6 @@ namespace Telnedex.Media3D
             // The orientation-independent steps (geometry, move to origin, coordinate rotation,
             // viewport size) run once, outside the loop.
             BitmapSource[] bitmapSet = new BitmapSource[orientX.Count()];
-            ResetCamera();
 
             geom3D.Geometry = partMesh;
 
@@ -226,6 +227,9 @@ namespace Telnedex.Media3D
             //loop through the individual generations
             for (int itr = 0; itr < orientX.Count(); ++itr)
             {
+                // ZoomToFit moves the camera, so each orientation starts from the fixed pose, as a
+                // single thumbnail does.
+                ResetCamera();
                 rotAxisX.Angle = orientX[itr];
                 rotAxisY.Angle = orientY[itr];               //Set rotations to direct view                         
                 rotAxisZ.Angle = orientZ[itr];
