@@ -1263,9 +1263,9 @@ namespace PackMethods
 					// Any reply other than the five recognised words leaves the part accepted.
 					if (packCompatInfo.PackStatus == PackErrorCode.Success && packCompatInfo.TypeMismatchAllowed == flag)
 					{
-						// The layer height is formatted with three decimals using the current
-						// culture, so a comma can appear in the query on some locales.
-						string query = $"isConfigurationAllowed {_modelerInfo.ModelerType} {cmbOut.partMaterial} {cmbOut.partTip} {cmbOut.supportMaterial} {cmbOut.supportTip} {cmbOut.sliceHeight:N3}";
+						// The layer height is formatted with three decimals in the invariant culture,
+						// as the engine reads numbers.
+						string query = $"isConfigurationAllowed {_modelerInfo.ModelerType} {cmbOut.partMaterial} {cmbOut.partTip} {cmbOut.supportMaterial} {cmbOut.supportTip} {cmbOut.sliceHeight.ToString("N3", CultureInfo.InvariantCulture)}";
 						Module1.doInsightCmd(query, stringBuilder, stringBuilder.Capacity);
 						if (stringBuilder.Length > 0)
 						{
