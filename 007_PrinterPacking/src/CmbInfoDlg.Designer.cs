@@ -79,7 +79,7 @@ namespace PrinterPacking {
 			System.Boolean constructed = false;
 			try {
 				this._buildModeHandler = modeHandler;
-				System.String cubicVolUnits = units.CubicVolumeUnits;
+				System.String cubicVolUnits = ((units != null) ? units.CubicVolumeUnits : "");
 				// 此呼叫為 Windows Form Designer 的必要項。
 				this.InitializeComponent();
 				// 此處在 InitializeComponent 呼叫之後新增任何建構函式程式碼。
@@ -108,10 +108,12 @@ namespace PrinterPacking {
 				System.String comment = info.comment.ToString();
 				this.lblFileName.Text = info.originalPath;
 				this.toolTip1.SetToolTip(this.lblFileName, info.originalPath);
-				this.lblComment.Text = comment.Substring((comment.IndexOf("!!!!!") + 5));
+				// The user's text follows the !!!!! marker; a comment without one is shown whole.
+				System.Int32 marker = comment.IndexOf("!!!!!");
+				this.lblComment.Text = ((marker < 0) ? comment : comment.Substring((marker + 5)));
 				this.toolTip1.SetToolTip(this.lblComment, this.lblComment.Text.ToString());
 				this.lblTimeEstimate.Text = String.Format("{0:D1}:{1:D2}", hours, buildTimeSpan.Minutes);
-				this.lblSliceHeight.Text = String.Format("{0:F3} {1}", height, units.Units);
+				this.lblSliceHeight.Text = String.Format("{0:F3} {1}", height, ((units != null) ? units.Units : ""));
 				this.lblModelTip.Text = info.partTip.ToString();
 				this.lblModelMaterial.Text = info.partMaterial.ToString();
 				this.lblModelMaterialAmount.Text = String.Format("{0:F} {1}", partVol, cubicVolUnits);

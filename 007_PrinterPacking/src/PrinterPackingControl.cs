@@ -1262,8 +1262,8 @@ namespace PrinterPacking
       if (_useSacPart)
         mergeError = doAddSacrificeCommon();
 
-      // final error reporting ...
-      if (addStatus != PackErrorCode.none && mergeError != PackErrorCode.none)
+      // final error reporting ... (with no tower, a failed add alone is the failure)
+      if (addStatus != PackErrorCode.none && (!_useSacPart || mergeError != PackErrorCode.none))
         return (false);
 
       OverlapAllWithWaitCursor();
@@ -1473,9 +1473,9 @@ namespace PrinterPacking
       if (_useSacPart)
         mergeError = doAddSacrificeCommon();
 
-      // The follow-up runs when either the add or the tower step succeeded. A cancelled dialog
-      // with no tower still returns early in effect, because both fail.
-      if (addStatus == PackErrorCode.none || mergeError == PackErrorCode.none) {
+      // The follow-up runs when either the add or the tower step succeeded. With no tower, a
+      // cancelled or failed add ends here.
+      if (addStatus == PackErrorCode.none || (_useSacPart && mergeError == PackErrorCode.none)) {
         if(Module1.isModelerHorizontalClassChar(_modelerInfo.ModelerType)){
           bcAddModel.Enabled=false;
         }
@@ -1558,6 +1558,7 @@ namespace PrinterPacking
     {
       try {
       Image printImage = CaptureScreen();
+      Font font = new Font("Tahoma", 12);
 
       Size captureSize = printImage.Size;
       Rectangle captureRect = new Rectangle();
@@ -1600,13 +1601,16 @@ namespace PrinterPacking
         Region[] regions = new Region[cranges];
         sf.Trimming = StringTrimming.Word;
         sf.SetMeasurableCharacterRanges(characterRanges);
-        regions = e.Graphics.MeasureCharacterRanges(s, new Font("Tahoma", 12), cmblayoutRect, sf);
+        regions = e.Graphics.MeasureCharacterRanges(s, font, cmblayoutRect, sf);
 
         // An empty comment leaves the size at zero, so nothing is reserved above the image.
         if ((s.Length > 0) && (regions.Length > 0)) {
           cmblayoutRect = regions[0].GetBounds(e.Graphics);   // Just the first such chunk of chars ...
           sz = new SizeF(cmblayoutRect.Width, cmblayoutRect.Height);
         }
+        foreach (Region region in regions)
+          region.Dispose();
+        sf.Dispose();
 
         // ... and then make sure it doesn't impinge on the packing image ... 
         float max_for_str = marginTopText;
@@ -1633,11 +1637,12 @@ namespace PrinterPacking
       // Attempt to print the comment
       if (cmbComment.Text.Length > 0) {
         RectangleF rectF = new RectangleF(captureRect.Left, 0, printWidth, sz.Height);
-        e.Graphics.DrawString(cmbComment.Text, new Font("Tahoma", 12), System.Drawing.Brushes.Black, rectF);
+        e.Graphics.DrawString(cmbComment.Text, font, System.Drawing.Brushes.Black, rectF);
       }
 
       e.HasMorePages = false;
-      printImage = null;
+      font.Dispose();
+      printImage.Dispose();
       } catch (Exception ex) {
         MessageBox.Show(rstr.GetString("PrintScreen.ErrorText"), 
                         rstr.GetString("PrintScreen.ErrorCaption"),
@@ -2134,6 +2139,9 @@ namespace PrinterPacking
 
         if (_useSacPart) {
           doAddSacrificeCommon();   // No 'sac CMB' is being added, just get a new one and resort the list
+          // The tower is back in front of the jobs, so the copied job is one row further down.
+          if (_pm._cmbList[0].sacrificePart)
+            selectedIndex += 1;
         }
 
         if (createdCopies > 0) {
@@ -2142,8 +2150,6 @@ namespace PrinterPacking
           lvPackList.SelectedItems.Clear();
           if(ButtonPanel.ButtonPanelControl._buttons.Context == ButtonPanel.CommandContext.PackingTab)
             lvPackList.Focus();
-          // selectedIndex may point at the tower's old slot when the tower was re-added in front.
-          // Selection is made by that index after the reorder.
           lvPackList.Items[selectedIndex].Selected = true;
 
           _pm.resetListPck();    // doesn't work from selectGridNode ...
@@ -3004,7 +3010,10 @@ namespace PrinterPacking
     {
       if (tbPackName.Text.Length >= 1) {
         string previousPackName = tbPackName.Text;
-        tbPackName.Text = ValidateCmbName(previousPackName);
+        string validPackName = ValidateCmbName(previousPackName);
+        // A correction made here is the program's, so it does not count as a user edit.
+        _packNameFromProgram = !validPackName.Equals(previousPackName);
+        tbPackName.Text = validPackName;
 
         // Force validation back to _pm so closing the app doesn't remove our work ...
         _pm.PackName = tbPackName.Text;
@@ -3535,9 +3544,11 @@ namespace PrinterPacking
     private void PrinterPackingControl_Load(object sender, EventArgs e)
     {
       // At 96 DPI, the columns are narrowed by fixed pixel amounts.
-      if (CreateGraphics().DpiX == 96) {
-        colNumber.Width -= 5;
-        colName.Width -= 15;
+      using (Graphics graphics = CreateGraphics()) {
+        if (graphics.DpiX == 96) {
+          colNumber.Width -= 5;
+          colName.Width -= 15;
+        }
       }
 
     }

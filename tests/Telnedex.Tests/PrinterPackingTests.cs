@@ -95,6 +95,8 @@ namespace Telnedex.Tests
 
             private void AnswerDialogs()
             {
+                // A file dialog is one form, shown again at each use.
+                answered.RemoveWhere(dialog => !dialog.Visible);
                 foreach (Form dialog in Application.OpenForms.Cast<Form>().ToList())
                 {
                     if (dialog == Form || !dialog.Visible || !dialog.Modal || !answered.Add(dialog))
@@ -494,6 +496,19 @@ namespace Telnedex.Tests
             Options(0.2m, false, false, false, true, false);
             Assert.Equal(new[] { "alpha", "beta" }, Rows());
             Assert.False(Jobs().Any(j => j.overlap));
+
+            // A comment without the !!!!! marker is shown whole; the dialog opens without units too.
+            AddToPack(TestEnvironment.Job(folder, "gamma", 1, 1, c => c.Comment = "plain note"));
+            Answer(dialog =>
+            {
+                info["lblComment"] = Find<Label>("lblComment", dialog).Text;
+                PressIn(dialog, "OK");
+            });
+            Select(2);
+            Click("bcCmbInfo");
+            Assert.Equal("plain note", info["lblComment"]);
+            CmbInfo gamma = Jobs()[2];
+            window.Do(() => new CmbInfoDlg(gamma, null, mode => mode).Dispose());
         }
 
         [Fact]
@@ -675,6 +690,13 @@ namespace Telnedex.Tests
             window.Do(() => window.Printer.ModelerState = ModelerState.Idle);
             Assert.Equal("The printer is not connected; the pack was not sent.", DuluthStatusBar.StatusText);
             Assert.Equal(3, Dialogs().Count);
+
+            // A cancelled Add adds nothing, so a horizontal-class printer's Add stays on.
+            window.PrinterType("solo");
+            Answer(Button("Cancel"));
+            Click("bcAddModel");
+            Assert.Equal(4, Dialogs().Count);
+            Assert.True(window.Get(() => Find<Button>("bcAddModel").Enabled));
         }
 
         [Fact]
