@@ -216,7 +216,7 @@ namespace Telnedex.Insight.Interop
                         SpdqProgress.SpdqProgressChanged -= InsightProgress_InsightProgressChanged;
                     // A cancel of an Insight or Spdq command also stops Spdq; that flag is cleared
                     // after the command as well, so it does not stop the next Spdq command.
-                    if (iw.UnmanagedDLL != WhichUnmanagedDLL.Admin)
+                    if (iw.UnmanagedDLL != WhichUnmanagedDLL.Admin && operState.InCanceledState)
                         SpdqProgress.ClearInterrupt();
                     // The result is stored even when the native call threw, so a partial buffer
                     // still reaches the completion handler.
