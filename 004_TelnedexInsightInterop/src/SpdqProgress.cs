@@ -46,7 +46,7 @@ namespace Telnedex.Insight.Interop
 
         static SpdqProgress()
         {
-            // Stop requests start cleared; ClearInterrupt clears them again after each command.
+            // Stop requests start cleared; ClearInterrupt clears them again after a cancelled command.
             interrupt = false;
 
             // create a permanent handle on the callback delegates so they won't be (or appear to be)
