@@ -108,8 +108,7 @@ namespace Telnedex.IO.CMB
                         throw new CMBReadException("Error: CMB byte read error: " + cmbFileName);
                     }
 
-                    cmbRecordType recType = cmbRecordType.cmbUnknown;
-                    recType = readCmdType(strToRead);
+                    cmbRecordType recType = readCmdType(strToRead);
                     if (recType != cmbRecordType.cmbVersionType)
                     {
                         throw new CMBReadException("Error: CMB version read error: " + cmbFileName);
@@ -164,8 +163,7 @@ namespace Telnedex.IO.CMB
                 throw new CMBReadException("Error: CMB byte read error: ");
             }
 
-            cmbRecordType recType = cmbRecordType.cmbUnknown;
-            recType = readCmdType(strReader);
+            cmbRecordType recType = readCmdType(strReader);
             if (recType != cmbRecordType.cmbVersionType)
             {
                 throw new CMBReadException("Error: CMB version read error: ");
@@ -534,16 +532,13 @@ namespace Telnedex.IO.CMB
         /// </summary>
         private cmbRecordType readCmdType(Stream strReader)
         {
-            cmbRecordType recType = cmbRecordType.cmbUnknown;
             byte[] b = new byte[1];
             int nRead = strReader.Read(b, 0, 1);
             if (nRead != 1)
             {
                 throw new CMBReadException("Error: readCmbType failure.");
             }
-            recType = (cmbRecordType)b[0];
-
-            return recType;
+            return (cmbRecordType)b[0];
         }
 
         /// <summary>
