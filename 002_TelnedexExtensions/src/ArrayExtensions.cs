@@ -30,12 +30,12 @@ namespace Telnedex.Extensions
             int byteArraySize = inputArray.Length * sizeof(short);
             byte[] outputArray = new byte[byteArraySize];
             int byteArrayIndex = 0;
-            byte[] shortValue;
+            byte[] shortBytes;
             foreach (short value in inputArray)
             {
-                shortValue = BitConverter.GetBytes(value);
+                shortBytes = BitConverter.GetBytes(value);
                 // Bytes follow machine order, so on little-endian 0x0102 gives 02 01.
-                Array.Copy(shortValue, 0, outputArray, byteArrayIndex, sizeof(short));
+                Array.Copy(shortBytes, 0, outputArray, byteArrayIndex, sizeof(short));
                 byteArrayIndex += sizeof(short);
             }
             return outputArray;
