@@ -333,8 +333,7 @@ namespace Telnedex.Media3D
             double scaleY = viewCubeSize / sizeY;
             double scaleZ = viewCubeSize / sizeZ;
 
-            double maxScale = Math.Min(Math.Min(scaleX, scaleY), scaleZ);
-            return maxScale;
+            return Math.Min(Math.Min(scaleX, scaleY), scaleZ);
         }
 
         /// <summary>
@@ -420,11 +419,8 @@ namespace Telnedex.Media3D
         private void ResetCamera()
         {
             // Fixed starting pose only. ZoomToFit later moves the camera to fit the part.
-            Point3D camPos = new Point3D(7.07, 3.89, 6.37);
-            Vector3D camDir = new Vector3D(-3.77, -1.1, -6.77);
-
-            camera.Position = camPos;
-            camera.LookDirection = camDir;
+            camera.Position = new Point3D(7.07, 3.89, 6.37);
+            camera.LookDirection = new Vector3D(-3.77, -1.1, -6.77);
         }
     }
 }
