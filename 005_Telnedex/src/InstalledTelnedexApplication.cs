@@ -49,9 +49,9 @@ namespace Telnedex
             Application = application;
             ProgFilesDirectory = progFilesDir;
             VersionString = version;
-            System.Version version2 = new System.Version(VersionString);
-            VersionMajor = version2.Major;
-            VersionMinor = version2.Minor;
+            System.Version parsedVersion = new System.Version(VersionString);
+            VersionMajor = parsedVersion.Major;
+            VersionMinor = parsedVersion.Minor;
             PathToExecutable = pathToExecutable;
             AppDataDirectory = appDataDirectory;
             PathToModelerSetup = Path.Combine(appDataDirectory, "modelers", "modeler.setup");

@@ -208,15 +208,15 @@ namespace Telnedex
 					// added. Union drops paths found twice.
 					if (pathToNT.Contains("(x86)"))
 					{
-						string pathToNT1 = pathToNT.Replace(" (x86)", "");
-						string[] subDirs1 = Directory.Exists(pathToNT1) ? Directory.GetDirectories(pathToNT1) : new string[0];
-						subDirs = subDirs.Union(subDirs1).ToArray();
+						string pathToNT64 = pathToNT.Replace(" (x86)", "");
+						string[] subDirs64 = Directory.Exists(pathToNT64) ? Directory.GetDirectories(pathToNT64) : new string[0];
+						subDirs = subDirs.Union(subDirs64).ToArray();
 					}
 					else
 					{
-						string pathToNT2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), this.Brand);
-						string[] subDirs2 = Directory.Exists(pathToNT2) ? Directory.GetDirectories(pathToNT2) : new string[0];
-						subDirs = subDirs.Union(subDirs2.ToArray()).ToArray();
+						string pathToNTX86 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), this.Brand);
+						string[] subDirsX86 = Directory.Exists(pathToNTX86) ? Directory.GetDirectories(pathToNTX86) : new string[0];
+						subDirs = subDirs.Union(subDirsX86.ToArray()).ToArray();
 					}
 				}
 
