@@ -33,7 +33,7 @@ namespace Telnedex
             {
                 // An unset or empty serial falls back to one derived from UDN. That value is not
                 // stored, so it is derived again on every read.
-                if ((object)serialNumber == null || serialNumber.Equals(""))
+                if (serialNumber == null || serialNumber.Equals(""))
                 {
                     if (UDN != null && !UDN.Equals(""))
                         return SerialNumberFromUDN();

@@ -12,8 +12,7 @@ namespace Telnedex {
             ObservableCollection<SliceHeightItem> result = new ObservableCollection<SliceHeightItem>();
             defaultSliceHeightItem = null;
 
-            foreach (float sh in validSliceHeights) {
-                float curHeight = (float)sh;
+            foreach (float curHeight in validSliceHeights) {
                 SliceHeightItem item = new SliceHeightItem(curHeight, false);
 
                 // This is an exact float comparison, so the default must be the same float value

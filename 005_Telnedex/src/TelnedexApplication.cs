@@ -51,8 +51,7 @@ namespace Telnedex
 			// First throws InvalidOperationException when no entry has this assembly name. The
 			// comparison is exact and case-sensitive.
 			string assemName = assem.GetName().Name;
-			TelnedexApplication app = allApplications.First(a => a.AssemblyName == assemName);
-			return app;
+			return allApplications.First(a => a.AssemblyName == assemName);
 		}
 
 		/// <summary>
@@ -64,8 +63,7 @@ namespace Telnedex
 		{
 			// First throws InvalidOperationException for a product with no entry; each product
 			// appears at most once in the table.
-			TelnedexApplication app = allApplications.First(a => a.Product == product);
-			return app;
+			return allApplications.First(a => a.Product == product);
 		}
 
 
@@ -216,7 +214,7 @@ namespace Telnedex
 					{
 						string pathToNTX86 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), this.Brand);
 						string[] subDirsX86 = Directory.Exists(pathToNTX86) ? Directory.GetDirectories(pathToNTX86) : new string[0];
-						subDirs = subDirs.Union(subDirsX86.ToArray()).ToArray();
+						subDirs = subDirs.Union(subDirsX86).ToArray();
 					}
 				}
 
