@@ -230,8 +230,8 @@ namespace Telnedex.ProcessingHistory
                 // With several adapters or CPUs, each one overwrites the fields, so the last
                 // instance returned wins.
                 using (ManagementClass mc = new ManagementClass("Win32_VideoController"))
-                using (ManagementObjectCollection rr = mc.GetInstances())
-                foreach (ManagementObject o in rr)
+                using (ManagementObjectCollection videoControllers = mc.GetInstances())
+                foreach (ManagementObject o in videoControllers)
                 {
                     if (o["Name"] != null)
                     {
