@@ -184,11 +184,11 @@ namespace Telnedex.ServiceLayer.STLPacking
         /// 
         public bool VerifyPrinter(IPAddress ipAddress)
         {
-            // The printer type and revision are read but thrown away; only the reachability result
-            // is returned.
+            // The printer type and serial number are read but thrown away; only the reachability
+            // result is returned.
             PrinterTypes printerType;
-            string modelWorksRev;
-            return PrinterInfo.VerifyPrinter(ipAddress, out printerType, out modelWorksRev);
+            string serialNumber;
+            return PrinterInfo.VerifyPrinter(ipAddress, out printerType, out serialNumber);
         }
         #endregion ISTLPackingService Methods
 
