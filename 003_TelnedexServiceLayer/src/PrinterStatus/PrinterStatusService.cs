@@ -84,23 +84,23 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
                 msService = new ModelServerWinService();
                 product = clientProduct;
-                TelnedexApplication sa;
+                TelnedexApplication application;
                 // The product string picks both the status DLL name and the application data root.
                 // The comparison is exact and case-sensitive, so any other string is treated as
                 // the print wizard.
                 if (product == "Brisavia Updater")
                 {
                     msService.StartStatusDLL("BrisaviaUpdater");
-                    sa = TelnedexApplication.FromProduct(TelnedexProducts.Updater);
+                    application = TelnedexApplication.FromProduct(TelnedexProducts.Updater);
                 }
                 else
                 {
                     msService.StartStatusDLL("PrintWizard");
-                    sa = TelnedexApplication.FromProduct(TelnedexProducts.PrintWizard);
+                    application = TelnedexApplication.FromProduct(TelnedexProducts.PrintWizard);
                 }
                 // Example: if the parent path is P and version is "2.1", the setup file is
                 // P\2.1\modelers\modeler.setup.
-                string dataDir = Path.Combine(sa.PathToAppDataParent, version);
+                string dataDir = Path.Combine(application.PathToAppDataParent, version);
                 modelerSetupFile = Path.Combine(dataDir, "modelers", "modeler.setup");
                 trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* PrinterStatusService using modeler.setup file: [{0}]", modelerSetupFile));
 
@@ -158,7 +158,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                 // get status items and count toward the next generated number.
                 if (product == "Brisavia Updater")
                 {
-                    string modelerDir = Path.Combine(sa.PathToAppDataParent, version, "modelers");
+                    string modelerDir = Path.Combine(application.PathToAppDataParent, version, "modelers");
                     //Merge modeler.setup data from other applications if those applications exist
                     MergeModelerSetupFiles(modelerDir, PrinterList, validPrinterTypes);
                 }
@@ -714,7 +714,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         {
             string rootDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), brand, product);
             string resultPath = "";
-            Version mccbVersion = new Version("0.0");
+            Version mostRecentVersion = new Version("0.0");
             try
             {
                 if (Directory.Exists(rootDir))
@@ -725,12 +725,12 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                         // "...\FDMControlCenter\4.2" gives "4.2".
                         string versionString = versionDir.Replace(rootDir + "\\", "");
                         Version version;
-                        if (Version.TryParse(versionString, out version) && version > mccbVersion)
+                        if (Version.TryParse(versionString, out version) && version > mostRecentVersion)
                         {
                             string modelerSetupPath = Path.Combine(rootDir, versionString, "modelers", "modeler.setup");
                             if (File.Exists(modelerSetupPath))
                             {
-                                mccbVersion = version;
+                                mostRecentVersion = version;
                                 resultPath = modelerSetupPath;
                             }
                         }
@@ -1272,15 +1272,15 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                             {
                                 if (modelerRow != null && modelerRow.Table.Columns.Contains("buildTimeOdometer"))
                                 {
-                                    int modelOdo = Convert.ToInt32((string)modelerRow["buildTimeOdometer"]);
+                                    int buildTimeSeconds = Convert.ToInt32((string)modelerRow["buildTimeOdometer"]);
                                     // The odometers are in seconds, and integer division truncates
                                     // to whole minutes. Example: 3599 s gives 59.
-                                    psi.BuildTimeOdometerMinutes = modelOdo / 60;
+                                    psi.BuildTimeOdometerMinutes = buildTimeSeconds / 60;
                                 }
                                 if (modelerRow != null && modelerRow.Table.Columns.Contains("tipTimeOdometer"))
                                 {
-                                    int supportOdo = Convert.ToInt32((string)modelerRow["tipTimeOdometer"]);
-                                    psi.TipOdometerMinutes = supportOdo / 60;
+                                    int tipTimeSeconds = Convert.ToInt32((string)modelerRow["tipTimeOdometer"]);
+                                    psi.TipOdometerMinutes = tipTimeSeconds / 60;
                                 }
                             }
                             catch (Exception ex)
@@ -1448,13 +1448,13 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                                 //buildTime tag present means a job is actually running.
                                 if (machineStatusCurrentJobRow.Table.Columns.Contains("buildTime"))
                                 {
-                                    string buildTime2 = (string)machineStatusCurrentJobRow["buildTime"];
+                                    string elapsedBuildTime = (string)machineStatusCurrentJobRow["buildTime"];
                                     int elapsedTime = 0;
-                                    if (!String.IsNullOrEmpty(buildTime2) && buildTime2.Contains(':'))
+                                    if (!String.IsNullOrEmpty(elapsedBuildTime) && elapsedBuildTime.Contains(':'))
                                     {
                                         try
                                         {
-                                            string[] actualBuildTime = buildTime2.Split(':');
+                                            string[] actualBuildTime = elapsedBuildTime.Split(':');
                                             int hours = Int32.Parse(actualBuildTime[0], CultureInfo.InvariantCulture);
                                             int mins = Int32.Parse(actualBuildTime[1], CultureInfo.InvariantCulture);
                                             elapsedTime = hours * 60 + mins;
@@ -1621,29 +1621,29 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                 return;
             }
 
-            JobItem temp = psi.Queue[0];
-            if (temp.ModelTip != psi.ModelTip)
+            JobItem nextJob = psi.Queue[0];
+            if (nextJob.ModelTip != psi.ModelTip)
             {
                 psi.ChangeModelTipWarning = true;
-                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* (PrinterStatusService.CheckForPendingStartWarnings) modelTip {0} != next job modelTip {1}", psi.ModelTip, temp.ModelTip));
+                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* (PrinterStatusService.CheckForPendingStartWarnings) modelTip {0} != next job modelTip {1}", psi.ModelTip, nextJob.ModelTip));
             }
-            if (! Telnedex.ServiceTypes.ServiceLayerExtensions.MachineSupportTipMatchesJobSupportTip(psi.SupportTip,  temp.SupportTip))
+            if (! Telnedex.ServiceTypes.ServiceLayerExtensions.MachineSupportTipMatchesJobSupportTip(psi.SupportTip,  nextJob.SupportTip))
             {
                 psi.ChangeSupportTipWarning = true;
-                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* (PrinterStatusService.CheckForPendingStartWarnings) supportTip {0} != next job supportTip {1}", psi.SupportTip, temp.SupportTip));
+                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* (PrinterStatusService.CheckForPendingStartWarnings) supportTip {0} != next job supportTip {1}", psi.SupportTip, nextJob.SupportTip));
             }
 
             //Skip testing the material types in the case where the material name is an empty string
-            if (!string.IsNullOrEmpty(temp.ModelMaterial) && !Telnedex.ServiceTypes.ServiceLayerExtensions.MachineModelMaterialMatchesJobModelMaterial(psi.ModelMaterialType, temp.ModelMaterial))
+            if (!string.IsNullOrEmpty(nextJob.ModelMaterial) && !Telnedex.ServiceTypes.ServiceLayerExtensions.MachineModelMaterialMatchesJobModelMaterial(psi.ModelMaterialType, nextJob.ModelMaterial))
             {
                 psi.ChangeModelMaterialWarning = true;
-                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* (PrinterStatusService.CheckForPendingStartWarnings) modelMaterialType {0} != next job modelMaterialType {1}", psi.ModelMaterialType, temp.ModelMaterial));
+                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* (PrinterStatusService.CheckForPendingStartWarnings) modelMaterialType {0} != next job modelMaterialType {1}", psi.ModelMaterialType, nextJob.ModelMaterial));
             }
 
-            if (!string.IsNullOrEmpty(temp.SupportMaterial) && !Telnedex.ServiceTypes.ServiceLayerExtensions.MachineSupportMaterialMatchesJobSupportMaterial(psi.SupportMaterialType, temp.SupportMaterial))
+            if (!string.IsNullOrEmpty(nextJob.SupportMaterial) && !Telnedex.ServiceTypes.ServiceLayerExtensions.MachineSupportMaterialMatchesJobSupportMaterial(psi.SupportMaterialType, nextJob.SupportMaterial))
             {
                 psi.ChangeSupportMaterialWarning = true;
-                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, string.Format("* (PrinterStatusService.CheckForPendingStartWarnings) supportMaterialType {0} != next job supportMaterialType {1}", psi.SupportMaterialType, temp.SupportMaterial));
+                trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, string.Format("* (PrinterStatusService.CheckForPendingStartWarnings) supportMaterialType {0} != next job supportMaterialType {1}", psi.SupportMaterialType, nextJob.SupportMaterial));
             }
 
             //If the material doesn't match, the tip cannot match
