@@ -50,25 +50,25 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         {
             try
             {
-                statusDumpFile = ConfigurationManager.AppSettings["DumpStatus"];
-                if (statusDumpFile == null)
+                statusDumpFolder = ConfigurationManager.AppSettings["DumpStatus"];
+                if (statusDumpFolder == null)
                 {
                     trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, "* PrinterStatusService, read DumpStatus as null");
                 }
                 else
                 {
-                    trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* PrinterStatusService, read DumpStatus as [{0}]", statusDumpFile));
+                    trace.TraceEvent(TraceEventType.Information, (int)TelnedexServiceLayerTraceCodes.Main, String.Format("* PrinterStatusService, read DumpStatus as [{0}]", statusDumpFolder));
                 }
                 // An empty or missing DumpStatus setting turns dumping off. A directory that does
-                // not exist also turns it off, because statusDumpFile is set back to null.
+                // not exist also turns it off, because statusDumpFolder is set back to null.
                 // msStatus_ModelerStatus checks the same null-or-empty test before copying any
                 // file.
-                if (statusDumpFile != null && statusDumpFile.Length > 0)
+                if (statusDumpFolder != null && statusDumpFolder.Length > 0)
                 {
-                    DirectoryInfo statusDumpDir = new DirectoryInfo(statusDumpFile);
+                    DirectoryInfo statusDumpDir = new DirectoryInfo(statusDumpFolder);
                     if (!statusDumpDir.Exists)
                     {
-                        statusDumpFile = null;
+                        statusDumpFolder = null;
                     }
                     else
                     {
@@ -404,7 +404,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         {
             try
             {
-                if (statusDumpFile != null && statusDumpFile.Length > 0)
+                if (statusDumpFolder != null && statusDumpFolder.Length > 0)
                 {
                     //Dump the unparsed status file to a working directory
                     try
@@ -412,7 +412,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                         // Example: printer "My Printer" gives a file like
                         // My-Printer_2403051230451.log, stamped yyMMddHHmmssff. A copy that
                         // collides or fails is silently skipped.
-                        string statusDumpPath = Path.Combine(statusDumpFile, String.Format("{0}_{1:yyMMddHHmmssff}.log", PrinterName.Replace(" ", "-"), DateTime.Now));
+                        string statusDumpPath = Path.Combine(statusDumpFolder, String.Format("{0}_{1:yyMMddHHmmssff}.log", PrinterName.Replace(" ", "-"), DateTime.Now));
                         File.Copy(FileName, statusDumpPath);
                     }
                     catch
@@ -1711,7 +1711,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         IStatus msStatus;
         SortedDictionary<string, int> printerDictionary;
         SortedDictionary<string, int> printerNumberDictionary;
-        string statusDumpFile;
+        string statusDumpFolder;
         ObservableCollection<PrinterStatusItem> statusList;
         IDictionary<PrinterTypes, string> validPrinterTypes;
 
