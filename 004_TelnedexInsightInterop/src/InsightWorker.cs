@@ -243,7 +243,7 @@ namespace Telnedex.Insight.Interop
             if (e.Error == null && e.Result != null) {
                 var iw = (InsightWork)e.Result;
                 Trace.WriteLine(String.Format("- In InsightWorker.bgInsightCommandWorker_RunWorkerCompleted, cmd=[{0}], result=[{1}]", iw.Command, iw.CmdResult));
-                result = (string)iw.CmdResult;
+                result = iw.CmdResult;
             }
             
             // Do some state management, which we need to have done in a thread safe manner
