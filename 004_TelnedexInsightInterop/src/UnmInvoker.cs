@@ -35,7 +35,6 @@ namespace Telnedex.Insight.Interop
             String cmd = args[0].ToString();
             if (FatalError) throw new ApplicationException(Resource.Invoker_FatalError);
 
-            Object result = null;
             try
             {
                 // prepare to detect unm errors
@@ -134,7 +133,6 @@ namespace Telnedex.Insight.Interop
             }
             catch (Exception exc)                                       // most likely a bad $env(INSIGHT_HOME) or other startup problem
             {
-                String msg1 = exc.Message;
                 System.Diagnostics.Trace.WriteLine(String.Format("*** Exception in Telnedex.Insight.Interop.UnmInvoker.Invoke.  Message={0}", exc.Message));
                 System.Diagnostics.Trace.WriteLine(String.Format("    LastErrorMsg={0}, UnmHiddenCmdErrMsg={1}", shownCmdError, hiddenCmdError));
                 System.Diagnostics.Trace.WriteLine(exc.StackTrace);
@@ -142,9 +140,8 @@ namespace Telnedex.Insight.Interop
                 throw;
             }
 
-            // result is never assigned, so this always returns null; results come back through the
-            // caller's StringBuilder.
-            return result;
+            // Results come back through the caller's StringBuilder, so this always returns null.
+            return null;
         }
 
         #endregion
