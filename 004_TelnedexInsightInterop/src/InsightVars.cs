@@ -144,8 +144,7 @@ namespace Telnedex.Insight.Interop
                 // Connex is never stored in Insight; it lives only in this instance flag, so the
                 // getter must check it before reading modelerType.
                 if (connexOverride) return PrinterTypes.Connex;
-                var val = EnumMapper<PrinterTypes>.FromString(InteropHelper.GetInsightString("modelerType"));
-                return val;
+                return EnumMapper<PrinterTypes>.FromString(InteropHelper.GetInsightString("modelerType"));
             }
             set
             {
@@ -177,8 +176,7 @@ namespace Telnedex.Insight.Interop
         {
             get
             {
-                var val = ModeLister<PrinterTypes>.GetVariableModes("modelerType");
-                return val;
+                return ModeLister<PrinterTypes>.GetVariableModes("modelerType");
             }
         }
 
@@ -217,8 +215,7 @@ namespace Telnedex.Insight.Interop
                 // members.
                 if (PrinterType == PrinterTypes.Connex) return PartInteriorStyles.polyjet;
                 string defInterior = InteropHelper.DoInsightCommand(string.Format("vardata {0} -default", "partInteriorStyle"));
-                PartInteriorStyles result = EnumMapper<PartInteriorStyles>.FromString(defInterior);
-                return result;
+                return EnumMapper<PartInteriorStyles>.FromString(defInterior);
             }
         }
 
@@ -235,8 +232,7 @@ namespace Telnedex.Insight.Interop
                 }
                 else
                 {
-                    var val = ModeLister<PartInteriorStyles>.GetVariableModes("partInteriorStyle");
-                    return val;
+                    return ModeLister<PartInteriorStyles>.GetVariableModes("partInteriorStyle");
                 }
             }
         }
@@ -481,8 +477,7 @@ namespace Telnedex.Insight.Interop
         {
             get
             {
-                var val = ModeLister<StlUnitStringTypes>.GetVariableModes("stlUnits");
-                return val;
+                return ModeLister<StlUnitStringTypes>.GetVariableModes("stlUnits");
             }
         }
 
@@ -544,8 +539,7 @@ namespace Telnedex.Insight.Interop
                 string defSupport = 
                     InteropHelper.DoInsightCommand(
                         string.Format("vardata {0} -default", "supportType"));
-                SupportTypes result = EnumMapper<SupportTypes>.FromString(defSupport);
-                return result;
+                return EnumMapper<SupportTypes>.FromString(defSupport);
             }
         }
 
@@ -557,8 +551,7 @@ namespace Telnedex.Insight.Interop
             get
             {
                 if (PrinterType == PrinterTypes.Connex) return new Dictionary<SupportTypes, string>() { { SupportTypes.fullcure, "fullcure" } };
-                var val = ModeLister<SupportTypes>.GetVariableModes("supportType");
-                return val;
+                return ModeLister<SupportTypes>.GetVariableModes("supportType");
             }
         }
 
