@@ -324,8 +324,8 @@ namespace Telnedex.Insight.Interop
 
             // The doubled braces make literal braces around the path, the user name and the pack
             // name, so each one stays a single argument even if it holds spaces.
-            string proxy = "sendFileCMB {0} {{{1}}} {{{2}}} {{{3}}}";
-            string cmd = string.Format(proxy, ip, 
+            string cmdFormat = "sendFileCMB {0} {{{1}}} {{{2}}} {{{3}}}";
+            string cmd = string.Format(cmdFormat, ip, 
                 cmbFilename.Replace("\\", "/"), InteropHelper.GetInsightString("userName"), packName);
 
             string result = InteropHelper.DoSpdqCommand(cmd);
@@ -345,8 +345,8 @@ namespace Telnedex.Insight.Interop
             InteropHelper.DoSpdqCommand("establishConnection");
             operState.Start();
 
-            string proxy = "sendFileCMB {0} {{{1}}} {{{2}}} {{{3}}}";
-            string cmd = string.Format(proxy, ip,
+            string cmdFormat = "sendFileCMB {0} {{{1}}} {{{2}}} {{{3}}}";
+            string cmd = string.Format(cmdFormat, ip,
                 cmbFilename.Replace("\\", "/"), InteropHelper.GetInsightString("userName"), packName);
 
             insightWorker.DoInsightCommandAsync(cmd, CommandType.SendCMB, WhichUnmanagedDLL.Spdq);
@@ -372,8 +372,8 @@ namespace Telnedex.Insight.Interop
 
             // The upload runs on the Admin library, so its result arrives through
             // DoAdminCommandCompleted.
-            string proxy = "sendFile {0} {{{1}}} {{{2}}} software";
-            string cmd = string.Format(proxy, ip, 
+            string cmdFormat = "sendFile {0} {{{1}}} {{{2}}} software";
+            string cmd = string.Format(cmdFormat, ip, 
                 upgFilename.Replace("\\", "/"), InteropHelper.GetInsightString("userName"));
             insightWorker.DoInsightCommandAsync(cmd, CommandType.SendUPG, WhichUnmanagedDLL.Admin);
         }
@@ -391,8 +391,8 @@ namespace Telnedex.Insight.Interop
 
             operState.Start();
 
-            string proxy = "getConfigFiles {{{0}}} {{{1}}}";
-            string cmd = string.Format(proxy, modelerName, savePath);
+            string cmdFormat = "getConfigFiles {{{0}}} {{{1}}}";
+            string cmd = string.Format(cmdFormat, modelerName, savePath);
             // This reuses the SendUPG command type, so its completion is reported through
             // SendUPGCompleted.
             insightWorker.DoInsightCommandAsync(cmd, CommandType.SendUPG, WhichUnmanagedDLL.Admin);
