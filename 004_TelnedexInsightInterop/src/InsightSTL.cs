@@ -31,8 +31,7 @@ namespace Telnedex.Insight.Interop
         {
             // The result is passed through unchanged; callers compare against "ok" to detect a
             // fit.
-            string errMsg = InteropHelper.DoInsightCommand("StlFitsInEnvelope");
-            return errMsg;
+            return InteropHelper.DoInsightCommand("StlFitsInEnvelope");
         }
 
         #endregion
