@@ -25,7 +25,7 @@ namespace Telnedex.Insight.Interop
             serialNumber = "";
 
             // set the connection to be permanent
-            string iret = InteropHelper.DoSpdqCommand(string.Format("makeConnection {0} {{{1}}}", ipAddress.ToString(), Environment.UserName));
+            string reply = InteropHelper.DoSpdqCommand(string.Format("makeConnection {0} {{{1}}}", ipAddress.ToString(), Environment.UserName));
             // The printer status is written to a temp file, using forward slashes like the other
             // paths passed to the unmanaged commands.
             string path = System.IO.Path.GetTempFileName().Replace('\\', '/');
@@ -37,23 +37,23 @@ namespace Telnedex.Insight.Interop
                 InteropHelper.DoSpdqCommand(string.Format("setPingTimeout {0}", "500"));
 
                 // now get the status of the printer
-                iret = InteropHelper.DoSpdqCommand(string.Format("getStatus {0} {{{1}}}", ipAddress.ToString(), path));
+                reply = InteropHelper.DoSpdqCommand(string.Format("getStatus {0} {{{1}}}", ipAddress.ToString(), path));
 
                 // An empty reply means the status file was written. Any other reply leaves the
                 // result false with an unknown type.
-                if (iret == "")
+                if (reply == "")
                 {
-                    string[] text = File.ReadAllLines(path);
+                    string[] lines = File.ReadAllLines(path);
                     int found = 0;
-                    foreach (string line in text)
+                    foreach (string line in lines)
                     {
                         // The last space-separated token is taken, so "-modelerType : ST505" gives
                         // "ST505". Only types listed in the printer type list count as good.
                         if (line.Contains("-modelerType"))
                         {
                             // expect something like: -modelerType : ST505
-                            string[] tmp = line.Trim().Split(' ');
-                            string printerTypeString = tmp[tmp.Length - 1];
+                            string[] tokens = line.Trim().Split(' ');
+                            string printerTypeString = tokens[tokens.Length - 1];
 
                             // check to see if the key value returned exists in the dictionary
                             if (PrinterTypesExtensions.PrinterTypeInDictionary(printerTypeString,
@@ -73,10 +73,10 @@ namespace Telnedex.Insight.Interop
                             try
                             {
                                 // expect something like:  -productSerialNumber : {S000}
-                                string[] tmp = line.Trim().Split(' ');
-                                string serialtmp = tmp[tmp.Length - 1];
+                                string[] tokens = line.Trim().Split(' ');
+                                string serialToken = tokens[tokens.Length - 1];
                                 // Enclosing braces are stripped, so "{S000}" becomes "S000".
-                                serialNumber = serialtmp.Trim(new char[] { '{', '}' });
+                                serialNumber = serialToken.Trim(new char[] { '{', '}' });
                             }
                             catch (Exception e)
                             {
