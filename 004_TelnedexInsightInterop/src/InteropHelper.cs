@@ -17,8 +17,8 @@ namespace Telnedex.Insight.Interop
         /// </summary>
         internal static System.Collections.Generic.IDictionary<TEnumType, string> GetVariableModes(string varName)
         {
-            var tmp = InteropHelper.DoLongInsightCommand(String.Format("vardata {0} -modes", varName));
-            var modes = Extensions.StringExtensions.ToArgumentList(tmp);
+            var reply = InteropHelper.DoLongInsightCommand(String.Format("vardata {0} -modes", varName));
+            var modes = Extensions.StringExtensions.ToArgumentList(reply);
             var returnMe = new System.Collections.Generic.Dictionary<TEnumType, string>();
             for (int i = 0; i < modes.Length-1; i += 2) {
                 var enumVal = EnumMapper<TEnumType>.FromString(modes[i]);
