@@ -3,8 +3,8 @@ using System;
 namespace Telnedex.Insight.Interop
 {
     /// <summary>
-    /// Singleton invoker for Admindll.dll. Its command delegate is named doAdminCmd, so Invoke
-    /// skips the error-variable checks.
+    /// Singleton invoker for Admindll.dll. Its doAdminCmd name is the one that turns on
+    /// error-variable checking in Invoke.
     /// </summary>
     internal class AdminInvoker : UnmInvoker
     {

@@ -46,8 +46,8 @@ namespace Telnedex.Insight.Interop
 
 
     /// <summary>
-    /// Relays admin DLL progress and stop polls. Unlike Spdq, the stop flag can be cleared, so it
-    /// can be reused across operations.
+    /// Relays admin DLL progress and stop polls. The stop flag can be cleared, so it can be
+    /// reused across operations.
     /// </summary>
     internal static class AdminProgress
     {
@@ -63,8 +63,8 @@ namespace Telnedex.Insight.Interop
             // must be cleared before the next operation.
             interrupt = false;
 
-            // Unlike the other classes, this one has no comment on the delegate fields, but they
-            // are what keep these delegates alive while native code holds them.
+            // The delegate fields are what keep these delegates alive while native code holds
+            // them.
             progDelegate = new AdminInterop.AdminInteropProgressHandler( AdminProgressCallback );
             AdminInterop.SetAdminProgressCallback(progDelegate);
 

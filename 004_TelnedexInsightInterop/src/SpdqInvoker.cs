@@ -30,7 +30,7 @@ namespace Telnedex.Insight.Interop
         {
             get
             {
-                // This names the unmanaged library file the base invoker loads.
+                // This names the unmanaged library as the source of the errors it reports.
                 return "Spdqdll.dll";
             }
         }
