@@ -458,12 +458,12 @@ namespace PrinterPacking {
 			System.Double xSize;
 			System.Double ySize;
 			System.String unitString = "";
-			xSize = PrinterPacking.Module1.u;
-			ySize = PrinterPacking.Module1.v;
+			xSize = PrinterPacking.Module1.cmbSizeX;
+			ySize = PrinterPacking.Module1.cmbSizeY;
 			if ((units != null)) {
 				unitString = units.Units;
-				xSize = units.LengthToDisplayUnits(PrinterPacking.Module1.u);
-				ySize = units.LengthToDisplayUnits(PrinterPacking.Module1.v);
+				xSize = units.LengthToDisplayUnits(PrinterPacking.Module1.cmbSizeX);
+				ySize = units.LengthToDisplayUnits(PrinterPacking.Module1.cmbSizeY);
 			}
 			if ((info == null)) {
 				System.Text.StringBuilder xSizeStr = new System.Text.StringBuilder();
@@ -474,13 +474,13 @@ namespace PrinterPacking {
 				this.ySize.Text = ySizeStr.ToString();
 			}
 			else {
-				PrinterPacking.Module1.u = (info.boundingBox[1, 0] - info.boundingBox[0, 0]);
-				PrinterPacking.Module1.v = (info.boundingBox[1, 1] - info.boundingBox[0, 1]);
-				xSize = PrinterPacking.Module1.u;
-				ySize = PrinterPacking.Module1.v;
+				PrinterPacking.Module1.cmbSizeX = (info.boundingBox[1, 0] - info.boundingBox[0, 0]);
+				PrinterPacking.Module1.cmbSizeY = (info.boundingBox[1, 1] - info.boundingBox[0, 1]);
+				xSize = PrinterPacking.Module1.cmbSizeX;
+				ySize = PrinterPacking.Module1.cmbSizeY;
 				if ((units != null)) {
-					xSize = units.LengthToDisplayUnits(PrinterPacking.Module1.u);
-					ySize = units.LengthToDisplayUnits(PrinterPacking.Module1.v);
+					xSize = units.LengthToDisplayUnits(PrinterPacking.Module1.cmbSizeX);
+					ySize = units.LengthToDisplayUnits(PrinterPacking.Module1.cmbSizeY);
 				}
 				this.xSize.Text = String.Format("{0:F}", xSize);
 				this.ySize.Text = String.Format("{0:F} {1}", ySize, unitString);

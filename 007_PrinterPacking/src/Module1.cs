@@ -13,9 +13,9 @@ namespace PrinterPacking
     /// <summary>
     /// Width (X) and depth (Y), in inches, of the job CmbInfoDlg last showed.
     /// </summary>
-    public static double u;
+    public static double cmbSizeX;
 
-    public static double v;
+    public static double cmbSizeY;
 
     protected Module1()
     {
