@@ -102,8 +102,7 @@ namespace PrinterPacking {
 					return;
 				}
 				System.TimeSpan buildTimeSpan = new System.TimeSpan(0, 0, ((System.Int32)(info.timeEstimate)));
-				System.TimeSpan prePrinting = new System.TimeSpan(0, 0, 30);
-				buildTimeSpan = buildTimeSpan.Add(prePrinting);
+				buildTimeSpan = buildTimeSpan.Add(new System.TimeSpan(0, 0, 30));
 				System.Int32 hours = (((System.Int32)(buildTimeSpan.TotalSeconds)) / 3600);
 				System.String comment = info.comment.ToString();
 				this.lblFileName.Text = info.originalPath;
@@ -111,7 +110,7 @@ namespace PrinterPacking {
 				// The user's text follows the !!!!! marker; a comment without one is shown whole.
 				System.Int32 marker = comment.IndexOf("!!!!!");
 				this.lblComment.Text = ((marker < 0) ? comment : comment.Substring((marker + 5)));
-				this.toolTip1.SetToolTip(this.lblComment, this.lblComment.Text.ToString());
+				this.toolTip1.SetToolTip(this.lblComment, this.lblComment.Text);
 				this.lblTimeEstimate.Text = String.Format("{0:D1}:{1:D2}", hours, buildTimeSpan.Minutes);
 				this.lblSliceHeight.Text = String.Format("{0:F3} {1}", height, ((units != null) ? units.Units : ""));
 				this.lblModelTip.Text = info.partTip.ToString();
@@ -147,12 +146,10 @@ namespace PrinterPacking {
 						System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(thumbItm.width, thumbItm.height, pixelFormat);
 						System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, thumbItm.width, thumbItm.height);
 						System.Drawing.Imaging.BitmapData bmpData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.WriteOnly, bitmap.PixelFormat);
-						System.IntPtr ptr = bmpData.Scan0;
-						System.Byte[] values = thumbItm.bytes;
 						System.Int64 bufferSize = (((System.Int64)(bmpData.Stride)) * bmpData.Height);
-						System.Int32 copyLength = ((System.Int32)(Math.Min(((System.Int64)(values.Length)), bufferSize)));
+						System.Int32 copyLength = ((System.Int32)(Math.Min(bytes.Length, bufferSize)));
 						if ((copyLength > 0)) {
-							System.Runtime.InteropServices.Marshal.Copy(values, 0, ptr, copyLength);
+							System.Runtime.InteropServices.Marshal.Copy(bytes, 0, bmpData.Scan0, copyLength);
 						}
 						bitmap.UnlockBits(bmpData);
 						this.pbThumbnail.Image = bitmap;

@@ -25,8 +25,7 @@ namespace PrinterPacking {
 				// 此呼叫為 Windows Form Designer 的必要項。
 				this.InitializeComponent();
 				// 此處在 InitializeComponent 呼叫之後新增任何建構函式程式碼。
-				System.Drawing.Point buttonP = new System.Drawing.Point(176, 80);
-				System.Drawing.Point buttonLocation = buttonP;
+				System.Drawing.Point buttonLocation = new System.Drawing.Point(176, 80);
 				System.Int32 buttonWid = (this.groupBox1.Location.X - this.bcCancel.Size.Width);
 				buttonLocation.X = (this.groupBox1.Size.Width + buttonWid);
 				this.bcCancel.Location = buttonLocation;
@@ -62,7 +61,7 @@ namespace PrinterPacking {
 		
 		private void DisposeComponents() {
 			if ((this.components != null)) {
-				((System.IDisposable)(this.components)).Dispose();
+				this.components.Dispose();
 			}
 		}
 		
@@ -137,8 +136,7 @@ namespace PrinterPacking {
 		}
 		
 		private void bcOK_Click(System.Object sender, System.EventArgs e) {
-			System.Decimal value = this.numericUpDown1.Value;
-			this._copies = ((System.Int32)(value));
+			this._copies = ((System.Int32)(this.numericUpDown1.Value));
 		}
 	}
 }
