@@ -46,7 +46,7 @@ namespace PrinterPacking
     private double _envelopeHeight = 10.3;    // default values
     private double _envelopeWidth = 10.3;     
     private double _envelopePixel = 300;      // sizing factor, used only for ui
-    private double _hw = (double)1.0;
+    private double _hw = 1.0;
     private float _sizingFactor;
     private bool _updatePackedList = true;
     private bool _firstPaint = true;
@@ -204,7 +204,7 @@ namespace PrinterPacking
       _envelopeHeight = 10.3;
       _envelopeWidth = 10.3;
       _envelopePixel = 300.0;
-      _hw = (double)1.0;
+      _hw = 1.0;
       _updatePackedList = true;
       _firstPaint = true;
       _selectionSource = 0;
@@ -407,13 +407,13 @@ namespace PrinterPacking
       settings.FullHeightSacPart = _fullHeightSacPart;
       settings.TipWipeDates = _tipWipeDates;
 
-      bf.Serialize(fs as Stream, settings);
+      bf.Serialize(fs, settings);
     }
 
     public void RestoreSettings(BinaryFormatter bf, FileStream fs)
     {
       PrinterPackingSettings settings;
-      settings = bf.Deserialize(fs as Stream) as PrinterPackingSettings;
+      settings = bf.Deserialize(fs) as PrinterPackingSettings;
       int lastBuild = settings.LastBuild;
       _autoPrint = settings.PrintOnDownload;
       _useSacPart = settings.UseSacPart;
@@ -1105,11 +1105,11 @@ namespace PrinterPacking
         if(packInfo.PriorVersionCMB) {
           statusBarText.Append(rstr.GetString("PrinterPacking.PriorVersionWarning"));
           commonnet.DuluthStatusBar.SetStatusText(statusBarText.ToString(), 
-                                                  (StatusMsgType)StatusMsgType.error);
+                                                  StatusMsgType.error);
         } else {
           statusBarText.AppendFormat(rstr.GetString("PrinterPacking.AddedCMB"), tempFullPath);
           commonnet.DuluthStatusBar.SetStatusText(statusBarText.ToString(),
-                                                   (StatusMsgType)StatusMsgType.status);
+                                                   StatusMsgType.status);
         }
       }
 
@@ -1294,23 +1294,23 @@ namespace PrinterPacking
 
           if (_pm.PartCount() < 1) {
             // no models on pack window
-            commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.NoModels"), (StatusMsgType)StatusMsgType.error);
+            commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.NoModels"), StatusMsgType.error);
             return true;
           }
           if (_modelerInfo.ModelerState == ModelerState.UpgradingBL) {
             commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CannotDownloadWhileUpgrading"), 
-	                                           (StatusMsgType)StatusMsgType.error);
+	                                           StatusMsgType.error);
             return true;
           }
 
           if (_modelerInfo.ModelerState == ModelerState.Disconnected) {
             // no contact with the printer
-            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterDisconnected"), (StatusMsgType)StatusMsgType.error);
+            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterDisconnected"), StatusMsgType.error);
             return true;
           }
           if (_modelerInfo.ModelerState == ModelerState.ConfigurationError) {
             // no model material was read
-            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("InvalidConfiguration"), (StatusMsgType)StatusMsgType.error);
+            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("InvalidConfiguration"), StatusMsgType.error);
             return true;
           }
 
@@ -1320,7 +1320,7 @@ namespace PrinterPacking
             rndOptions = _rndOptions;
             if (rndOptions != null && !rndOptions.AllowOverlapDownload) {
               redrawPack();
-              commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterPacking.OverlappingCMBsStatus"), (StatusMsgType)StatusMsgType.error);
+              commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterPacking.OverlappingCMBsStatus"), StatusMsgType.error);
               // display message box
               MessageBox.Show(rp.GetString("PrinterPacking.OverlappingCMBsText"),
                                 rp.GetString("PrinterPacking.OverlappingCMBsTitle"),
@@ -1333,7 +1333,7 @@ namespace PrinterPacking
           packInfo = _pm.isPackMaterialOK();
           if (packInfo.PackStatus != PackErrorCode.none) {
             commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.ModelMatlNotAvailable"),
-                                                    (StatusMsgType)StatusMsgType.error);
+                                                    StatusMsgType.error);
             StringWriter err = new StringWriter();
             string title = rp.GetString("PrinterPacking.CannotDownload");
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlNotAvailable"));
@@ -1378,16 +1378,16 @@ namespace PrinterPacking
                 _pm.resetListPck();
 
               if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
-                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceledShort"), (StatusMsgType)StatusMsgType.status);
+                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceledShort"), StatusMsgType.status);
                 return true;
               } else if (error == PackErrorCode.fileModifiedTime) {
                 packInfo = new PackCompatInfo();
                 packInfo.PackStatus = PackErrorCode.fileModifiedTime;
                 reportPackErrors(packInfo);
-                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), (StatusMsgType)StatusMsgType.error);
+                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), StatusMsgType.error);
                 return true;
               } else if (error != PackErrorCode.none) {
-                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), (StatusMsgType)StatusMsgType.error);
+                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), StatusMsgType.error);
                 return true;
               }
             } else
@@ -1403,7 +1403,7 @@ namespace PrinterPacking
               packInfo = _pm.envelopeCheck(cmbSchedule);
               if (packInfo.PackStatus != PackErrorCode.none) {
                 commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CMBNotFitTitle"),
-                                                        (StatusMsgType)StatusMsgType.error);
+                                                        StatusMsgType.error);
                 return false;
               }
               raise_AddToScheduleEvent(packJobName);
@@ -1413,7 +1413,7 @@ namespace PrinterPacking
               packInfo = _pm.sendToModeler(true, packJobName, _modelerInfo.ModelerIP);
               if (packInfo.PackStatus == PackErrorCode.none) {
                 commonnet.DuluthStatusBar.SetStatusText(String.Format(rp.GetString("PrinterPacking.DownloadCMBName"), tbPackName.Text), 
-                                                       (StatusMsgType)StatusMsgType.status);
+                                                       StatusMsgType.status);
               }
             }
 
@@ -1430,7 +1430,7 @@ namespace PrinterPacking
           {
             StringBuilder msg = new StringBuilder();
             msg.Append(rstr.GetString("DownloadCanceled"));
-            commonnet.DuluthStatusBar.SetStatusText(msg.ToString(), (StatusMsgType)StatusMsgType.status);
+            commonnet.DuluthStatusBar.SetStatusText(msg.ToString(), StatusMsgType.status);
 
             _pm.resetListPck();
           }
@@ -1624,13 +1624,13 @@ namespace PrinterPacking
           double desiredHeight = ht_remain - ht_chars;
           scalingFactor = (float)(desiredHeight / captureSize.Height);
 
-          marginTopText = (int)(double)sz.Height;
+          marginTopText = (int)sz.Height;
         }
       }
 
       captureRect = new Rectangle(marginTopImage, marginTopText,
-                                System.Convert.ToInt32((float)captureSize.Width * scalingFactor),
-                                System.Convert.ToInt32((float)captureSize.Height * scalingFactor));
+                                System.Convert.ToInt32(captureSize.Width * scalingFactor),
+                                System.Convert.ToInt32(captureSize.Height * scalingFactor));
 
       e.Graphics.DrawImage(printImage, captureRect);
 
@@ -1908,8 +1908,8 @@ namespace PrinterPacking
       }
 
       // calculate scaling factor
-      double widthRatio = ((float)packPanel.Width - 5.0) / _envelopeWidth;
-      double heightRatio = ((float)packPanel.Height - 5.0) / _envelopeHeight;
+      double widthRatio = (packPanel.Width - 5.0) / _envelopeWidth;
+      double heightRatio = (packPanel.Height - 5.0) / _envelopeHeight;
       float _sizingFactorLocal = (float)Math.Min(widthRatio, heightRatio);
       _sizingFactor = _sizingFactorLocal;
 
@@ -1935,7 +1935,7 @@ namespace PrinterPacking
         else if (Module1.isModelerPNotHClassChar(modelerType))
           cell = 2.075f;
         else
-          cell = (float)1.00;
+          cell = 1.00f;
         packingGridControl1.setCell(cell, (float)(_hw * _envelopePixel));
         drawSensorLocation(modelerType);
         if (modelerType.Equals("lffs")) {
@@ -2093,7 +2093,7 @@ namespace PrinterPacking
         // The sacrificial part cannot be copied.
         if (_pm._cmbList[lvPackList.SelectedIndices[0]].sacrificePart == true) {
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneModelToCopy"), 
-                                                 (StatusMsgType)StatusMsgType.error);
+                                                 StatusMsgType.error);
         } else {
           CopyDialog copyDialog = new CopyDialog();
           if (copyDialog.ShowDialog() == DialogResult.OK) {
@@ -2109,7 +2109,7 @@ namespace PrinterPacking
         }
       } else {
         commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneModelToCopy"), 
-                                               (StatusMsgType)StatusMsgType.error);
+                                               StatusMsgType.error);
       }
     }
 
@@ -2157,7 +2157,7 @@ namespace PrinterPacking
 
       } else {
         commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneModelToCopy"), 
-                                               (StatusMsgType)StatusMsgType.error);
+                                               StatusMsgType.error);
       }
     }
 
@@ -2325,7 +2325,7 @@ namespace PrinterPacking
         if(rndOptions != null && !rndOptions.AllowOverlapDownload){
           redrawPack();
           selectGridNode();
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), StatusMsgType.error);
           // display message box
           MessageBox.Show(rstr.GetString("PrinterPacking.OverlapCMBMessage"),
                             rstr.GetString("PrinterPacking.OverlapCMBTitle"),
@@ -2394,9 +2394,9 @@ namespace PrinterPacking
         error = SaveAndUpdatePack(cmbPath, buildCmbComment(), false, excludeSacTower);
 
         if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceled"), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceled"), StatusMsgType.status);
         } else if (error == PackErrorCode.none) {
-          commonnet.DuluthStatusBar.SetStatusText(String.Format(rstr.GetString("PrinterPacking.MergedPackedCMBs"), cmbPath), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(String.Format(rstr.GetString("PrinterPacking.MergedPackedCMBs"), cmbPath), StatusMsgType.status);
 
           // Call envelopeCheck to force job to fit, early on, if the .cmb is copied manually
 		  CmbInfo cmbSchedule = new PackMethods.CmbInfo(cmbPath, false, -1);
@@ -2412,7 +2412,7 @@ namespace PrinterPacking
             packInfo.PackStatus = PackErrorCode.fileModifiedTime;
             reportPackErrors(packInfo);
         } else {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), StatusMsgType.error);
         }
         // change displayed file
         if (saveFileDialog1.FileName.Length > 1)
@@ -2472,9 +2472,9 @@ namespace PrinterPacking
       if (selectedParts != 1) {
 
         if (selectedParts < 1) { // no part selected default to nothing ....
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), StatusMsgType.error);
         } else {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), StatusMsgType.error);
         }
       } else {
 
@@ -2485,7 +2485,7 @@ namespace PrinterPacking
 
         // rotate model through packmethods
         if (!_pm.doRotateModel(includeSub, _rotateDegree)) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotFitRotate"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotFitRotate"), StatusMsgType.error);
         } else {
 
           // refresh pattern as it was rotated
@@ -2768,7 +2768,7 @@ namespace PrinterPacking
       }
 
       if (dlg.ShowDialog() == DialogResult.Cancel) {
-        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.PackOptionsChangeCancel"), (StatusMsgType)StatusMsgType.status);
+        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.PackOptionsChangeCancel"), StatusMsgType.status);
       } else {
 
         // The new gutter is sent to the engine before the pack is redrawn. The dialog has one
@@ -2839,7 +2839,7 @@ namespace PrinterPacking
           redrawPack();
           selectGridNode();
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), 
-                                                  (StatusMsgType)StatusMsgType.error);
+                                                  StatusMsgType.error);
           // display message box
          MessageBox.Show(rstr.GetString("PrinterPacking.OverlapCMBMessage"),
                           rstr.GetString("PrinterPacking.OverlapCMBTitle"),
@@ -2865,11 +2865,11 @@ namespace PrinterPacking
         PackErrorCode error = SaveAndUpdatePack(tmpCmbName.ToString(), "estimateOnly", true, false);
 
         if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateCanceled"), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateCanceled"), StatusMsgType.status);
         } else if (error == PackErrorCode.none) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateComplete"), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateComplete"), StatusMsgType.status);
         } else {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateFailed"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateFailed"), StatusMsgType.error);
         }
         }finally{
         ButtonPanel.ButtonPanelControl._buttons.cancel_Enable(false);
@@ -2994,7 +2994,7 @@ namespace PrinterPacking
         // When the name has to be altered, the user is told through the status bar. The altered
         // name is still returned.
         if (commonnet.ValidateFileName.GetValidName(nameWithPathPortion) == CmbFileNameValid.makeValid) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.TruncatedName"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.TruncatedName"), StatusMsgType.error);
         }
       } finally {
         _packNameFromProgram = false;
@@ -3284,7 +3284,7 @@ namespace PrinterPacking
         // build axes. On horizontal-class machines the displacement is forced to zero, so a drag
         // never moves a job there.
         displaceLocY = (float)(displace.X / _sizingFactor);     // displayLoc in CMB coords
-        displaceLocX = (float)((float)-displace.Y / _sizingFactor);  // displayLoc in CMB coords
+        displaceLocX = (float)(-displace.Y / _sizingFactor);  // displayLoc in CMB coords
       }
 
 
@@ -3460,7 +3460,7 @@ namespace PrinterPacking
       // When auto-packing fails, the stored boxes are rebuilt from where the grid currently shows
       // each job.
       if (!_pm.autoPackJob()) {
-        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotRepack"), (StatusMsgType)StatusMsgType.error);
+        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotRepack"), StatusMsgType.error);
         updateCmbBBoxes();
       }
       _pm.Shift = true;     // enable automatic centering for packing methods
@@ -3497,7 +3497,7 @@ namespace PrinterPacking
 
       if (numCopies == 0) {
         packMsg.Append(rstr.GetString("PrinterPacking.CouldNotAddCopy"));
-        commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), (StatusMsgType)StatusMsgType.error);
+        commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), StatusMsgType.error);
       } else {
         if (numCopies < copiesRequested) {
           string packStr;
@@ -3507,7 +3507,7 @@ namespace PrinterPacking
             packStr = rstr.GetString("PrinterPacking.NotAllCopiesAddedToPack");
           }
           packMsg.AppendFormat(packStr, numCopies);
-          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), StatusMsgType.error);
         } else {
           string packStr;
           if (numCopies == 1) {
@@ -3516,7 +3516,7 @@ namespace PrinterPacking
             packStr = rstr.GetString("PrinterPacking.CopiesAddedToPack");
           }
           packMsg.AppendFormat(packStr, numCopies);
-          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), StatusMsgType.status);
         }
       }
     }
