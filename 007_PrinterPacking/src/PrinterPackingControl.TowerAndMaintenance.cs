@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using CmbInfo = PackMethods.CmbInfo;
@@ -27,7 +26,7 @@ namespace PrinterPacking
     /// recalcHeight the tower keeps the height it was last built to, counted in the first job's
     /// layers. A tower already in the pack is not counted.
     /// </summary>
-    private int FindMaxChangeLevel([MarshalAs(UnmanagedType.U1)] bool recalcHeight)
+    private int FindMaxChangeLevel(bool recalcHeight)
     {
       List<int> tops = new List<int>();
       foreach (CmbInfo cmb in _pm._cmbList) {

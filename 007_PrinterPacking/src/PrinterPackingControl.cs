@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
-using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using StatusMsgType = commonnet.StatusMsgType;
 using PackErrorCode = PackMethods.PackErrorCode;
@@ -40,7 +39,7 @@ namespace PrinterPacking
 
     delegate void ModelerTypeChangeHandlerDelegate(object subj, object owner);
     delegate void UpdateEnvelopeSizeDelegate();
-    delegate void resetPackWindowDelegate([MarshalAs(UnmanagedType.U1)]bool initial);
+    delegate void resetPackWindowDelegate(bool initial);
     private double _gutterX = 0.25;
     private double _gutterY = 0.25;
     private double _envelopeHeight = 10.3;    // default values
@@ -302,7 +301,7 @@ namespace PrinterPacking
       }
     }
 
-    public PackErrorCode doAddSacrificeCMB([MarshalAs(UnmanagedType.U1)]bool recalcHeight) {
+    public PackErrorCode doAddSacrificeCMB(bool recalcHeight) {
       StringBuilder outLine = new StringBuilder(200);
       CmbInfo pcmb;
       int useLayers;
@@ -917,7 +916,7 @@ namespace PrinterPacking
       set { _CMBmergeOrdersByMode = value; }
     }
     #endregion
-    public void set_allowDrop([MarshalAs(UnmanagedType.U1)] bool allowGoDrop)
+    public void set_allowDrop(bool allowGoDrop)
     {
       packingGridControl1.allowDrop = allowGoDrop;
     }
@@ -946,7 +945,7 @@ namespace PrinterPacking
     /// The temp files are deleted before base disposal, and the finally block makes sure base
     /// disposal still runs if deletion throws.
     /// </summary>
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected override void Dispose(bool disposing)
 
   {
     if (disposing)
@@ -1810,7 +1809,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    ghost pack buttons. occurs when no parts are in the packing window
     //////////////////////////////////////////////////////////////////////
-    private void ghostPackButtons([MarshalAs(UnmanagedType.U1)]bool doGhost)
+    private void ghostPackButtons(bool doGhost)
     {
       if (doGhost == true) {
         bcCopyModel.Enabled = false;
@@ -1857,7 +1856,7 @@ namespace PrinterPacking
     //    Reset the packing window: the grid is rescaled, the pack comment
     //    is cleared and the pack buttons are ghosted.
     //////////////////////////////////////////////////////////////////////
-    public void resetPackWindow([MarshalAs(UnmanagedType.U1)]bool initial)
+    public void resetPackWindow(bool initial)
     {
       // "kona" is the type used before any modeler is known, during initial setup.
       string modelerType = "kona";
@@ -1893,7 +1892,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    resize and init packing window
     //////////////////////////////////////////////////////////////////////
-    public void rescalePackWindow([MarshalAs(UnmanagedType.U1)]bool initial) {
+    public void rescalePackWindow(bool initial) {
       string modelerType = "kona";
 
       // no need to handle packing operations when widget size is 0
@@ -1974,7 +1973,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    remove multiple models specified by user
     //////////////////////////////////////////////////////////////////////
-    private void removeModels(List<ListViewItem> removeList, [MarshalAs(UnmanagedType.U1)]bool sacOnly)
+    private void removeModels(List<ListViewItem> removeList, bool sacOnly)
     {
       ListViewItem lvitem;
       bool anyDeleted = false;
@@ -2161,7 +2160,7 @@ namespace PrinterPacking
       }
     }
 
-    private int CreateCopies(CmbInfo cmbinfo, int copies, [MarshalAs(UnmanagedType.U1)] bool countOriginal, ref PackCompatInfo packCompat)
+    private int CreateCopies(CmbInfo cmbinfo, int copies, bool countOriginal, ref PackCompatInfo packCompat)
     {
       int i;
       CmbInfo lcmbinfo;
@@ -2205,9 +2204,8 @@ namespace PrinterPacking
     }
 
     private enum OverlapAction {AddCmb, CopyCmb};
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool OverlapPackQuery(OverlapAction action, int cmbsFit, Int32 additional,
-                                 [MarshalAs(UnmanagedType.U1)] bool countOriginal)
+                                 bool countOriginal)
     { 
       // A non-negative result from partsOverlap means overlap exists, and then this returns true
       // with no prompt. The dialog is only shown when no overlap index is reported.
@@ -2278,7 +2276,6 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    show save window and prompt to save file
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool PromptForCmbFileName(string dlgTitle, ref string cmbPath)
     {
       saveFileDialog1.Title = dlgTitle;
@@ -2426,7 +2423,7 @@ namespace PrinterPacking
       }
     }
 
-    private PackErrorCode SaveAndUpdatePack(string sPackFile, string sCmbComment, [MarshalAs(UnmanagedType.U1)] bool estimateOnly, [MarshalAs(UnmanagedType.U1)] bool excludeSacTower)
+    private PackErrorCode SaveAndUpdatePack(string sPackFile, string sCmbComment, bool estimateOnly, bool excludeSacTower)
     {
       PackErrorCode error;
       //  Now get the up-to-date buildTimeEstFactor settings ...
@@ -2457,7 +2454,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    rotate model with bounding box checks
     //////////////////////////////////////////////////////////////////////
-    private void RotateModel([MarshalAs(UnmanagedType.U1)]bool ccw)
+    private void RotateModel(bool ccw)
     {
       double _rotateDegree = (double)ncRotateDegrees.Value;
       if (!ccw)
@@ -2539,7 +2536,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    set packname textbox
     //////////////////////////////////////////////////////////////////////
-    private void setPackNameText(string fullPath, [MarshalAs(UnmanagedType.U1)] bool addPackPrefix)
+    private void setPackNameText(string fullPath, bool addPackPrefix)
     {
       const bool PACK_PREFIX = true;
       const string PACK_PREFIX_TRAIL = "Pack_";
@@ -2626,7 +2623,6 @@ namespace PrinterPacking
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool isPackCompatible()
     {
       bool ret = true;
@@ -2881,7 +2877,6 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    check if CMB is already packed
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool isPartPacked(string cmbPath)
     {
       return _pm.isPartPacked(cmbPath);
@@ -2890,7 +2885,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    add or strip the compressed cmb extension
     //////////////////////////////////////////////////////////////////////
-    private string GetZipCMBExtension([MarshalAs(UnmanagedType.U1)]bool zipflag, string filename)
+    private string GetZipCMBExtension(bool zipflag, string filename)
     {
       string fileExtName = filename;
 
@@ -3418,7 +3413,6 @@ namespace PrinterPacking
     //    By comparing _initialUserComment and cmbComment.Text.ToString(),
     //    we can decide when to update the filecomment with _prgCmbComment
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool userCommentChanged()
     {
       bool ret = false;
@@ -3524,7 +3518,6 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    ask whether a prior version cmb is to be excluded
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool ExcludePriorVersionCmb(string cmbSWVersion)
     {
       bool ret = false;
@@ -3553,7 +3546,6 @@ namespace PrinterPacking
 
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool ProcessAccelKey(ref Message msg, Keys key)
     {
       bool accelFlag = false;
@@ -3588,7 +3580,6 @@ namespace PrinterPacking
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool pvtValidPNString(string pnString)
     {
       bool ret = true;
