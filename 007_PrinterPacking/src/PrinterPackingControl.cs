@@ -3041,26 +3041,23 @@ namespace PrinterPacking
           unittype = rstr.GetString("UnitStringMm");
         }
 
-          // The switch runs on the status code minus one and every case label subtracts one as
-          // well, so the offset cancels out and each case still matches its own PackErrorCode. A
-          // new case must follow the same "- 1" pattern, or it will match the wrong code.
-          switch ((int)packInfo.PackStatus - 1) {
-          case (int)(PackErrorCode.missingFile) - 1:
+          switch (packInfo.PackStatus) {
+          case PackErrorCode.missingFile:
             err.WriteLine(rstr.GetString("PrinterPacking.MissingCMB"));
             break;
-          case (int)(PackErrorCode.missingPrinterSw) - 1:
+          case PackErrorCode.missingPrinterSw:
             err.WriteLine(rp.GetString("PrinterPacking.TypeIncompatible"));
             err.WriteLine();
             err.WriteLine(rp.GetString("PrinterPacking.PrinterType"), ModelServerTypes.Modeler.DisplayTypeFromInternalMType(packInfo.ModelerPrereq));
             err.WriteLine(rp.GetString("PrinterPacking.PrinterTypeCMB"), ModelServerTypes.Modeler.DisplayTypeFromInternalMType(packInfo.CMBActual));
             break;
-          case (int)(PackErrorCode.materialIncompatible) - 1:
+          case PackErrorCode.materialIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlNotAvailable"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlSystem"), packInfo.ModelerPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.incompatibleLayer) - 1:
+          case PackErrorCode.incompatibleLayer:
             // A printer type that refuses the job's layer height names no height of its own.
             double prereq;
             bool prereqKnown = double.TryParse(packInfo.CMBPrereq, NumberStyles.Float, CultureInfo.InvariantCulture, out prereq);
@@ -3075,31 +3072,31 @@ namespace PrinterPacking
               err.WriteLine(rstr.GetString("PrinterPacking.LayerCMB"), calactual.ToString("f3"), unittype);
             }
             break;
-          case (int)(PackErrorCode.modelMaterialIncompatible) - 1:
+          case PackErrorCode.modelMaterialIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlNotCompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.supportMaterialIncompatible) - 1:
+          case PackErrorCode.supportMaterialIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.SupportMatIncompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.SupportMatlPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.SupportMatlCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.modelTipIncompatible) - 1:
+          case PackErrorCode.modelTipIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.PartTipIncompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.PartTipPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.PartTipCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.supportTipIncompatible) - 1:
+          case PackErrorCode.supportTipIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.SupportTipIncompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.SupportTipPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.SupportTipCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.buildModeIncompatible) - 1:
+          case PackErrorCode.buildModeIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.BuildModeIncompatible"));
             err.WriteLine();
             string prereqMode = mapBuildModeToDisplayString(packInfo.CMBPrereq);
@@ -3107,8 +3104,8 @@ namespace PrinterPacking
             string curMode = mapBuildModeToDisplayString(packInfo.CMBActual);
             err.WriteLine(rstr.GetString("PrinterPacking.BuildModeCMB"), curMode);
             break;
-          case (int)(PackErrorCode.excessOverlap) - 1:
-          case (int)(PackErrorCode.cmbTooSmall) - 1:
+          case PackErrorCode.excessOverlap:
+          case PackErrorCode.cmbTooSmall:
             err.WriteLine(rstr.GetString("PrinterPacking.CMBNotFitTitle"));
             err.WriteLine();
             if (packInfo.CMBMismatch) {
@@ -3129,22 +3126,22 @@ namespace PrinterPacking
               // simple overlap, handled before here for this case
             }
             break;
-          case (int)(PackErrorCode.priorVersionCMB) - 1:
+          case PackErrorCode.priorVersionCMB:
             err.WriteLine(rstr.GetString("PrinterPacking.PriorVersionMsg"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.printerConnectionError) - 1:
+          case PackErrorCode.printerConnectionError:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rp.GetString("PrinterPacking.UnableToConnectMsg"));
             break;
-          case (int)(PackErrorCode.printerDownloadFailure) - 1:
+          case PackErrorCode.printerDownloadFailure:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rp.GetString("PrinterPacking.PrintDownloadFailed"));
             break;
-          case (int)(PackErrorCode.outsideEnvelope) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeX) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeY) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeXPositive) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeYPositive) - 1:
+          case PackErrorCode.outsideEnvelope:
+          case PackErrorCode.outsideEnvelopeX:
+          case PackErrorCode.outsideEnvelopeY:
+          case PackErrorCode.outsideEnvelopeXPositive:
+          case PackErrorCode.outsideEnvelopeYPositive:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rp.GetString("PrinterPacking.CMBOutsideEnvelope"));
             if (packInfo.CMBMismatch) {
@@ -3178,22 +3175,22 @@ namespace PrinterPacking
               }
             }
             break;
-          case (int)(PackErrorCode.cancelled) - 1:
+          case PackErrorCode.cancelled:
             title = rp.GetString("PrinterPacking.PrintCanceledTitle");
             err.WriteLine(rp.GetString("PrinterPacking.PrintCanceledMsg"));
             break;
-          case (int)(PackErrorCode.cmbPathNotSet) - 1:
+          case PackErrorCode.cmbPathNotSet:
             break;
-          case (int)(PackErrorCode.maxCount) - 1:
+          case PackErrorCode.maxCount:
             err.WriteLine(rstr.GetString("PrinterPacking.MaxCountLimit"), packInfo.ModelerPrereq);
             break;
-          case (int)(PackErrorCode.incompatibleCmbVersion) - 1:
+          case PackErrorCode.incompatibleCmbVersion:
             err.WriteLine(rstr.GetString("PrinterPacking.IncompatibleCMBVersion"));
             break;
-          case (int)(PackErrorCode.cmbNotValid) - 1:
+          case PackErrorCode.cmbNotValid:
             err.WriteLine(rstr.GetString("PrinterPacking.ReadCMBFailed"));
             break;
-          case (int)(PackErrorCode.fileModifiedTime) - 1:
+          case PackErrorCode.fileModifiedTime:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rstr.GetString("PrinterPacking.FileTimeModification"));
             break;
