@@ -996,9 +996,8 @@ namespace PrinterPacking
       // Automatic centring is turned back on, and overlap downloads are denied again for the new
       // empty pack.
       _pm.Shift = true;    // enable automatic centering for packing methods
-      RandDOptions rndOptions = _rndOptions;
-      if (rndOptions != null) {
-        rndOptions.SetAllowOverlapDownload(this, false);    // by default, not allowed to download overlapping models
+      if (_rndOptions != null) {
+        _rndOptions.SetAllowOverlapDownload(this, false);    // by default, not allowed to download overlapping models
       }
 
       // _modelerInfo is used without a null check. ClearPack assumes subjects have already been
@@ -1028,7 +1027,7 @@ namespace PrinterPacking
     {
       string cmbName;
       string cmbPath;
-      string cmbExt, zipPre;
+      string cmbExt;
       string tempFullPath; 
       int lpartID=partID;
       PackCompatInfo packInfo;
@@ -1068,8 +1067,7 @@ namespace PrinterPacking
       else
         cmbPath = Path.GetFileNameWithoutExtension(cmbname);
       cmbExt = Path.GetExtension(cmbname).ToLower();
-      zipPre = ".gz";
-      if (cmbExt.Equals(zipPre)) {
+      if (cmbExt.Equals(".gz")) {
         cmbExt = ".cmb.gz";
       }
 
@@ -1284,7 +1282,6 @@ namespace PrinterPacking
           PointF cmbLocation = new PointF();
           PackCompatInfo packInfo;
           PointF gridLocation;
-          RandDOptions rndOptions;
 
           // one model locator to see if packing is open or not since locator
           // will return -1 if 1st part is not on the grid ...
@@ -1316,8 +1313,7 @@ namespace PrinterPacking
           // An overlap blocks the download only when the options object exists and overlap is not
           // allowed. If the options are absent, download goes ahead.
           if (OverlapAllWithWaitCursor() >= 0) {		// overlap exists, run the overlap check
-            rndOptions = _rndOptions;
-            if (rndOptions != null && !rndOptions.AllowOverlapDownload) {
+            if (_rndOptions != null && !_rndOptions.AllowOverlapDownload) {
               redrawPack();
               commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterPacking.OverlappingCMBsStatus"), StatusMsgType.error);
               // display message box
@@ -1503,8 +1499,7 @@ namespace PrinterPacking
         parent.WindowState = FormWindowState.Normal;
       }
       aHandle = Module1.GetForegroundWindow();
-      IntPtr handle=parent.Handle;
-      if (aHandle != handle) {
+      if (aHandle != parent.Handle) {
         Module1.SetActiveWindow(parent.Handle);
         Module1.SwitchToThisWindow(parent.Handle, true);
       }
@@ -1688,8 +1683,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (printerType.Equals("dorado1")) {
             PointF sensor = new PointF(5.2f, 8.7f);
             PointF sensor2 = new PointF(1, 7.35f);
@@ -1697,8 +1691,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (printerType.Equals("dorado2")) {
             PointF sensor = new PointF(5.2f, 8.7f);
             PointF sensor2 = new PointF(1, 7.35f);
@@ -1706,8 +1699,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (printerType.Equals("dorado3")) {
             PointF sensor = new PointF(5.2f, 8.7f);
             PointF sensor2 = new PointF(1, 7.35f);
@@ -1715,8 +1707,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (Module1.isModelerHClassChar(printerType)) {
             var h1 = new PointF(2.4f, 8.05f);
             var h2 = new PointF(8.1f, 8.05f);
@@ -1724,24 +1715,21 @@ namespace PrinterPacking
             var hInactive1 = new PointF(1.0f, 2.85f);
             var hInactive2 = new PointF(10.0f, 2.85f);
 
-            var locs = new PointF[] { h1, h2, hInactive1, hInactive2 };
-            sensorLocation = locs;
+            sensorLocation = new PointF[] { h1, h2, hInactive1, hInactive2 };
           } else if (Module1.isModelerPNotHClassChar(printerType)) {
             var p1 = new PointF(1.8445f, 7.1695f);
             var p2 = new PointF(7.8445f, 7.1695f);
             var p3 = new PointF(1.8445f, 4.6695f);
             var p4 = new PointF(7.8445f, 4.6695f);
 
-            var locs = new PointF[] { p1, p2, p3, p4 };
-            sensorLocation = locs;
+            sensorLocation = new PointF[] { p1, p2, p3, p4 };
           } else {
             // no sensor location
             packingGridControl1.clearTouchPoints();
             return;
           }
         } else {
-          PointF[] loc = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
-          sensorLocation = loc;
+          sensorLocation = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
         }
       } else {
         loc0 = hana1;
@@ -1751,8 +1739,7 @@ namespace PrinterPacking
         loc4 = hana5;
         loc5 = hana6;
     
-        PointF[] loc = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
-        sensorLocation = loc;
+        sensorLocation = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
       }
       packingGridControl1.drawSensorLocation(sensorLocation);
     }
@@ -1900,9 +1887,8 @@ namespace PrinterPacking
         return;
 
       if (!initial) {
-        ModelerInfo modinfo = _modelerInfo;
-        if (modinfo != null) {
-          modelerType = modinfo.ModelerType;
+        if (_modelerInfo != null) {
+          modelerType = _modelerInfo.ModelerType;
         }
       }
 
@@ -2192,9 +2178,8 @@ namespace PrinterPacking
         }
         else
         {
-          int key=index++;
           string label = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(lcmbinfo.originalPath));
-          addModelToGui(key, label, true);
+          addModelToGui(index++, label, true);
         }
       }
       // Restrictions are always left lifted on exit. Callers that want restricted packing set
@@ -2318,8 +2303,7 @@ namespace PrinterPacking
       int overlapIndex = OverlapAllWithWaitCursor();
       commonnet.DuluthStatusBar.ClearAll();
       if(overlapIndex >= 0){		// overlap exists, run the overlap check
-        RandDOptions rndOptions = _rndOptions;
-        if(rndOptions != null && !rndOptions.AllowOverlapDownload){
+        if(_rndOptions != null && !_rndOptions.AllowOverlapDownload){
           redrawPack();
           selectGridNode();
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), StatusMsgType.error);
@@ -2527,10 +2511,8 @@ namespace PrinterPacking
       partVol = _displayUnits.VolumeToDisplayUnits(_pm.CumulativePartVolume);
       supportVol = _displayUnits.VolumeToDisplayUnits(_pm.CumulativeSupportVolume);
       units = _displayUnits.CubicVolumeUnits;
-      double tv = partVol;
-      lbPartVolume.Text = String.Format("{0} {1}", tv.ToString("N2"), units);
-      tv = supportVol;
-      lbSupportVolume.Text = String.Format("{0} {1}", tv.ToString("N2"), units);
+      lbPartVolume.Text = String.Format("{0} {1}", partVol.ToString("N2"), units);
+      lbSupportVolume.Text = String.Format("{0} {1}", supportVol.ToString("N2"), units);
     }
 
     //////////////////////////////////////////////////////////////////////
@@ -2756,9 +2738,8 @@ namespace PrinterPacking
       dlg.IncludeSacPart = _useSacPart;
       dlg.FullHeightSacPart = _fullHeightSacPart;
 
-      RandDOptions rndOptions = _rndOptions;
-      if (rndOptions != null) {
-        dlg.AllowOverlapDownload = rndOptions.AllowOverlapDownload;
+      if (_rndOptions != null) {
+        dlg.AllowOverlapDownload = _rndOptions.AllowOverlapDownload;
       } else {
         dlg.AllowOverlapDownload = false;
       }
@@ -2830,8 +2811,7 @@ namespace PrinterPacking
       commonnet.DuluthStatusBar.ClearAll();
 
       if (OverlapAllWithWaitCursor() >= 0) {    // overlap exists, run the overlap check
-        RandDOptions rndOptions = _rndOptions;
-        if (rndOptions != null && !rndOptions.AllowOverlapDownload) {
+        if (_rndOptions != null && !_rndOptions.AllowOverlapDownload) {
           redrawPack();
           selectGridNode();
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), 
@@ -2950,9 +2930,8 @@ namespace PrinterPacking
         envelopeYRes = double.Parse(cmdparms[1], CultureInfo.InvariantCulture);
         envelopeXRes = _displayUnits.LengthToDisplayUnits(envelopeXRes);
         envelopeYRes = _displayUnits.LengthToDisplayUnits(envelopeYRes);
-        DisplayUnits unit = _displayUnits;
-        if (unit != null) {
-          if (unit.Units.Equals("inches")) {
+        if (_displayUnits != null) {
+          if (_displayUnits.Units.Equals("inches")) {
             unitsvalue = rstr.GetString("UnitStringIn");
           } else {
             unitsvalue = rstr.GetString("UnitStringMm");
@@ -3065,10 +3044,10 @@ namespace PrinterPacking
             err.WriteLine(rstr.GetString("PrinterPacking.LayerIncompatible"));
             err.WriteLine();
             {
-              double preRequ = _displayUnits.LengthToDisplayUnits(prereq);;
+              double preRequ = _displayUnits.LengthToDisplayUnits(prereq);
               if (prereqKnown)
                 err.WriteLine(rstr.GetString("PrinterPacking.LayerPack"), preRequ.ToString("f3"), unittype);
-              double calactual = _displayUnits.LengthToDisplayUnits(cmbActual);;
+              double calactual = _displayUnits.LengthToDisplayUnits(cmbActual);
               err.WriteLine(rstr.GetString("PrinterPacking.LayerCMB"), calactual.ToString("f3"), unittype);
             }
             break;
@@ -3109,18 +3088,12 @@ namespace PrinterPacking
             err.WriteLine(rstr.GetString("PrinterPacking.CMBNotFitTitle"));
             err.WriteLine();
             if (packInfo.CMBMismatch) {
-              double calXval = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
+              double calX = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
               err.Write(rstr.GetString("PrinterPacking.CMBSizeTitle"));
-              {
-                double calX = calXval;
-                err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
-                err.Write("   ");
-              }
-              double calYval = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
-              {
-                double calY = calYval;
-                err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
-              }
+              err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
+              err.Write("   ");
+              double calY = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
+              err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
             } else {
               // this case not mismatch and excessOverlap
               // simple overlap, handled before here for this case
@@ -3147,31 +3120,19 @@ namespace PrinterPacking
             if (packInfo.CMBMismatch) {
               err.WriteLine();
               if (packInfo.PackStatus == PackErrorCode.outsideEnvelope) {
-                double calXval = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
+                double calX = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
                 err.Write(rstr.GetString("PrinterPacking.CMBSizeTitle"));
-                {
-                  double calX = calXval;
-                  err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
-                  err.Write("   ");
-                }
-                double calYval = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
-                {
-                  double calY = calYval;
-                  err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
-                }
+                err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
+                err.Write("   ");
+                double calY = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
+                err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
               } else if (packInfo.PackStatus == PackErrorCode.outsideEnvelopeX ||
                           packInfo.PackStatus == PackErrorCode.outsideEnvelopeXPositive) {
-                double calXval = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
-                {
-                  double calX = calXval;
-                  err.Write(rp.GetString("PrinterPacking.CMBXOutsideOfEnvelope"), calX.ToString("f3"), _displayUnits.Units);
-                }
+                double calX = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
+                err.Write(rp.GetString("PrinterPacking.CMBXOutsideOfEnvelope"), calX.ToString("f3"), _displayUnits.Units);
               } else if (packInfo.PackStatus == PackErrorCode.outsideEnvelopeY || packInfo.PackStatus == PackErrorCode.outsideEnvelopeYPositive) {
-                double calYval = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
-                {
-                  double calY = calYval;
-                  err.Write(rp.GetString("PrinterPacking.CMBYOutsideOfEnvelope"), calY.ToString("f3"), _displayUnits.Units);
-                }
+                double calY = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
+                err.Write(rp.GetString("PrinterPacking.CMBYOutsideOfEnvelope"), calY.ToString("f3"), _displayUnits.Units);
               }
             }
             break;
@@ -3548,8 +3509,7 @@ namespace PrinterPacking
       bool accelFlag = false;
       // Delete is left to text and grid widgets when one of them has focus. Otherwise it removes
       // the selected jobs.
-      int eflag = (DuluthUtil.IsEntryWidgetKey(key) && DuluthUtil.IsEntryOrGridWidget()) ? 1 : 0;
-      if ((byte)eflag != 0)
+      if (DuluthUtil.IsEntryWidgetKey(key) && DuluthUtil.IsEntryOrGridWidget())
         return false;
 
       switch (key) {
