@@ -142,11 +142,11 @@ namespace PrinterPacking
     //    AddToScheduleEvent
     public delegate void AddToScheduleHandler(string s);
     public event AddToScheduleHandler AddToScheduleEvent;
-    protected void raise_AddToScheduleEvent(string value0)
+    protected void raise_AddToScheduleEvent(string jobName)
     {
       AddToScheduleHandler handler = AddToScheduleEvent;
       if (handler != null)
-        handler(value0);
+        handler(jobName);
     }
     #endregion
 
@@ -1023,19 +1023,19 @@ namespace PrinterPacking
     //    it before adding to packing area.
     //////////////////////////////////////////////////////////////////////
 
-        private PackErrorCode AddModel(string cmbname, int partID)
+        private PackErrorCode AddModel(string cmbFile, int partID)
     {
-      string cmbName;
-      string cmbPath;
+      string validName;
+      string baseName;
       string cmbExt;
-      string tempFullPath; 
+      string originalPath; 
       int lpartID=partID;
       PackCompatInfo packInfo;
 
       // clear the status bar of any prior status
       commonnet.DuluthStatusBar.ClearAll();
 
-      if (String.Compare(cmbname, "") == 0) {
+      if (String.Compare(cmbFile, "") == 0) {
         /* GetOpen means no input space given in UI so prompt for one */
         openFileDialog1.Title = rstr.GetString("PrinterPacking.AddModelTitle");
         openFileDialog1.Filter = String.Format("{0} (*.{1}; *.{2})|*.{1};*.{2}",
@@ -1046,7 +1046,7 @@ namespace PrinterPacking
         openFileDialog1.CheckFileExists = true;
         openFileDialog1.CheckPathExists = true;
         if (openFileDialog1.ShowDialog() == DialogResult.OK) {
-          cmbname = openFileDialog1.FileName.ToString();
+          cmbFile = openFileDialog1.FileName.ToString();
           // Jobs picked from the file dialog get negative, decreasing IDs (-1, -2, ...). The
           // counter is static, so IDs stay unique across every instance of the control.
           _numInserted = (_numInserted + 1);
@@ -1056,46 +1056,46 @@ namespace PrinterPacking
         }
       }
 
-      cmbName = ValidateCmbName(cmbname);
-      tempFullPath = cmbname;
+      validName = ValidateCmbName(cmbFile);
+      originalPath = cmbFile;
       // When opening a file, applying the following naming pattern sometimes returns 
       // undesired naming results.
       // For example, the file "300072365.cmb.gz" will return a model name of "300072365.cmb"
       // Testing for .cmb.gz here will prevent such things.
-      if( cmbname.EndsWith(".gz", true, CultureInfo.InvariantCulture))
-        cmbPath = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(cmbname));
+      if( cmbFile.EndsWith(".gz", true, CultureInfo.InvariantCulture))
+        baseName = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(cmbFile));
       else
-        cmbPath = Path.GetFileNameWithoutExtension(cmbname);
-      cmbExt = Path.GetExtension(cmbname).ToLower();
+        baseName = Path.GetFileNameWithoutExtension(cmbFile);
+      cmbExt = Path.GetExtension(cmbFile).ToLower();
       if (cmbExt.Equals(".gz")) {
         cmbExt = ".cmb.gz";
       }
 
-      cmbPath = cmbPath.Trim();
+      baseName = baseName.Trim();
 
       // If the validated name differs from the file's own base name, the file is copied to a temp
       // file with the valid name. The copy is tracked in _tmpCmbList so it is deleted on clear or
       // dispose.
-      if (!cmbName.Equals(cmbPath)) {
+      if (!validName.Equals(baseName)) {
         // Copy file to a valid name and use that instead ...
 
         StringBuilder outLine = new StringBuilder(200);
         Module1.doSpdqCmd(String.Format(
-           "tempFilename [file join [set ::tempFileDir] {0}{1}]", EscapeCmdWord(cmbName), cmbExt), 
+           "tempFilename [file join [set ::tempFileDir] {0}{1}]", EscapeCmdWord(validName), cmbExt), 
             outLine, outLine.Capacity);
-        System.IO.File.Copy(cmbname, outLine.ToString());
-        cmbname = outLine.ToString();
-        _tmpCmbList.Add(cmbname);
+        System.IO.File.Copy(cmbFile, outLine.ToString());
+        cmbFile = outLine.ToString();
+        _tmpCmbList.Add(cmbFile);
       }
 
       // add part and check pack compatibility
-      packInfo = _pm.AddModelToPack(cmbname, tempFullPath, lpartID);
+      packInfo = _pm.AddModelToPack(cmbFile, originalPath, lpartID);
 
       // add CMB to GUI if possible
       if (packInfo.PackStatus == PackErrorCode.none) {
         // A successful add always appends, so the new job is the last index.
         int partIndex = getPackCount() - 1;
-        addModelToGui(partIndex, cmbPath, false);
+        addModelToGui(partIndex, baseName, false);
         
         // update status bar
         StringBuilder statusBarText = new StringBuilder();
@@ -1104,7 +1104,7 @@ namespace PrinterPacking
           commonnet.DuluthStatusBar.SetStatusText(statusBarText.ToString(), 
                                                   StatusMsgType.error);
         } else {
-          statusBarText.AppendFormat(rstr.GetString("PrinterPacking.AddedCMB"), tempFullPath);
+          statusBarText.AppendFormat(rstr.GetString("PrinterPacking.AddedCMB"), originalPath);
           commonnet.DuluthStatusBar.SetStatusText(statusBarText.ToString(),
                                                    StatusMsgType.status);
         }
@@ -1118,7 +1118,7 @@ namespace PrinterPacking
         if(OverlapPackQuery(OverlapAction.AddCmb, 0, 1, false)) {
           _pm.UnrestrictedPack = true;
           _pm.Shift = false;
-          AddModel(cmbname, partID);
+          AddModel(cmbFile, partID);
         } else {
 
           // display error
@@ -1144,18 +1144,18 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     private bool addModelToGui(int partIndex, string originalCmbName, bool copy)
     {
-      string cmbPath = Path.GetFileName(originalCmbName);
-      if (cmbPath.EndsWith(".gz", true, CultureInfo.InvariantCulture))
-        cmbPath = Path.GetFileNameWithoutExtension(cmbPath);
-      if (cmbPath.EndsWith(".cmb", true, CultureInfo.InvariantCulture))
-        cmbPath = Path.GetFileNameWithoutExtension(cmbPath);
+      string baseName = Path.GetFileName(originalCmbName);
+      if (baseName.EndsWith(".gz", true, CultureInfo.InvariantCulture))
+        baseName = Path.GetFileNameWithoutExtension(baseName);
+      if (baseName.EndsWith(".cmb", true, CultureInfo.InvariantCulture))
+        baseName = Path.GetFileNameWithoutExtension(baseName);
 
-      cmbPath = cmbPath.Trim();
+      baseName = baseName.Trim();
 
       // add to window
       int modelNumber = _pm.ModelNumberAt(partIndex);
       var lvitem = new ListViewItem(modelNumber.ToString());
-      lvitem.SubItems.Add(cmbPath);
+      lvitem.SubItems.Add(baseName);
       lvPackList.Items.Add(lvitem);
 
       // if this is the first cmb then update the comment and packname
@@ -1490,7 +1490,7 @@ namespace PrinterPacking
     {
       try {
 
-      IntPtr aHandle;
+      IntPtr activeHandle;
       Form parent = FindForm();
 
       // The form is restored from minimised and brought to the front, so the screenshot shows the
@@ -1498,8 +1498,8 @@ namespace PrinterPacking
       if (parent.WindowState == FormWindowState.Minimized) {
         parent.WindowState = FormWindowState.Normal;
       }
-      aHandle = Module1.GetForegroundWindow();
-      if (aHandle != parent.Handle) {
+      activeHandle = Module1.GetForegroundWindow();
+      if (activeHandle != parent.Handle) {
         Module1.SetActiveWindow(parent.Handle);
         Module1.SwitchToThisWindow(parent.Handle, true);
       }
@@ -1895,12 +1895,12 @@ namespace PrinterPacking
       // calculate scaling factor
       double widthRatio = (packPanel.Width - 5.0) / _envelopeWidth;
       double heightRatio = (packPanel.Height - 5.0) / _envelopeHeight;
-      float _sizingFactorLocal = (float)Math.Min(widthRatio, heightRatio);
-      _sizingFactor = _sizingFactorLocal;
+      float sizingFactor = (float)Math.Min(widthRatio, heightRatio);
+      _sizingFactor = sizingFactor;
 
       // compute new surface size and tap value depending on sizing factor
-      float surfaceWidth = (float)(_envelopeWidth * _sizingFactorLocal);
-      float surfaceHeight = (float)(_envelopeHeight * _sizingFactorLocal);
+      float surfaceWidth = (float)(_envelopeWidth * sizingFactor);
+      float surfaceHeight = (float)(_envelopeHeight * sizingFactor);
       // The envelope pixel value is the drawn width. Height in pixels is derived later as _hw
       // times this value.
       double newEnvelopePixel = surfaceWidth;
@@ -1909,7 +1909,7 @@ namespace PrinterPacking
       _hw = _envelopeHeight / _envelopeWidth;
 
       // resize packing grid widget
-      packingGridControl1.SizingFactor = _sizingFactorLocal;
+      packingGridControl1.SizingFactor = sizingFactor;
       packingGridControl1.setGridSize(surfaceHeight + 5.0f, surfaceWidth + 5.0f);
 
       // init the grid pack window parameters
@@ -2013,12 +2013,12 @@ namespace PrinterPacking
       PointF cmbLocation = new PointF();
       PointF gridLocation = new PointF();
       List<PointF[]> prc;
-      Boolean flag = false;
+      Boolean overlapped = false;
       int partID;
 
       partID = _pm.ModelNumberAt(partIndex);       // get this model's ID 
       mBBox = _pm.BBoxAt(partIndex);
-      flag = _pm.overlapAt(partIndex);			//check if parts are overlapped or not   
+      overlapped = _pm.overlapAt(partIndex);			//check if parts are overlapped or not   
 
       juWidth = mBBox[1, 0] - mBBox[0, 0];
       juHeight = mBBox[1, 1] - mBBox[0, 1];
@@ -2041,7 +2041,7 @@ namespace PrinterPacking
 
       // now draw outline
       prc = _pm.rotatedContourListAt(partIndex);
-      packingGridControl1.drawPackModel(partID, gridLocation, juHeight, prc, flag);
+      packingGridControl1.drawPackModel(partID, gridLocation, juHeight, prc, overlapped);
 
     }
 
@@ -2149,18 +2149,18 @@ namespace PrinterPacking
     private int CreateCopies(CmbInfo cmbinfo, int copies, bool countOriginal, ref PackCompatInfo packCompat)
     {
       int i;
-      CmbInfo lcmbinfo;
+      CmbInfo copyCmb;
       // New copies are appended, so the GUI row index starts at the current part count and only
       // advances for copies that were actually added.
       int index = _pm.PartCount();
 
       _pm.UnrestrictedPack = false;
       for (i = 0; i < copies; i++) {
-        lcmbinfo = _pm.DeepCopyCmb(cmbinfo);        // CMB of interest does not change
-        lcmbinfo.sacrificePart = false;
+        copyCmb = _pm.DeepCopyCmb(cmbinfo);        // CMB of interest does not change
+        copyCmb.sacrificePart = false;
 
         // add the job to the list and re-attempt addition if it fails
-        packCompat = _pm.addModelToGrid(lcmbinfo, true);
+        packCompat = _pm.addModelToGrid(copyCmb, true);
         // maxCount stops copying immediately with no prompt. The caller reports it through
         // reportCopyNumber.
         if (packCompat.PackStatus == PackErrorCode.maxCount) {
@@ -2178,7 +2178,7 @@ namespace PrinterPacking
         }
         else
         {
-          string label = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(lcmbinfo.originalPath));
+          string label = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(copyCmb.originalPath));
           addModelToGui(index++, label, true);
         }
       }
@@ -2199,10 +2199,10 @@ namespace PrinterPacking
       }
 
       // Adjust numbers to more accurately reflect user's intent
-      const bool COUNT_ORIIGINAL = true;
+      const bool COUNT_ORIGINAL = true;
       // When the original job counts, the number shown as fitting goes up by one. For example,
       // with 2 copies fitted plus the original, the message says 3.
-      if (countOriginal == COUNT_ORIIGINAL) {
+      if (countOriginal == COUNT_ORIGINAL) {
         cmbsFit += 1;
       }
 
@@ -2440,9 +2440,9 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     private void RotateModel(bool ccw)
     {
-      double _rotateDegree = (double)ncRotateDegrees.Value;
+      double rotateDegree = (double)ncRotateDegrees.Value;
       if (!ccw)
-        _rotateDegree = -_rotateDegree;
+        rotateDegree = -rotateDegree;
 
       commonnet.DuluthStatusBar.ClearAll();
       if(ButtonPanel.ButtonPanelControl._buttons.Context == ButtonPanel.CommandContext.PackingTab)
@@ -2462,15 +2462,15 @@ namespace PrinterPacking
         // get model ID, which is different from the ui numbering system
         ListViewItem lvitem = lvPackList.SelectedItems[0];
 
-        string includeSub = lvitem.SubItems[0].Text;
+        string modelId = lvitem.SubItems[0].Text;
 
         // rotate model through packmethods
-        if (!_pm.doRotateModel(includeSub, _rotateDegree)) {
+        if (!_pm.doRotateModel(modelId, rotateDegree)) {
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotFitRotate"), StatusMsgType.error);
         } else {
 
           // refresh pattern as it was rotated
-          int modelNumber = int.Parse(includeSub);
+          int modelNumber = int.Parse(modelId);
           packingGridControl1.removeModelFromGrid(modelNumber);
 
           OverlapAllWithWaitCursor();
@@ -2524,7 +2524,7 @@ namespace PrinterPacking
       const string PACK_PREFIX_TRAIL = "Pack_";
       StringBuilder sb = new StringBuilder(200);
       string name;
-      int index;
+      int prefixCompare;
 
       // leave a manually entered pack name alone
       if (_manualPackName != true) {
@@ -2541,8 +2541,8 @@ namespace PrinterPacking
         // The "Pack_" prefix is added only when it is requested and the name does not already
         // start with it, so it never doubles. The comparison is culture-sensitive and
         // case-insensitive per String.Compare defaults...
-        index = String.Compare(PACK_PREFIX_TRAIL, 0, name, 0, PACK_PREFIX_TRAIL.Length);
-        if (addPackPrefix == PACK_PREFIX && index != 0)
+        prefixCompare = String.Compare(PACK_PREFIX_TRAIL, 0, name, 0, PACK_PREFIX_TRAIL.Length);
+        if (addPackPrefix == PACK_PREFIX && prefixCompare != 0)
           sb.Append(PACK_PREFIX_TRAIL);
         sb.Append(name);
 
