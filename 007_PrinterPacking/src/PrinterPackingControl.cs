@@ -1046,7 +1046,7 @@ namespace PrinterPacking
         openFileDialog1.CheckFileExists = true;
         openFileDialog1.CheckPathExists = true;
         if (openFileDialog1.ShowDialog() == DialogResult.OK) {
-          cmbFile = openFileDialog1.FileName.ToString();
+          cmbFile = openFileDialog1.FileName;
           // Jobs picked from the file dialog get negative, decreasing IDs (-1, -2, ...). The
           // counter is static, so IDs stay unique across every instance of the control.
           _numInserted = (_numInserted + 1);
@@ -1174,13 +1174,13 @@ namespace PrinterPacking
         if (completeCmbComment.IndexOf(sentinelStr) >= 0) 
           cmbComment = completeCmbComment.Substring(completeCmbComment.IndexOf(sentinelStr) + sentinelStr.Length);
          else
-          cmbComment = completeCmbComment.ToString();
+          cmbComment = completeCmbComment;
 
         this.cmbComment.Text = cmbComment;
       }
       else {
         // set packname to pack name textbox
-        setPackNameText(tbPackName.Text.ToString(), true);
+        setPackNameText(tbPackName.Text, true);
 
         if (DuluthUtil.GetApplicationID() == ApplicationID.Designjet)
           _prgCmbComment = rp.GetString("PrinterPacking.FileWrittenByDesignjet");
@@ -2315,7 +2315,7 @@ namespace PrinterPacking
         }
       }
 
-      cmbPath = ValidateCmbName(tbPackName.Text.ToString());
+      cmbPath = ValidateCmbName(tbPackName.Text);
 
       choice = PromptForCmbFileName(rstr.GetString("PrinterPacking.SavePackToFile"), ref cmbPath);
 
@@ -3339,7 +3339,7 @@ namespace PrinterPacking
       // The program part and the user part of the pack comment are joined by a five-character
       // "!!!!!" marker. parseCmbComment and addModelToGui split on that same marker, so the three
       // must change together.
-      CmbComment.AppendFormat("{0}!!!!!{1}", _prgCmbComment, cmbComment.Text.ToString());
+      CmbComment.AppendFormat("{0}!!!!!{1}", _prgCmbComment, cmbComment.Text);
 
       return (CmbComment.ToString());
     }
@@ -3368,13 +3368,13 @@ namespace PrinterPacking
     }
 
     //////////////////////////////////////////////////////////////////////
-    //    By comparing _initialUserComment and cmbComment.Text.ToString(),
+    //    By comparing _initialUserComment and cmbComment.Text,
     //    we can decide when to update the filecomment with _prgCmbComment
     //////////////////////////////////////////////////////////////////////
     private bool userCommentChanged()
     {
       bool ret = false;
-      if (String.Compare(_initialUserComment, cmbComment.Text.ToString()) != 0) {
+      if (String.Compare(_initialUserComment, cmbComment.Text) != 0) {
         if (DuluthUtil.GetApplicationID() == ApplicationID.Designjet)
           _prgCmbComment = rp.GetString("PrinterPacking.FileWrittenByDesignjet");
         else if (DuluthUtil.GetApplicationID() != ApplicationID.CatalystEx)
@@ -3395,7 +3395,7 @@ namespace PrinterPacking
       PackComment commentdlg = new PackComment();
       commentdlg.UserComment = cmbComment.Text;
       if (commentdlg.ShowDialog() == DialogResult.OK) {
-        cmbComment.Text = commentdlg.UserComment.ToString();
+        cmbComment.Text = commentdlg.UserComment;
       }
     }
 
