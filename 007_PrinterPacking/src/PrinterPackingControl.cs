@@ -1201,8 +1201,8 @@ namespace PrinterPacking
           lvPackList.Focus();
         lvitem.Selected = true;
 
-        // This is called here and after other list changes because, per the original note,
-        // resetting from selectGridNode does not take effect.
+        // This is called here and after other list changes because resetting from
+        // selectGridNode does not take effect.
         _pm.resetListPck();    // doesn't work from selectGridNode ...
       }
       return true;
