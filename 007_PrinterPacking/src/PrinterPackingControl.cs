@@ -916,9 +916,9 @@ namespace PrinterPacking
       set { _CMBmergeOrdersByMode = value; }
     }
     #endregion
-    public void set_allowDrop(bool allowGoDrop)
+    public void set_allowDrop(bool allowDrop)
     {
-      packingGridControl1.allowDrop = allowGoDrop;
+      packingGridControl1.allowDrop = allowDrop;
     }
 
     //////////////////////////////////////////////////////////////////
