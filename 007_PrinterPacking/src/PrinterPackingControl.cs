@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
-using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using StatusMsgType = commonnet.StatusMsgType;
 using PackErrorCode = PackMethods.PackErrorCode;
@@ -40,13 +39,13 @@ namespace PrinterPacking
 
     delegate void ModelerTypeChangeHandlerDelegate(object subj, object owner);
     delegate void UpdateEnvelopeSizeDelegate();
-    delegate void resetPackWindowDelegate([MarshalAs(UnmanagedType.U1)]bool initial);
+    delegate void resetPackWindowDelegate(bool initial);
     private double _gutterX = 0.25;
     private double _gutterY = 0.25;
     private double _envelopeHeight = 10.3;    // default values
     private double _envelopeWidth = 10.3;     
     private double _envelopePixel = 300;      // sizing factor, used only for ui
-    private double _hw = (double)1.0;
+    private double _hw = 1.0;
     private float _sizingFactor;
     private bool _updatePackedList = true;
     private bool _firstPaint = true;
@@ -143,11 +142,11 @@ namespace PrinterPacking
     //    AddToScheduleEvent
     public delegate void AddToScheduleHandler(string s);
     public event AddToScheduleHandler AddToScheduleEvent;
-    protected void raise_AddToScheduleEvent(string value0)
+    protected void raise_AddToScheduleEvent(string jobName)
     {
       AddToScheduleHandler handler = AddToScheduleEvent;
       if (handler != null)
-        handler(value0);
+        handler(jobName);
     }
     #endregion
 
@@ -204,7 +203,7 @@ namespace PrinterPacking
       _envelopeHeight = 10.3;
       _envelopeWidth = 10.3;
       _envelopePixel = 300.0;
-      _hw = (double)1.0;
+      _hw = 1.0;
       _updatePackedList = true;
       _firstPaint = true;
       _selectionSource = 0;
@@ -302,7 +301,7 @@ namespace PrinterPacking
       }
     }
 
-    public PackErrorCode doAddSacrificeCMB([MarshalAs(UnmanagedType.U1)]bool recalcHeight) {
+    public PackErrorCode doAddSacrificeCMB(bool recalcHeight) {
       StringBuilder outLine = new StringBuilder(200);
       CmbInfo pcmb;
       int useLayers;
@@ -407,13 +406,13 @@ namespace PrinterPacking
       settings.FullHeightSacPart = _fullHeightSacPart;
       settings.TipWipeDates = _tipWipeDates;
 
-      bf.Serialize(fs as Stream, settings);
+      bf.Serialize(fs, settings);
     }
 
     public void RestoreSettings(BinaryFormatter bf, FileStream fs)
     {
       PrinterPackingSettings settings;
-      settings = bf.Deserialize(fs as Stream) as PrinterPackingSettings;
+      settings = bf.Deserialize(fs) as PrinterPackingSettings;
       int lastBuild = settings.LastBuild;
       _autoPrint = settings.PrintOnDownload;
       _useSacPart = settings.UseSacPart;
@@ -917,9 +916,9 @@ namespace PrinterPacking
       set { _CMBmergeOrdersByMode = value; }
     }
     #endregion
-    public void set_allowDrop([MarshalAs(UnmanagedType.U1)] bool allowGoDrop)
+    public void set_allowDrop(bool allowDrop)
     {
-      packingGridControl1.allowDrop = allowGoDrop;
+      packingGridControl1.allowDrop = allowDrop;
     }
 
     //////////////////////////////////////////////////////////////////
@@ -946,7 +945,7 @@ namespace PrinterPacking
     /// The temp files are deleted before base disposal, and the finally block makes sure base
     /// disposal still runs if deletion throws.
     /// </summary>
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected override void Dispose(bool disposing)
 
   {
     if (disposing)
@@ -997,9 +996,8 @@ namespace PrinterPacking
       // Automatic centring is turned back on, and overlap downloads are denied again for the new
       // empty pack.
       _pm.Shift = true;    // enable automatic centering for packing methods
-      RandDOptions rndOptions = _rndOptions;
-      if (rndOptions != null) {
-        rndOptions.SetAllowOverlapDownload(this, false);    // by default, not allowed to download overlapping models
+      if (_rndOptions != null) {
+        _rndOptions.SetAllowOverlapDownload(this, false);    // by default, not allowed to download overlapping models
       }
 
       // _modelerInfo is used without a null check. ClearPack assumes subjects have already been
@@ -1025,19 +1023,19 @@ namespace PrinterPacking
     //    it before adding to packing area.
     //////////////////////////////////////////////////////////////////////
 
-        private PackErrorCode AddModel(string cmbname, int partID)
+        private PackErrorCode AddModel(string cmbFile, int partID)
     {
-      string cmbName;
-      string cmbPath;
-      string cmbExt, zipPre;
-      string tempFullPath; 
+      string validName;
+      string baseName;
+      string cmbExt;
+      string originalPath; 
       int lpartID=partID;
       PackCompatInfo packInfo;
 
       // clear the status bar of any prior status
       commonnet.DuluthStatusBar.ClearAll();
 
-      if (String.Compare(cmbname, "") == 0) {
+      if (String.Compare(cmbFile, "") == 0) {
         /* GetOpen means no input space given in UI so prompt for one */
         openFileDialog1.Title = rstr.GetString("PrinterPacking.AddModelTitle");
         openFileDialog1.Filter = String.Format("{0} (*.{1}; *.{2})|*.{1};*.{2}",
@@ -1048,7 +1046,7 @@ namespace PrinterPacking
         openFileDialog1.CheckFileExists = true;
         openFileDialog1.CheckPathExists = true;
         if (openFileDialog1.ShowDialog() == DialogResult.OK) {
-          cmbname = openFileDialog1.FileName.ToString();
+          cmbFile = openFileDialog1.FileName;
           // Jobs picked from the file dialog get negative, decreasing IDs (-1, -2, ...). The
           // counter is static, so IDs stay unique across every instance of the control.
           _numInserted = (_numInserted + 1);
@@ -1058,58 +1056,57 @@ namespace PrinterPacking
         }
       }
 
-      cmbName = ValidateCmbName(cmbname);
-      tempFullPath = cmbname;
+      validName = ValidateCmbName(cmbFile);
+      originalPath = cmbFile;
       // When opening a file, applying the following naming pattern sometimes returns 
       // undesired naming results.
       // For example, the file "300072365.cmb.gz" will return a model name of "300072365.cmb"
       // Testing for .cmb.gz here will prevent such things.
-      if( cmbname.EndsWith(".gz", true, CultureInfo.InvariantCulture))
-        cmbPath = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(cmbname));
+      if( cmbFile.EndsWith(".gz", true, CultureInfo.InvariantCulture))
+        baseName = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(cmbFile));
       else
-        cmbPath = Path.GetFileNameWithoutExtension(cmbname);
-      cmbExt = Path.GetExtension(cmbname).ToLower();
-      zipPre = ".gz";
-      if (cmbExt.Equals(zipPre)) {
+        baseName = Path.GetFileNameWithoutExtension(cmbFile);
+      cmbExt = Path.GetExtension(cmbFile).ToLower();
+      if (cmbExt.Equals(".gz")) {
         cmbExt = ".cmb.gz";
       }
 
-      cmbPath = cmbPath.Trim();
+      baseName = baseName.Trim();
 
       // If the validated name differs from the file's own base name, the file is copied to a temp
       // file with the valid name. The copy is tracked in _tmpCmbList so it is deleted on clear or
       // dispose.
-      if (!cmbName.Equals(cmbPath)) {
+      if (!validName.Equals(baseName)) {
         // Copy file to a valid name and use that instead ...
 
         StringBuilder outLine = new StringBuilder(200);
         Module1.doSpdqCmd(String.Format(
-           "tempFilename [file join [set ::tempFileDir] {0}{1}]", EscapeCmdWord(cmbName), cmbExt), 
+           "tempFilename [file join [set ::tempFileDir] {0}{1}]", EscapeCmdWord(validName), cmbExt), 
             outLine, outLine.Capacity);
-        System.IO.File.Copy(cmbname, outLine.ToString());
-        cmbname = outLine.ToString();
-        _tmpCmbList.Add(cmbname);
+        System.IO.File.Copy(cmbFile, outLine.ToString());
+        cmbFile = outLine.ToString();
+        _tmpCmbList.Add(cmbFile);
       }
 
       // add part and check pack compatibility
-      packInfo = _pm.AddModelToPack(cmbname, tempFullPath, lpartID);
+      packInfo = _pm.AddModelToPack(cmbFile, originalPath, lpartID);
 
       // add CMB to GUI if possible
       if (packInfo.PackStatus == PackErrorCode.none) {
         // A successful add always appends, so the new job is the last index.
         int partIndex = getPackCount() - 1;
-        addModelToGui(partIndex, cmbPath, false);
+        addModelToGui(partIndex, baseName, false);
         
         // update status bar
         StringBuilder statusBarText = new StringBuilder();
         if(packInfo.PriorVersionCMB) {
           statusBarText.Append(rstr.GetString("PrinterPacking.PriorVersionWarning"));
           commonnet.DuluthStatusBar.SetStatusText(statusBarText.ToString(), 
-                                                  (StatusMsgType)StatusMsgType.error);
+                                                  StatusMsgType.error);
         } else {
-          statusBarText.AppendFormat(rstr.GetString("PrinterPacking.AddedCMB"), tempFullPath);
+          statusBarText.AppendFormat(rstr.GetString("PrinterPacking.AddedCMB"), originalPath);
           commonnet.DuluthStatusBar.SetStatusText(statusBarText.ToString(),
-                                                   (StatusMsgType)StatusMsgType.status);
+                                                   StatusMsgType.status);
         }
       }
 
@@ -1121,7 +1118,7 @@ namespace PrinterPacking
         if(OverlapPackQuery(OverlapAction.AddCmb, 0, 1, false)) {
           _pm.UnrestrictedPack = true;
           _pm.Shift = false;
-          AddModel(cmbname, partID);
+          AddModel(cmbFile, partID);
         } else {
 
           // display error
@@ -1147,18 +1144,18 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     private bool addModelToGui(int partIndex, string originalCmbName, bool copy)
     {
-      string cmbPath = Path.GetFileName(originalCmbName);
-      if (cmbPath.EndsWith(".gz", true, CultureInfo.InvariantCulture))
-        cmbPath = Path.GetFileNameWithoutExtension(cmbPath);
-      if (cmbPath.EndsWith(".cmb", true, CultureInfo.InvariantCulture))
-        cmbPath = Path.GetFileNameWithoutExtension(cmbPath);
+      string baseName = Path.GetFileName(originalCmbName);
+      if (baseName.EndsWith(".gz", true, CultureInfo.InvariantCulture))
+        baseName = Path.GetFileNameWithoutExtension(baseName);
+      if (baseName.EndsWith(".cmb", true, CultureInfo.InvariantCulture))
+        baseName = Path.GetFileNameWithoutExtension(baseName);
 
-      cmbPath = cmbPath.Trim();
+      baseName = baseName.Trim();
 
       // add to window
       int modelNumber = _pm.ModelNumberAt(partIndex);
       var lvitem = new ListViewItem(modelNumber.ToString());
-      lvitem.SubItems.Add(cmbPath);
+      lvitem.SubItems.Add(baseName);
       lvPackList.Items.Add(lvitem);
 
       // if this is the first cmb then update the comment and packname
@@ -1177,13 +1174,13 @@ namespace PrinterPacking
         if (completeCmbComment.IndexOf(sentinelStr) >= 0) 
           cmbComment = completeCmbComment.Substring(completeCmbComment.IndexOf(sentinelStr) + sentinelStr.Length);
          else
-          cmbComment = completeCmbComment.ToString();
+          cmbComment = completeCmbComment;
 
         this.cmbComment.Text = cmbComment;
       }
       else {
         // set packname to pack name textbox
-        setPackNameText(tbPackName.Text.ToString(), true);
+        setPackNameText(tbPackName.Text, true);
 
         if (DuluthUtil.GetApplicationID() == ApplicationID.Designjet)
           _prgCmbComment = rp.GetString("PrinterPacking.FileWrittenByDesignjet");
@@ -1204,8 +1201,8 @@ namespace PrinterPacking
           lvPackList.Focus();
         lvitem.Selected = true;
 
-        // This is called here and after other list changes because, per the original note,
-        // resetting from selectGridNode does not take effect.
+        // This is called here and after other list changes because resetting from
+        // selectGridNode does not take effect.
         _pm.resetListPck();    // doesn't work from selectGridNode ...
       }
       return true;
@@ -1285,7 +1282,6 @@ namespace PrinterPacking
           PointF cmbLocation = new PointF();
           PackCompatInfo packInfo;
           PointF gridLocation;
-          RandDOptions rndOptions;
 
           // one model locator to see if packing is open or not since locator
           // will return -1 if 1st part is not on the grid ...
@@ -1294,33 +1290,32 @@ namespace PrinterPacking
 
           if (_pm.PartCount() < 1) {
             // no models on pack window
-            commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.NoModels"), (StatusMsgType)StatusMsgType.error);
+            commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.NoModels"), StatusMsgType.error);
             return true;
           }
           if (_modelerInfo.ModelerState == ModelerState.UpgradingBL) {
             commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CannotDownloadWhileUpgrading"), 
-	                                           (StatusMsgType)StatusMsgType.error);
+	                                           StatusMsgType.error);
             return true;
           }
 
           if (_modelerInfo.ModelerState == ModelerState.Disconnected) {
             // no contact with the printer
-            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterDisconnected"), (StatusMsgType)StatusMsgType.error);
+            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterDisconnected"), StatusMsgType.error);
             return true;
           }
           if (_modelerInfo.ModelerState == ModelerState.ConfigurationError) {
             // no model material was read
-            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("InvalidConfiguration"), (StatusMsgType)StatusMsgType.error);
+            commonnet.DuluthStatusBar.SetStatusText(rp.GetString("InvalidConfiguration"), StatusMsgType.error);
             return true;
           }
 
           // An overlap blocks the download only when the options object exists and overlap is not
           // allowed. If the options are absent, download goes ahead.
           if (OverlapAllWithWaitCursor() >= 0) {		// overlap exists, run the overlap check
-            rndOptions = _rndOptions;
-            if (rndOptions != null && !rndOptions.AllowOverlapDownload) {
+            if (_rndOptions != null && !_rndOptions.AllowOverlapDownload) {
               redrawPack();
-              commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterPacking.OverlappingCMBsStatus"), (StatusMsgType)StatusMsgType.error);
+              commonnet.DuluthStatusBar.SetStatusText(rp.GetString("PrinterPacking.OverlappingCMBsStatus"), StatusMsgType.error);
               // display message box
               MessageBox.Show(rp.GetString("PrinterPacking.OverlappingCMBsText"),
                                 rp.GetString("PrinterPacking.OverlappingCMBsTitle"),
@@ -1333,7 +1328,7 @@ namespace PrinterPacking
           packInfo = _pm.isPackMaterialOK();
           if (packInfo.PackStatus != PackErrorCode.none) {
             commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.ModelMatlNotAvailable"),
-                                                    (StatusMsgType)StatusMsgType.error);
+                                                    StatusMsgType.error);
             StringWriter err = new StringWriter();
             string title = rp.GetString("PrinterPacking.CannotDownload");
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlNotAvailable"));
@@ -1378,16 +1373,16 @@ namespace PrinterPacking
                 _pm.resetListPck();
 
               if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
-                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceledShort"), (StatusMsgType)StatusMsgType.status);
+                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceledShort"), StatusMsgType.status);
                 return true;
               } else if (error == PackErrorCode.fileModifiedTime) {
                 packInfo = new PackCompatInfo();
                 packInfo.PackStatus = PackErrorCode.fileModifiedTime;
                 reportPackErrors(packInfo);
-                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), (StatusMsgType)StatusMsgType.error);
+                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), StatusMsgType.error);
                 return true;
               } else if (error != PackErrorCode.none) {
-                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), (StatusMsgType)StatusMsgType.error);
+                commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), StatusMsgType.error);
                 return true;
               }
             } else
@@ -1403,7 +1398,7 @@ namespace PrinterPacking
               packInfo = _pm.envelopeCheck(cmbSchedule);
               if (packInfo.PackStatus != PackErrorCode.none) {
                 commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CMBNotFitTitle"),
-                                                        (StatusMsgType)StatusMsgType.error);
+                                                        StatusMsgType.error);
                 return false;
               }
               raise_AddToScheduleEvent(packJobName);
@@ -1413,7 +1408,7 @@ namespace PrinterPacking
               packInfo = _pm.sendToModeler(true, packJobName, _modelerInfo.ModelerIP);
               if (packInfo.PackStatus == PackErrorCode.none) {
                 commonnet.DuluthStatusBar.SetStatusText(String.Format(rp.GetString("PrinterPacking.DownloadCMBName"), tbPackName.Text), 
-                                                       (StatusMsgType)StatusMsgType.status);
+                                                       StatusMsgType.status);
               }
             }
 
@@ -1430,7 +1425,7 @@ namespace PrinterPacking
           {
             StringBuilder msg = new StringBuilder();
             msg.Append(rstr.GetString("DownloadCanceled"));
-            commonnet.DuluthStatusBar.SetStatusText(msg.ToString(), (StatusMsgType)StatusMsgType.status);
+            commonnet.DuluthStatusBar.SetStatusText(msg.ToString(), StatusMsgType.status);
 
             _pm.resetListPck();
           }
@@ -1495,7 +1490,7 @@ namespace PrinterPacking
     {
       try {
 
-      IntPtr aHandle;
+      IntPtr activeHandle;
       Form parent = FindForm();
 
       // The form is restored from minimised and brought to the front, so the screenshot shows the
@@ -1503,9 +1498,8 @@ namespace PrinterPacking
       if (parent.WindowState == FormWindowState.Minimized) {
         parent.WindowState = FormWindowState.Normal;
       }
-      aHandle = Module1.GetForegroundWindow();
-      IntPtr handle=parent.Handle;
-      if (aHandle != handle) {
+      activeHandle = Module1.GetForegroundWindow();
+      if (activeHandle != parent.Handle) {
         Module1.SetActiveWindow(parent.Handle);
         Module1.SwitchToThisWindow(parent.Handle, true);
       }
@@ -1624,13 +1618,13 @@ namespace PrinterPacking
           double desiredHeight = ht_remain - ht_chars;
           scalingFactor = (float)(desiredHeight / captureSize.Height);
 
-          marginTopText = (int)(double)sz.Height;
+          marginTopText = (int)sz.Height;
         }
       }
 
       captureRect = new Rectangle(marginTopImage, marginTopText,
-                                System.Convert.ToInt32((float)captureSize.Width * scalingFactor),
-                                System.Convert.ToInt32((float)captureSize.Height * scalingFactor));
+                                System.Convert.ToInt32(captureSize.Width * scalingFactor),
+                                System.Convert.ToInt32(captureSize.Height * scalingFactor));
 
       e.Graphics.DrawImage(printImage, captureRect);
 
@@ -1689,8 +1683,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (printerType.Equals("dorado1")) {
             PointF sensor = new PointF(5.2f, 8.7f);
             PointF sensor2 = new PointF(1, 7.35f);
@@ -1698,8 +1691,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (printerType.Equals("dorado2")) {
             PointF sensor = new PointF(5.2f, 8.7f);
             PointF sensor2 = new PointF(1, 7.35f);
@@ -1707,8 +1699,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (printerType.Equals("dorado3")) {
             PointF sensor = new PointF(5.2f, 8.7f);
             PointF sensor2 = new PointF(1, 7.35f);
@@ -1716,8 +1707,7 @@ namespace PrinterPacking
             PointF sensor4 = new PointF(9.4f, 3.1f);
             PointF sensor5 = new PointF(9.4f, 7.35f);
             PointF sensor6 = new PointF(5.2f, 5.25f);
-            PointF[] loc = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
-            sensorLocation = loc;
+            sensorLocation = new PointF[] { sensor, sensor2, sensor3, sensor4, sensor5, sensor6 };
           } else if (Module1.isModelerHClassChar(printerType)) {
             var h1 = new PointF(2.4f, 8.05f);
             var h2 = new PointF(8.1f, 8.05f);
@@ -1725,24 +1715,21 @@ namespace PrinterPacking
             var hInactive1 = new PointF(1.0f, 2.85f);
             var hInactive2 = new PointF(10.0f, 2.85f);
 
-            var locs = new PointF[] { h1, h2, hInactive1, hInactive2 };
-            sensorLocation = locs;
+            sensorLocation = new PointF[] { h1, h2, hInactive1, hInactive2 };
           } else if (Module1.isModelerPNotHClassChar(printerType)) {
             var p1 = new PointF(1.8445f, 7.1695f);
             var p2 = new PointF(7.8445f, 7.1695f);
             var p3 = new PointF(1.8445f, 4.6695f);
             var p4 = new PointF(7.8445f, 4.6695f);
 
-            var locs = new PointF[] { p1, p2, p3, p4 };
-            sensorLocation = locs;
+            sensorLocation = new PointF[] { p1, p2, p3, p4 };
           } else {
             // no sensor location
             packingGridControl1.clearTouchPoints();
             return;
           }
         } else {
-          PointF[] loc = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
-          sensorLocation = loc;
+          sensorLocation = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
         }
       } else {
         loc0 = hana1;
@@ -1752,8 +1739,7 @@ namespace PrinterPacking
         loc4 = hana5;
         loc5 = hana6;
     
-        PointF[] loc = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
-        sensorLocation = loc;
+        sensorLocation = new PointF[] { loc0, loc1, loc2, loc3, loc4, loc5 };
       }
       packingGridControl1.drawSensorLocation(sensorLocation);
     }
@@ -1810,7 +1796,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    ghost pack buttons. occurs when no parts are in the packing window
     //////////////////////////////////////////////////////////////////////
-    private void ghostPackButtons([MarshalAs(UnmanagedType.U1)]bool doGhost)
+    private void ghostPackButtons(bool doGhost)
     {
       if (doGhost == true) {
         bcCopyModel.Enabled = false;
@@ -1857,7 +1843,7 @@ namespace PrinterPacking
     //    Reset the packing window: the grid is rescaled, the pack comment
     //    is cleared and the pack buttons are ghosted.
     //////////////////////////////////////////////////////////////////////
-    public void resetPackWindow([MarshalAs(UnmanagedType.U1)]bool initial)
+    public void resetPackWindow(bool initial)
     {
       // "kona" is the type used before any modeler is known, during initial setup.
       string modelerType = "kona";
@@ -1893,7 +1879,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    resize and init packing window
     //////////////////////////////////////////////////////////////////////
-    public void rescalePackWindow([MarshalAs(UnmanagedType.U1)]bool initial) {
+    public void rescalePackWindow(bool initial) {
       string modelerType = "kona";
 
       // no need to handle packing operations when widget size is 0
@@ -1901,21 +1887,20 @@ namespace PrinterPacking
         return;
 
       if (!initial) {
-        ModelerInfo modinfo = _modelerInfo;
-        if (modinfo != null) {
-          modelerType = modinfo.ModelerType;
+        if (_modelerInfo != null) {
+          modelerType = _modelerInfo.ModelerType;
         }
       }
 
       // calculate scaling factor
-      double widthRatio = ((float)packPanel.Width - 5.0) / _envelopeWidth;
-      double heightRatio = ((float)packPanel.Height - 5.0) / _envelopeHeight;
-      float _sizingFactorLocal = (float)Math.Min(widthRatio, heightRatio);
-      _sizingFactor = _sizingFactorLocal;
+      double widthRatio = (packPanel.Width - 5.0) / _envelopeWidth;
+      double heightRatio = (packPanel.Height - 5.0) / _envelopeHeight;
+      float sizingFactor = (float)Math.Min(widthRatio, heightRatio);
+      _sizingFactor = sizingFactor;
 
       // compute new surface size and tap value depending on sizing factor
-      float surfaceWidth = (float)(_envelopeWidth * _sizingFactorLocal);
-      float surfaceHeight = (float)(_envelopeHeight * _sizingFactorLocal);
+      float surfaceWidth = (float)(_envelopeWidth * sizingFactor);
+      float surfaceHeight = (float)(_envelopeHeight * sizingFactor);
       // The envelope pixel value is the drawn width. Height in pixels is derived later as _hw
       // times this value.
       double newEnvelopePixel = surfaceWidth;
@@ -1924,7 +1909,7 @@ namespace PrinterPacking
       _hw = _envelopeHeight / _envelopeWidth;
 
       // resize packing grid widget
-      packingGridControl1.SizingFactor = _sizingFactorLocal;
+      packingGridControl1.SizingFactor = sizingFactor;
       packingGridControl1.setGridSize(surfaceHeight + 5.0f, surfaceWidth + 5.0f);
 
       // init the grid pack window parameters
@@ -1935,7 +1920,7 @@ namespace PrinterPacking
         else if (Module1.isModelerPNotHClassChar(modelerType))
           cell = 2.075f;
         else
-          cell = (float)1.00;
+          cell = 1.00f;
         packingGridControl1.setCell(cell, (float)(_hw * _envelopePixel));
         drawSensorLocation(modelerType);
         if (modelerType.Equals("lffs")) {
@@ -1974,7 +1959,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    remove multiple models specified by user
     //////////////////////////////////////////////////////////////////////
-    private void removeModels(List<ListViewItem> removeList, [MarshalAs(UnmanagedType.U1)]bool sacOnly)
+    private void removeModels(List<ListViewItem> removeList, bool sacOnly)
     {
       ListViewItem lvitem;
       bool anyDeleted = false;
@@ -2028,12 +2013,12 @@ namespace PrinterPacking
       PointF cmbLocation = new PointF();
       PointF gridLocation = new PointF();
       List<PointF[]> prc;
-      Boolean flag = false;
+      Boolean overlapped = false;
       int partID;
 
       partID = _pm.ModelNumberAt(partIndex);       // get this model's ID 
       mBBox = _pm.BBoxAt(partIndex);
-      flag = _pm.overlapAt(partIndex);			//check if parts are overlapped or not   
+      overlapped = _pm.overlapAt(partIndex);			//check if parts are overlapped or not   
 
       juWidth = mBBox[1, 0] - mBBox[0, 0];
       juHeight = mBBox[1, 1] - mBBox[0, 1];
@@ -2056,7 +2041,7 @@ namespace PrinterPacking
 
       // now draw outline
       prc = _pm.rotatedContourListAt(partIndex);
-      packingGridControl1.drawPackModel(partID, gridLocation, juHeight, prc, flag);
+      packingGridControl1.drawPackModel(partID, gridLocation, juHeight, prc, overlapped);
 
     }
 
@@ -2093,7 +2078,7 @@ namespace PrinterPacking
         // The sacrificial part cannot be copied.
         if (_pm._cmbList[lvPackList.SelectedIndices[0]].sacrificePart == true) {
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneModelToCopy"), 
-                                                 (StatusMsgType)StatusMsgType.error);
+                                                 StatusMsgType.error);
         } else {
           CopyDialog copyDialog = new CopyDialog();
           if (copyDialog.ShowDialog() == DialogResult.OK) {
@@ -2109,7 +2094,7 @@ namespace PrinterPacking
         }
       } else {
         commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneModelToCopy"), 
-                                               (StatusMsgType)StatusMsgType.error);
+                                               StatusMsgType.error);
       }
     }
 
@@ -2157,25 +2142,25 @@ namespace PrinterPacking
 
       } else {
         commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneModelToCopy"), 
-                                               (StatusMsgType)StatusMsgType.error);
+                                               StatusMsgType.error);
       }
     }
 
-    private int CreateCopies(CmbInfo cmbinfo, int copies, [MarshalAs(UnmanagedType.U1)] bool countOriginal, ref PackCompatInfo packCompat)
+    private int CreateCopies(CmbInfo cmbinfo, int copies, bool countOriginal, ref PackCompatInfo packCompat)
     {
       int i;
-      CmbInfo lcmbinfo;
+      CmbInfo copyCmb;
       // New copies are appended, so the GUI row index starts at the current part count and only
       // advances for copies that were actually added.
       int index = _pm.PartCount();
 
       _pm.UnrestrictedPack = false;
       for (i = 0; i < copies; i++) {
-        lcmbinfo = _pm.DeepCopyCmb(cmbinfo);        // CMB of interest does not change
-        lcmbinfo.sacrificePart = false;
+        copyCmb = _pm.DeepCopyCmb(cmbinfo);        // CMB of interest does not change
+        copyCmb.sacrificePart = false;
 
         // add the job to the list and re-attempt addition if it fails
-        packCompat = _pm.addModelToGrid(lcmbinfo, true);
+        packCompat = _pm.addModelToGrid(copyCmb, true);
         // maxCount stops copying immediately with no prompt. The caller reports it through
         // reportCopyNumber.
         if (packCompat.PackStatus == PackErrorCode.maxCount) {
@@ -2193,9 +2178,8 @@ namespace PrinterPacking
         }
         else
         {
-          int key=index++;
-          string label = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(lcmbinfo.originalPath));
-          addModelToGui(key, label, true);
+          string label = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(copyCmb.originalPath));
+          addModelToGui(index++, label, true);
         }
       }
       // Restrictions are always left lifted on exit. Callers that want restricted packing set
@@ -2205,9 +2189,8 @@ namespace PrinterPacking
     }
 
     private enum OverlapAction {AddCmb, CopyCmb};
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool OverlapPackQuery(OverlapAction action, int cmbsFit, Int32 additional,
-                                 [MarshalAs(UnmanagedType.U1)] bool countOriginal)
+                                 bool countOriginal)
     { 
       // A non-negative result from partsOverlap means overlap exists, and then this returns true
       // with no prompt. The dialog is only shown when no overlap index is reported.
@@ -2216,10 +2199,10 @@ namespace PrinterPacking
       }
 
       // Adjust numbers to more accurately reflect user's intent
-      const bool COUNT_ORIIGINAL = true;
+      const bool COUNT_ORIGINAL = true;
       // When the original job counts, the number shown as fitting goes up by one. For example,
       // with 2 copies fitted plus the original, the message says 3.
-      if (countOriginal == COUNT_ORIIGINAL) {
+      if (countOriginal == COUNT_ORIGINAL) {
         cmbsFit += 1;
       }
 
@@ -2278,7 +2261,6 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    show save window and prompt to save file
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool PromptForCmbFileName(string dlgTitle, ref string cmbPath)
     {
       saveFileDialog1.Title = dlgTitle;
@@ -2321,11 +2303,10 @@ namespace PrinterPacking
       int overlapIndex = OverlapAllWithWaitCursor();
       commonnet.DuluthStatusBar.ClearAll();
       if(overlapIndex >= 0){		// overlap exists, run the overlap check
-        RandDOptions rndOptions = _rndOptions;
-        if(rndOptions != null && !rndOptions.AllowOverlapDownload){
+        if(_rndOptions != null && !_rndOptions.AllowOverlapDownload){
           redrawPack();
           selectGridNode();
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), StatusMsgType.error);
           // display message box
           MessageBox.Show(rstr.GetString("PrinterPacking.OverlapCMBMessage"),
                             rstr.GetString("PrinterPacking.OverlapCMBTitle"),
@@ -2334,7 +2315,7 @@ namespace PrinterPacking
         }
       }
 
-      cmbPath = ValidateCmbName(tbPackName.Text.ToString());
+      cmbPath = ValidateCmbName(tbPackName.Text);
 
       choice = PromptForCmbFileName(rstr.GetString("PrinterPacking.SavePackToFile"), ref cmbPath);
 
@@ -2394,9 +2375,9 @@ namespace PrinterPacking
         error = SaveAndUpdatePack(cmbPath, buildCmbComment(), false, excludeSacTower);
 
         if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceled"), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedCanceled"), StatusMsgType.status);
         } else if (error == PackErrorCode.none) {
-          commonnet.DuluthStatusBar.SetStatusText(String.Format(rstr.GetString("PrinterPacking.MergedPackedCMBs"), cmbPath), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(String.Format(rstr.GetString("PrinterPacking.MergedPackedCMBs"), cmbPath), StatusMsgType.status);
 
           // Call envelopeCheck to force job to fit, early on, if the .cmb is copied manually
 		  CmbInfo cmbSchedule = new PackMethods.CmbInfo(cmbPath, false, -1);
@@ -2412,7 +2393,7 @@ namespace PrinterPacking
             packInfo.PackStatus = PackErrorCode.fileModifiedTime;
             reportPackErrors(packInfo);
         } else {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.MergedFailed"), StatusMsgType.error);
         }
         // change displayed file
         if (saveFileDialog1.FileName.Length > 1)
@@ -2426,7 +2407,7 @@ namespace PrinterPacking
       }
     }
 
-    private PackErrorCode SaveAndUpdatePack(string sPackFile, string sCmbComment, [MarshalAs(UnmanagedType.U1)] bool estimateOnly, [MarshalAs(UnmanagedType.U1)] bool excludeSacTower)
+    private PackErrorCode SaveAndUpdatePack(string sPackFile, string sCmbComment, bool estimateOnly, bool excludeSacTower)
     {
       PackErrorCode error;
       //  Now get the up-to-date buildTimeEstFactor settings ...
@@ -2457,11 +2438,11 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    rotate model with bounding box checks
     //////////////////////////////////////////////////////////////////////
-    private void RotateModel([MarshalAs(UnmanagedType.U1)]bool ccw)
+    private void RotateModel(bool ccw)
     {
-      double _rotateDegree = (double)ncRotateDegrees.Value;
+      double rotateDegree = (double)ncRotateDegrees.Value;
       if (!ccw)
-        _rotateDegree = -_rotateDegree;
+        rotateDegree = -rotateDegree;
 
       commonnet.DuluthStatusBar.ClearAll();
       if(ButtonPanel.ButtonPanelControl._buttons.Context == ButtonPanel.CommandContext.PackingTab)
@@ -2472,24 +2453,24 @@ namespace PrinterPacking
       if (selectedParts != 1) {
 
         if (selectedParts < 1) { // no part selected default to nothing ....
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), StatusMsgType.error);
         } else {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.SelectOneToRotate"), StatusMsgType.error);
         }
       } else {
 
         // get model ID, which is different from the ui numbering system
         ListViewItem lvitem = lvPackList.SelectedItems[0];
 
-        string includeSub = lvitem.SubItems[0].Text;
+        string modelId = lvitem.SubItems[0].Text;
 
         // rotate model through packmethods
-        if (!_pm.doRotateModel(includeSub, _rotateDegree)) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotFitRotate"), (StatusMsgType)StatusMsgType.error);
+        if (!_pm.doRotateModel(modelId, rotateDegree)) {
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotFitRotate"), StatusMsgType.error);
         } else {
 
           // refresh pattern as it was rotated
-          int modelNumber = int.Parse(includeSub);
+          int modelNumber = int.Parse(modelId);
           packingGridControl1.removeModelFromGrid(modelNumber);
 
           OverlapAllWithWaitCursor();
@@ -2530,22 +2511,20 @@ namespace PrinterPacking
       partVol = _displayUnits.VolumeToDisplayUnits(_pm.CumulativePartVolume);
       supportVol = _displayUnits.VolumeToDisplayUnits(_pm.CumulativeSupportVolume);
       units = _displayUnits.CubicVolumeUnits;
-      double tv = partVol;
-      lbPartVolume.Text = String.Format("{0} {1}", tv.ToString("N2"), units);
-      tv = supportVol;
-      lbSupportVolume.Text = String.Format("{0} {1}", tv.ToString("N2"), units);
+      lbPartVolume.Text = String.Format("{0} {1}", partVol.ToString("N2"), units);
+      lbSupportVolume.Text = String.Format("{0} {1}", supportVol.ToString("N2"), units);
     }
 
     //////////////////////////////////////////////////////////////////////
     //    set packname textbox
     //////////////////////////////////////////////////////////////////////
-    private void setPackNameText(string fullPath, [MarshalAs(UnmanagedType.U1)] bool addPackPrefix)
+    private void setPackNameText(string fullPath, bool addPackPrefix)
     {
       const bool PACK_PREFIX = true;
       const string PACK_PREFIX_TRAIL = "Pack_";
       StringBuilder sb = new StringBuilder(200);
       string name;
-      int index;
+      int prefixCompare;
 
       // leave a manually entered pack name alone
       if (_manualPackName != true) {
@@ -2562,8 +2541,8 @@ namespace PrinterPacking
         // The "Pack_" prefix is added only when it is requested and the name does not already
         // start with it, so it never doubles. The comparison is culture-sensitive and
         // case-insensitive per String.Compare defaults...
-        index = String.Compare(PACK_PREFIX_TRAIL, 0, name, 0, PACK_PREFIX_TRAIL.Length);
-        if (addPackPrefix == PACK_PREFIX && index != 0)
+        prefixCompare = String.Compare(PACK_PREFIX_TRAIL, 0, name, 0, PACK_PREFIX_TRAIL.Length);
+        if (addPackPrefix == PACK_PREFIX && prefixCompare != 0)
           sb.Append(PACK_PREFIX_TRAIL);
         sb.Append(name);
 
@@ -2626,7 +2605,6 @@ namespace PrinterPacking
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool isPackCompatible()
     {
       bool ret = true;
@@ -2760,15 +2738,14 @@ namespace PrinterPacking
       dlg.IncludeSacPart = _useSacPart;
       dlg.FullHeightSacPart = _fullHeightSacPart;
 
-      RandDOptions rndOptions = _rndOptions;
-      if (rndOptions != null) {
-        dlg.AllowOverlapDownload = rndOptions.AllowOverlapDownload;
+      if (_rndOptions != null) {
+        dlg.AllowOverlapDownload = _rndOptions.AllowOverlapDownload;
       } else {
         dlg.AllowOverlapDownload = false;
       }
 
       if (dlg.ShowDialog() == DialogResult.Cancel) {
-        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.PackOptionsChangeCancel"), (StatusMsgType)StatusMsgType.status);
+        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.PackOptionsChangeCancel"), StatusMsgType.status);
       } else {
 
         // The new gutter is sent to the engine before the pack is redrawn. The dialog has one
@@ -2834,12 +2811,11 @@ namespace PrinterPacking
       commonnet.DuluthStatusBar.ClearAll();
 
       if (OverlapAllWithWaitCursor() >= 0) {    // overlap exists, run the overlap check
-        RandDOptions rndOptions = _rndOptions;
-        if (rndOptions != null && !rndOptions.AllowOverlapDownload) {
+        if (_rndOptions != null && !_rndOptions.AllowOverlapDownload) {
           redrawPack();
           selectGridNode();
           commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.OverlapCMBStatus"), 
-                                                  (StatusMsgType)StatusMsgType.error);
+                                                  StatusMsgType.error);
           // display message box
          MessageBox.Show(rstr.GetString("PrinterPacking.OverlapCMBMessage"),
                           rstr.GetString("PrinterPacking.OverlapCMBTitle"),
@@ -2865,11 +2841,11 @@ namespace PrinterPacking
         PackErrorCode error = SaveAndUpdatePack(tmpCmbName.ToString(), "estimateOnly", true, false);
 
         if (ButtonPanel.ButtonPanelControl._buttons.printCanceled()) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateCanceled"), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateCanceled"), StatusMsgType.status);
         } else if (error == PackErrorCode.none) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateComplete"), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateComplete"), StatusMsgType.status);
         } else {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateFailed"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.EstimateFailed"), StatusMsgType.error);
         }
         }finally{
         ButtonPanel.ButtonPanelControl._buttons.cancel_Enable(false);
@@ -2881,7 +2857,6 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    check if CMB is already packed
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool isPartPacked(string cmbPath)
     {
       return _pm.isPartPacked(cmbPath);
@@ -2890,7 +2865,7 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    add or strip the compressed cmb extension
     //////////////////////////////////////////////////////////////////////
-    private string GetZipCMBExtension([MarshalAs(UnmanagedType.U1)]bool zipflag, string filename)
+    private string GetZipCMBExtension(bool zipflag, string filename)
     {
       string fileExtName = filename;
 
@@ -2955,9 +2930,8 @@ namespace PrinterPacking
         envelopeYRes = double.Parse(cmdparms[1], CultureInfo.InvariantCulture);
         envelopeXRes = _displayUnits.LengthToDisplayUnits(envelopeXRes);
         envelopeYRes = _displayUnits.LengthToDisplayUnits(envelopeYRes);
-        DisplayUnits unit = _displayUnits;
-        if (unit != null) {
-          if (unit.Units.Equals("inches")) {
+        if (_displayUnits != null) {
+          if (_displayUnits.Units.Equals("inches")) {
             unitsvalue = rstr.GetString("UnitStringIn");
           } else {
             unitsvalue = rstr.GetString("UnitStringMm");
@@ -2994,7 +2968,7 @@ namespace PrinterPacking
         // When the name has to be altered, the user is told through the status bar. The altered
         // name is still returned.
         if (commonnet.ValidateFileName.GetValidName(nameWithPathPortion) == CmbFileNameValid.makeValid) {
-          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.TruncatedName"), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.TruncatedName"), StatusMsgType.error);
         }
       } finally {
         _packNameFromProgram = false;
@@ -3046,26 +3020,23 @@ namespace PrinterPacking
           unittype = rstr.GetString("UnitStringMm");
         }
 
-          // The switch runs on the status code minus one and every case label subtracts one as
-          // well, so the offset cancels out and each case still matches its own PackErrorCode. A
-          // new case must follow the same "- 1" pattern, or it will match the wrong code.
-          switch ((int)packInfo.PackStatus - 1) {
-          case (int)(PackErrorCode.missingFile) - 1:
+          switch (packInfo.PackStatus) {
+          case PackErrorCode.missingFile:
             err.WriteLine(rstr.GetString("PrinterPacking.MissingCMB"));
             break;
-          case (int)(PackErrorCode.missingPrinterSw) - 1:
+          case PackErrorCode.missingPrinterSw:
             err.WriteLine(rp.GetString("PrinterPacking.TypeIncompatible"));
             err.WriteLine();
             err.WriteLine(rp.GetString("PrinterPacking.PrinterType"), ModelServerTypes.Modeler.DisplayTypeFromInternalMType(packInfo.ModelerPrereq));
             err.WriteLine(rp.GetString("PrinterPacking.PrinterTypeCMB"), ModelServerTypes.Modeler.DisplayTypeFromInternalMType(packInfo.CMBActual));
             break;
-          case (int)(PackErrorCode.materialIncompatible) - 1:
+          case PackErrorCode.materialIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlNotAvailable"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlSystem"), packInfo.ModelerPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.incompatibleLayer) - 1:
+          case PackErrorCode.incompatibleLayer:
             // A printer type that refuses the job's layer height names no height of its own.
             double prereq;
             bool prereqKnown = double.TryParse(packInfo.CMBPrereq, NumberStyles.Float, CultureInfo.InvariantCulture, out prereq);
@@ -3073,38 +3044,38 @@ namespace PrinterPacking
             err.WriteLine(rstr.GetString("PrinterPacking.LayerIncompatible"));
             err.WriteLine();
             {
-              double preRequ = _displayUnits.LengthToDisplayUnits(prereq);;
+              double preRequ = _displayUnits.LengthToDisplayUnits(prereq);
               if (prereqKnown)
                 err.WriteLine(rstr.GetString("PrinterPacking.LayerPack"), preRequ.ToString("f3"), unittype);
-              double calactual = _displayUnits.LengthToDisplayUnits(cmbActual);;
+              double calactual = _displayUnits.LengthToDisplayUnits(cmbActual);
               err.WriteLine(rstr.GetString("PrinterPacking.LayerCMB"), calactual.ToString("f3"), unittype);
             }
             break;
-          case (int)(PackErrorCode.modelMaterialIncompatible) - 1:
+          case PackErrorCode.modelMaterialIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlNotCompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.ModelMatlCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.supportMaterialIncompatible) - 1:
+          case PackErrorCode.supportMaterialIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.SupportMatIncompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.SupportMatlPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.SupportMatlCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.modelTipIncompatible) - 1:
+          case PackErrorCode.modelTipIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.PartTipIncompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.PartTipPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.PartTipCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.supportTipIncompatible) - 1:
+          case PackErrorCode.supportTipIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.SupportTipIncompatible"));
             err.WriteLine();
             err.WriteLine(rstr.GetString("PrinterPacking.SupportTipPack"), packInfo.CMBPrereq);
             err.WriteLine(rstr.GetString("PrinterPacking.SupportTipCMB"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.buildModeIncompatible) - 1:
+          case PackErrorCode.buildModeIncompatible:
             err.WriteLine(rstr.GetString("PrinterPacking.BuildModeIncompatible"));
             err.WriteLine();
             string prereqMode = mapBuildModeToDisplayString(packInfo.CMBPrereq);
@@ -3112,93 +3083,75 @@ namespace PrinterPacking
             string curMode = mapBuildModeToDisplayString(packInfo.CMBActual);
             err.WriteLine(rstr.GetString("PrinterPacking.BuildModeCMB"), curMode);
             break;
-          case (int)(PackErrorCode.excessOverlap) - 1:
-          case (int)(PackErrorCode.cmbTooSmall) - 1:
+          case PackErrorCode.excessOverlap:
+          case PackErrorCode.cmbTooSmall:
             err.WriteLine(rstr.GetString("PrinterPacking.CMBNotFitTitle"));
             err.WriteLine();
             if (packInfo.CMBMismatch) {
-              double calXval = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
+              double calX = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
               err.Write(rstr.GetString("PrinterPacking.CMBSizeTitle"));
-              {
-                double calX = calXval;
-                err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
-                err.Write("   ");
-              }
-              double calYval = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
-              {
-                double calY = calYval;
-                err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
-              }
+              err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
+              err.Write("   ");
+              double calY = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
+              err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
             } else {
               // this case not mismatch and excessOverlap
               // simple overlap, handled before here for this case
             }
             break;
-          case (int)(PackErrorCode.priorVersionCMB) - 1:
+          case PackErrorCode.priorVersionCMB:
             err.WriteLine(rstr.GetString("PrinterPacking.PriorVersionMsg"), packInfo.CMBActual);
             break;
-          case (int)(PackErrorCode.printerConnectionError) - 1:
+          case PackErrorCode.printerConnectionError:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rp.GetString("PrinterPacking.UnableToConnectMsg"));
             break;
-          case (int)(PackErrorCode.printerDownloadFailure) - 1:
+          case PackErrorCode.printerDownloadFailure:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rp.GetString("PrinterPacking.PrintDownloadFailed"));
             break;
-          case (int)(PackErrorCode.outsideEnvelope) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeX) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeY) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeXPositive) - 1:
-          case (int)(PackErrorCode.outsideEnvelopeYPositive) - 1:
+          case PackErrorCode.outsideEnvelope:
+          case PackErrorCode.outsideEnvelopeX:
+          case PackErrorCode.outsideEnvelopeY:
+          case PackErrorCode.outsideEnvelopeXPositive:
+          case PackErrorCode.outsideEnvelopeYPositive:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rp.GetString("PrinterPacking.CMBOutsideEnvelope"));
             if (packInfo.CMBMismatch) {
               err.WriteLine();
               if (packInfo.PackStatus == PackErrorCode.outsideEnvelope) {
-                double calXval = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
+                double calX = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
                 err.Write(rstr.GetString("PrinterPacking.CMBSizeTitle"));
-                {
-                  double calX = calXval;
-                  err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
-                  err.Write("   ");
-                }
-                double calYval = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
-                {
-                  double calY = calYval;
-                  err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
-                }
+                err.Write(rstr.GetString("PrinterPacking.CMBSizeX"), calX.ToString("f3"), unittype);
+                err.Write("   ");
+                double calY = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
+                err.WriteLine(rstr.GetString("PrinterPacking.CMBSizeY"), calY.ToString("f3"), unittype);
               } else if (packInfo.PackStatus == PackErrorCode.outsideEnvelopeX ||
                           packInfo.PackStatus == PackErrorCode.outsideEnvelopeXPositive) {
-                double calXval = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
-                {
-                  double calX = calXval;
-                  err.Write(rp.GetString("PrinterPacking.CMBXOutsideOfEnvelope"), calX.ToString("f3"), _displayUnits.Units);
-                }
+                double calX = _displayUnits.LengthToDisplayUnits(packInfo.CmbXSize);
+                err.Write(rp.GetString("PrinterPacking.CMBXOutsideOfEnvelope"), calX.ToString("f3"), _displayUnits.Units);
               } else if (packInfo.PackStatus == PackErrorCode.outsideEnvelopeY || packInfo.PackStatus == PackErrorCode.outsideEnvelopeYPositive) {
-                double calYval = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
-                {
-                  double calY = calYval;
-                  err.Write(rp.GetString("PrinterPacking.CMBYOutsideOfEnvelope"), calY.ToString("f3"), _displayUnits.Units);
-                }
+                double calY = _displayUnits.LengthToDisplayUnits(packInfo.CmbYSize);
+                err.Write(rp.GetString("PrinterPacking.CMBYOutsideOfEnvelope"), calY.ToString("f3"), _displayUnits.Units);
               }
             }
             break;
-          case (int)(PackErrorCode.cancelled) - 1:
+          case PackErrorCode.cancelled:
             title = rp.GetString("PrinterPacking.PrintCanceledTitle");
             err.WriteLine(rp.GetString("PrinterPacking.PrintCanceledMsg"));
             break;
-          case (int)(PackErrorCode.cmbPathNotSet) - 1:
+          case PackErrorCode.cmbPathNotSet:
             break;
-          case (int)(PackErrorCode.maxCount) - 1:
+          case PackErrorCode.maxCount:
             err.WriteLine(rstr.GetString("PrinterPacking.MaxCountLimit"), packInfo.ModelerPrereq);
             break;
-          case (int)(PackErrorCode.incompatibleCmbVersion) - 1:
+          case PackErrorCode.incompatibleCmbVersion:
             err.WriteLine(rstr.GetString("PrinterPacking.IncompatibleCMBVersion"));
             break;
-          case (int)(PackErrorCode.cmbNotValid) - 1:
+          case PackErrorCode.cmbNotValid:
             err.WriteLine(rstr.GetString("PrinterPacking.ReadCMBFailed"));
             break;
-          case (int)(PackErrorCode.fileModifiedTime) - 1:
+          case PackErrorCode.fileModifiedTime:
             title = rp.GetString("PrinterPacking.PrintFailed");
             err.WriteLine(rstr.GetString("PrinterPacking.FileTimeModification"));
             break;
@@ -3284,7 +3237,7 @@ namespace PrinterPacking
         // build axes. On horizontal-class machines the displacement is forced to zero, so a drag
         // never moves a job there.
         displaceLocY = (float)(displace.X / _sizingFactor);     // displayLoc in CMB coords
-        displaceLocX = (float)((float)-displace.Y / _sizingFactor);  // displayLoc in CMB coords
+        displaceLocX = (float)(-displace.Y / _sizingFactor);  // displayLoc in CMB coords
       }
 
 
@@ -3386,7 +3339,7 @@ namespace PrinterPacking
       // The program part and the user part of the pack comment are joined by a five-character
       // "!!!!!" marker. parseCmbComment and addModelToGui split on that same marker, so the three
       // must change together.
-      CmbComment.AppendFormat("{0}!!!!!{1}", _prgCmbComment, cmbComment.Text.ToString());
+      CmbComment.AppendFormat("{0}!!!!!{1}", _prgCmbComment, cmbComment.Text);
 
       return (CmbComment.ToString());
     }
@@ -3415,14 +3368,13 @@ namespace PrinterPacking
     }
 
     //////////////////////////////////////////////////////////////////////
-    //    By comparing _initialUserComment and cmbComment.Text.ToString(),
+    //    By comparing _initialUserComment and cmbComment.Text,
     //    we can decide when to update the filecomment with _prgCmbComment
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool userCommentChanged()
     {
       bool ret = false;
-      if (String.Compare(_initialUserComment, cmbComment.Text.ToString()) != 0) {
+      if (String.Compare(_initialUserComment, cmbComment.Text) != 0) {
         if (DuluthUtil.GetApplicationID() == ApplicationID.Designjet)
           _prgCmbComment = rp.GetString("PrinterPacking.FileWrittenByDesignjet");
         else if (DuluthUtil.GetApplicationID() != ApplicationID.CatalystEx)
@@ -3443,7 +3395,7 @@ namespace PrinterPacking
       PackComment commentdlg = new PackComment();
       commentdlg.UserComment = cmbComment.Text;
       if (commentdlg.ShowDialog() == DialogResult.OK) {
-        cmbComment.Text = commentdlg.UserComment.ToString();
+        cmbComment.Text = commentdlg.UserComment;
       }
     }
 
@@ -3460,7 +3412,7 @@ namespace PrinterPacking
       // When auto-packing fails, the stored boxes are rebuilt from where the grid currently shows
       // each job.
       if (!_pm.autoPackJob()) {
-        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotRepack"), (StatusMsgType)StatusMsgType.error);
+        commonnet.DuluthStatusBar.SetStatusText(rstr.GetString("PrinterPacking.CouldNotRepack"), StatusMsgType.error);
         updateCmbBBoxes();
       }
       _pm.Shift = true;     // enable automatic centering for packing methods
@@ -3497,7 +3449,7 @@ namespace PrinterPacking
 
       if (numCopies == 0) {
         packMsg.Append(rstr.GetString("PrinterPacking.CouldNotAddCopy"));
-        commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), (StatusMsgType)StatusMsgType.error);
+        commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), StatusMsgType.error);
       } else {
         if (numCopies < copiesRequested) {
           string packStr;
@@ -3507,7 +3459,7 @@ namespace PrinterPacking
             packStr = rstr.GetString("PrinterPacking.NotAllCopiesAddedToPack");
           }
           packMsg.AppendFormat(packStr, numCopies);
-          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), (StatusMsgType)StatusMsgType.error);
+          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), StatusMsgType.error);
         } else {
           string packStr;
           if (numCopies == 1) {
@@ -3516,7 +3468,7 @@ namespace PrinterPacking
             packStr = rstr.GetString("PrinterPacking.CopiesAddedToPack");
           }
           packMsg.AppendFormat(packStr, numCopies);
-          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), (StatusMsgType)StatusMsgType.status);
+          commonnet.DuluthStatusBar.SetStatusText(packMsg.ToString(), StatusMsgType.status);
         }
       }
     }
@@ -3524,7 +3476,6 @@ namespace PrinterPacking
     //////////////////////////////////////////////////////////////////////
     //    ask whether a prior version cmb is to be excluded
     //////////////////////////////////////////////////////////////////////
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool ExcludePriorVersionCmb(string cmbSWVersion)
     {
       bool ret = false;
@@ -3553,14 +3504,12 @@ namespace PrinterPacking
 
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool ProcessAccelKey(ref Message msg, Keys key)
     {
       bool accelFlag = false;
       // Delete is left to text and grid widgets when one of them has focus. Otherwise it removes
       // the selected jobs.
-      int eflag = (DuluthUtil.IsEntryWidgetKey(key) && DuluthUtil.IsEntryOrGridWidget()) ? 1 : 0;
-      if ((byte)eflag != 0)
+      if (DuluthUtil.IsEntryWidgetKey(key) && DuluthUtil.IsEntryOrGridWidget())
         return false;
 
       switch (key) {
@@ -3588,7 +3537,6 @@ namespace PrinterPacking
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool pvtValidPNString(string pnString)
     {
       bool ret = true;
