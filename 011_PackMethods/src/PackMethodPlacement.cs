@@ -37,7 +37,7 @@ namespace PackMethods
 			if (!selectedPart)
 			{
 				packCompatInfo = isModelCompatible(cmbInfo);
-				if (packCompatInfo.PackStatus != 0)
+				if (packCompatInfo.PackStatus != PackErrorCode.Success)
 				{
 					return packCompatInfo;
 				}

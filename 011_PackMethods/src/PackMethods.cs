@@ -241,7 +241,7 @@ namespace PackMethods
 				packCompatInfo.PackStatus = PackErrorCode.ReadCMBFailed;
 				break;
 			}
-			if (packCompatInfo.PackStatus != 0)
+			if (packCompatInfo.PackStatus != PackErrorCode.Success)
 			{
 				return packCompatInfo;
 			}
@@ -382,7 +382,7 @@ namespace PackMethods
 		{
 			if (checkEnvelope)
 			{
-				if (envelopeCheck(bbox) != 0)
+				if (envelopeCheck(bbox) != PackErrorCode.Success)
 				{
 					return PackErrorCode.OutOfEnvelope;
 				}
@@ -411,7 +411,7 @@ namespace PackMethods
 				array[1, 1] -= array[0, 1];
 				array[0, 0] = 0.0;
 				array[0, 1] = 0.0;
-				if (envelopeCheck(array) != 0)
+				if (envelopeCheck(array) != PackErrorCode.Success)
 				{
 					return PackErrorCode.OutOfEnvelope;
 				}
@@ -463,7 +463,7 @@ namespace PackMethods
 		{
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
 			packCompatInfo.PackStatus = envelopeCheck(cmbOut.boundingBox);
-			if (packCompatInfo.PackStatus != 0)
+			if (packCompatInfo.PackStatus != PackErrorCode.Success)
 			{
 				if (packCompatInfo.PackStatus == PackErrorCode.OutOfEnvelope)
 				{
@@ -682,7 +682,7 @@ namespace PackMethods
 			}
 			CmbInfo cmbInfo = new CmbInfo(jobName, deleteTempFile: false, -1);
 			packCompatInfo = envelopeCheck(cmbInfo);
-			if (packCompatInfo.PackStatus != 0)
+			if (packCompatInfo.PackStatus != PackErrorCode.Success)
 			{
 				return packCompatInfo;
 			}
@@ -840,7 +840,7 @@ namespace PackMethods
 				while (true)
 				{
 					packCompatInfo = isCmbMaterialAllowed(_cmbList[i]);
-					if (packCompatInfo.PackStatus != 0)
+					if (packCompatInfo.PackStatus != PackErrorCode.Success)
 					{
 						break;
 					}
@@ -1114,7 +1114,7 @@ namespace PackMethods
 				array[1, 0] = array[0, 0] + num;
 				array[0, 1] = _initialPackStagger;
 				array[1, 1] = array[0, 1] + num2;
-				if (jobFits(array, jobList, checkOverlap: false) != 0)
+				if (jobFits(array, jobList, checkOverlap: false) != PackErrorCode.Success)
 				{
 					// When the stagger runs past the envelope it wraps back to 0.001 and the same
 					// spot is tried once more; if even that fails the part is rejected.
@@ -1123,7 +1123,7 @@ namespace PackMethods
 					array[1, 0] = array[0, 0] + num;
 					array[0, 1] = _initialPackStagger;
 					array[1, 1] = array[0, 1] + num2;
-					if (jobFits(array, jobList, checkOverlap: false) != 0)
+					if (jobFits(array, jobList, checkOverlap: false) != PackErrorCode.Success)
 					{
 						return false;
 					}
@@ -1238,22 +1238,22 @@ namespace PackMethods
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != 0 && _rndOptions != null && _rndOptions.AllowTClassPMDAcroSharing && ((Module1.isModelerTNotVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2)) || (Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerTNotVT2ClassChar(text2))))
+					if (packCompatInfo.PackStatus != PackErrorCode.Success && _rndOptions != null && _rndOptions.AllowTClassPMDAcroSharing && ((Module1.isModelerTNotVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2)) || (Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerTNotVT2ClassChar(text2))))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != 0 && _rndOptions != null && _rndOptions.AllowVT2Sharing && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2))
+					if (packCompatInfo.PackStatus != PackErrorCode.Success && _rndOptions != null && _rndOptions.AllowVT2Sharing && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != 0 && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2) && Module1.isCompatibleVT2ModelerChar(_modelerInfo.ModelerType, text2))
+					if (packCompatInfo.PackStatus != PackErrorCode.Success && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2) && Module1.isCompatibleVT2ModelerChar(_modelerInfo.ModelerType, text2))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != 0)
+					if (packCompatInfo.PackStatus != PackErrorCode.Success)
 					{
 						packCompatInfo.ModelerMismatch = true;
 						packCompatInfo.ModelerPrereq = _modelerInfo.ModelerType;
@@ -1310,7 +1310,7 @@ namespace PackMethods
 				if (packCompatInfo.PackStatus == PackErrorCode.Success)
 				{
 					PackCompatInfo packCompatInfo2 = isCmbMaterialAllowed(cmbOut);
-					if (packCompatInfo2.PackStatus != 0)
+					if (packCompatInfo2.PackStatus != PackErrorCode.Success)
 					{
 						packCompatInfo = packCompatInfo2;
 					}
@@ -1324,7 +1324,7 @@ namespace PackMethods
 					array[0, 1] = 0.0;
 					array[1, 0] = cmbOut.boundingBox[1, 0] - cmbOut.boundingBox[0, 0];
 					array[1, 1] = cmbOut.boundingBox[1, 1] - cmbOut.boundingBox[0, 1];
-					if (envelopeCheck(array) != 0)
+					if (envelopeCheck(array) != PackErrorCode.Success)
 					{
 						packCompatInfo.PackStatus = PackErrorCode.PartLargerThanEnvelope;
 						packCompatInfo.CMBMismatch = true;
@@ -1332,7 +1332,7 @@ namespace PackMethods
 						packCompatInfo.CmbYSize = cmbOut.boundingBox[1, 1] - cmbOut.boundingBox[0, 1];
 					}
 				}
-				if (packCompatInfo.PackStatus != 0)
+				if (packCompatInfo.PackStatus != PackErrorCode.Success)
 				{
 					return packCompatInfo;
 				}
@@ -1414,7 +1414,7 @@ namespace PackMethods
 					{
 						PackCompatInfo packCompatInfo4 = isBuildNumberOK(cmbOut);
 						packCompatInfo.PriorVersionCMB = packCompatInfo4.PriorVersionCMB;
-						if (packCompatInfo4.PackStatus != 0)
+						if (packCompatInfo4.PackStatus != PackErrorCode.Success)
 						{
 							packCompatInfo = packCompatInfo4;
 						}
@@ -1474,7 +1474,7 @@ namespace PackMethods
 						}
 					}
 				}
-				if (packCompatInfo.PackStatus != 0)
+				if (packCompatInfo.PackStatus != PackErrorCode.Success)
 				{
 					packCompatInfo.ModelerMismatch = true;
 					packCompatInfo.ModelerPrereq = _modelerInfo.Materials;
