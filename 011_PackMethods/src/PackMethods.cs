@@ -252,7 +252,6 @@ namespace PackMethods
 
 		public CmbInfo DeepCopyCmb(CmbInfo info)
 		{
-			bool flag = true;
 			CmbInfo cmbInfo = new CmbInfo(info);
 			string text = cmbInfo.packString.ToString();
 			// The braces around the whole pack string are removed from the copy only.
@@ -261,9 +260,9 @@ namespace PackMethods
 				text = text.TrimStart('{');
 				text = text.TrimEnd('}');
 				cmbInfo.packString.Remove(0, cmbInfo.packString.Length);
-				cmbInfo.packString.Append(text.ToString());
+				cmbInfo.packString.Append(text);
 			}
-			if (File.Exists(_oldPackList) == flag)
+			if (File.Exists(_oldPackList))
 			{
 				File.Delete(_oldPackList);
 			}
@@ -313,7 +312,7 @@ namespace PackMethods
 				savePackList(_oldPackList, excludeSacTower);
 				StringBuilder stringBuilder2 = new StringBuilder();
 				StringBuilder stringBuilder3 = new StringBuilder(200);
-				object[] array = new object[6] { _oldPackList.ToString(), jobName, mergeComment.ToString(), _modelerInfo.ControllerCMBVersion, str2, str };
+				object[] array = new object[6] { _oldPackList, jobName, mergeComment.ToString(), _modelerInfo.ControllerCMBVersion, str2, str };
 				stringBuilder2.AppendFormat("packCmbs \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" {5}", array);
 				// The paths are sent to the command interpreter, so backslashes are turned into
 				// forward slashes.
@@ -587,12 +586,12 @@ namespace PackMethods
 					flag = true;
 				}
 				double x = cmbInfo.nodeLocation.X;
-				if (Math.Abs((float)(x - (double)currentLocation.X)) > 0.005)
+				if (Math.Abs((float)(x - currentLocation.X)) > 0.005)
 				{
 					flag = true;
 				}
 				double y = cmbInfo.nodeLocation.Y;
-				if (Math.Abs((float)(y - (double)currentLocation.Y)) > 0.005)
+				if (Math.Abs((float)(y - currentLocation.Y)) > 0.005)
 				{
 					flag = true;
 				}
@@ -616,14 +615,13 @@ namespace PackMethods
 		/// </summary>
 		public string findJobName([MarshalAs(UnmanagedType.U1)] bool needPack, string mergeComment)
 		{
-			bool flag = true;
 			StringBuilder stringBuilder = new StringBuilder(512);
 			Module1.doSpdqCmd("set ::tempFileDir", stringBuilder, stringBuilder.Capacity);
 			StringBuilder stringBuilder2 = new StringBuilder();
 			stringBuilder2.Append("");
-			if (needPack == flag)
+			if (needPack)
 			{
-				if (File.Exists(_oldPackList) == flag)
+				if (File.Exists(_oldPackList))
 				{
 					string text = System.IO.Path.Combine(stringBuilder.ToString(), "newList.pck");
 					savePackList(text, excludeSacTower: false);
@@ -632,7 +630,7 @@ namespace PackMethods
 					stringBuilder4.AppendFormat("areFilesIdentical {{{0}}} {{{1}}}", _oldPackList, text);
 					stringBuilder4.Replace('\\', '/');
 					Module1.doSpdqCmd(stringBuilder4.ToString(), stringBuilder3, stringBuilder3.Capacity);
-					if (stringBuilder3.ToString().IndexOf("true") != -1 && string.Equals(_lastCmbComment, mergeComment.ToString()) == flag)
+					if (stringBuilder3.ToString().IndexOf("true") != -1 && string.Equals(_lastCmbComment, mergeComment.ToString()))
 					{
 						stringBuilder2.Append(_alreadyPacked);
 					}
@@ -641,13 +639,13 @@ namespace PackMethods
 						StringBuilder stringBuilder5 = new StringBuilder();
 						stringBuilder5.Append(Path.GetDirectoryName(_alreadyPacked));
 						stringBuilder5.Replace('\\', '/');
-						if (string.Equals(stringBuilder5.ToString(), stringBuilder.ToString()) == flag)
+						if (string.Equals(stringBuilder5.ToString(), stringBuilder.ToString()))
 						{
-							File.Delete(_alreadyPacked.ToString());
+							File.Delete(_alreadyPacked);
 						}
 						stringBuilder2.Append("");
 					}
-					File.Delete(text.ToString());
+					File.Delete(text);
 				}
 				if (stringBuilder2.Length <= 1)
 				{
@@ -863,8 +861,7 @@ namespace PackMethods
 
 		public void resetListPck()
 		{
-			bool flag = true;
-			if (File.Exists(_oldPackList) == flag)
+			if (File.Exists(_oldPackList))
 			{
 				File.Delete(_oldPackList);
 			}
@@ -1095,7 +1092,6 @@ namespace PackMethods
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool findJobLocation(int id, double[,] bbox, List<CmbInfo> jobList)
 		{
-			bool flag = true;
 			double[,] array = new double[2, 3];
 			double num = bbox[1, 0] - bbox[0, 0];
 			double num2 = bbox[1, 1] - bbox[0, 1];
@@ -1105,7 +1101,7 @@ namespace PackMethods
 			array[1, 0] = array[0, 0] + num;
 			array[1, 1] = array[0, 1] + num2;
 			array[1, 2] = bbox[1, 2];
-			if (_unrestrictedPack == flag)
+			if (_unrestrictedPack)
 			{
 				// Each unrestricted placement starts one unit further along the diagonal than the
 				// last. For example, after three parts the stagger is 3.0, so a 2 by 2 part is
@@ -1221,7 +1217,6 @@ namespace PackMethods
 		/// </summary>
 		private PackCompatInfo isModelCompatible(CmbInfo cmbOut)
 		{
-			bool flag = true;
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
 			StringBuilder stringBuilder = new StringBuilder(200);
 			string text2 = cmbOut.machineType.ToString();
@@ -1261,7 +1256,7 @@ namespace PackMethods
 					}
 					// An excused type mismatch must still pass the printer's configuration query.
 					// Any reply other than the five recognised words leaves the part accepted.
-					if (packCompatInfo.PackStatus == PackErrorCode.Success && packCompatInfo.TypeMismatchAllowed == flag)
+					if (packCompatInfo.PackStatus == PackErrorCode.Success && packCompatInfo.TypeMismatchAllowed)
 					{
 						// The layer height is formatted with three decimals in the invariant culture,
 						// as the engine reads numbers.
@@ -1542,7 +1537,6 @@ namespace PackMethods
 		/// </summary>
 		private void shiftAll(string location)
 		{
-			bool flag = true;
 			// The group extents start from ±60, so all part coordinates are assumed to lie within
 			// that range.
 			double x = 60.0;
@@ -1605,7 +1599,7 @@ namespace PackMethods
 				// The envelope origin is moved by the negated offsets, given in X then Y order.
 				Module1.doSpdqCmd($"MoveEnvelopeOrigin {num12.ToString(CultureInfo.InvariantCulture)} {num11.ToString(CultureInfo.InvariantCulture)}", null, 0);
 			}
-			if (File.Exists(_oldPackList) == flag)
+			if (File.Exists(_oldPackList))
 			{
 				File.Delete(_oldPackList);
 			}
@@ -1623,7 +1617,7 @@ namespace PackMethods
 			FileStream fileStream = null;
 			try
 			{
-				fileStream = new FileStream(packListName.ToString(), FileMode.CreateNew);
+				fileStream = new FileStream(packListName, FileMode.CreateNew);
 			}
 			catch (Exception ex)
 			{
