@@ -746,14 +746,14 @@ namespace PackMethods
 						stringBuilder3.Append(",");
 					}
 				}
-				bool enable = false;
-				bool incompatible = false;
-				double timeIncrThresh = 0.0;
+				bool useSacTower = false;
+				bool fullHeightTower = false;
+				double towerHeight = 0.0;
 				if (_sacPartCB != null)
 				{
-					_sacPartCB(ref enable, ref timeIncrThresh, ref incompatible);
+					_sacPartCB(ref useSacTower, ref towerHeight, ref fullHeightTower);
 				}
-				ModelServerTypes.MSTrace.Dbg2(commonnet.DuluthUtil.StrataDatadir, cmbInfo.machineType.ToString(), cmbInfo.partMaterial.ToString(), cmbInfo.partTip.ToString(), cmbInfo.supportMaterial.ToString(), cmbInfo.supportTip.ToString(), cmbInfo.sliceHeight, cmbInfo.boundingBox, cmbInfo.timeEstimate, cmbInfo.partVolume, cmbInfo.supportVolume, stringBuilder3.ToString(), enable, timeIncrThresh, incompatible);
+				ModelServerTypes.MSTrace.Dbg2(commonnet.DuluthUtil.StrataDatadir, cmbInfo.machineType.ToString(), cmbInfo.partMaterial.ToString(), cmbInfo.partTip.ToString(), cmbInfo.supportMaterial.ToString(), cmbInfo.supportTip.ToString(), cmbInfo.sliceHeight, cmbInfo.boundingBox, cmbInfo.timeEstimate, cmbInfo.partVolume, cmbInfo.supportVolume, stringBuilder3.ToString(), useSacTower, towerHeight, fullHeightTower);
 			}
 			if (flag)
 			{
