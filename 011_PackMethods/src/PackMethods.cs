@@ -253,14 +253,14 @@ namespace PackMethods
 		public CmbInfo DeepCopyCmb(CmbInfo info)
 		{
 			CmbInfo cmbInfo = new CmbInfo(info);
-			string text = cmbInfo.packString.ToString();
+			string packString = cmbInfo.packString.ToString();
 			// The braces around the whole pack string are removed from the copy only.
-			if (text.StartsWith("{") && text.EndsWith("}"))
+			if (packString.StartsWith("{") && packString.EndsWith("}"))
 			{
-				text = text.TrimStart('{');
-				text = text.TrimEnd('}');
+				packString = packString.TrimStart('{');
+				packString = packString.TrimEnd('}');
 				cmbInfo.packString.Remove(0, cmbInfo.packString.Length);
-				cmbInfo.packString.Append(text);
+				cmbInfo.packString.Append(packString);
 			}
 			if (File.Exists(_oldPackList))
 			{
@@ -277,8 +277,8 @@ namespace PackMethods
 		public PackErrorCode savePackFile(string jobName, string mergeComment, [MarshalAs(UnmanagedType.U1)] bool estimateOnly, [MarshalAs(UnmanagedType.U1)] bool excludeSacTower, [MarshalAs(UnmanagedType.U1)] bool orderByMode)
 		{
 			PackErrorCode result = PackErrorCode.Success;
-			string str = (estimateOnly ? "true" : "false");
-			string str2 = (orderByMode ? "true" : "false");
+			string estimateOnlyText = (estimateOnly ? "true" : "false");
+			string orderByModeText = (orderByMode ? "true" : "false");
 			if (jobName.Length < 1)
 			{
 				return PackErrorCode.MissingCmb;
@@ -290,13 +290,13 @@ namespace PackMethods
 					return PackErrorCode.FileTimeModification;
 				}
 			}
-			StringBuilder stringBuilder = new StringBuilder(512);
+			StringBuilder tempDir = new StringBuilder(512);
 			// The command interpreter's temp directory decides where list.pck is written.
-			Module1.doSpdqCmd("set ::tempFileDir", stringBuilder, stringBuilder.Capacity);
-			Debug.WriteLine(string.Format("savePackFile() retrieved tmpFileDir as [{0}]", stringBuilder.ToString()));
+			Module1.doSpdqCmd("set ::tempFileDir", tempDir, tempDir.Capacity);
+			Debug.WriteLine(string.Format("savePackFile() retrieved tmpFileDir as [{0}]", tempDir.ToString()));
 			try
 			{
-				_oldPackList = Path.Combine(stringBuilder.ToString(), "list.pck");
+				_oldPackList = Path.Combine(tempDir.ToString(), "list.pck");
 			}
 			catch (Exception ex)
 			{
@@ -310,17 +310,16 @@ namespace PackMethods
 			try
 			{
 				savePackList(_oldPackList, excludeSacTower);
-				StringBuilder stringBuilder2 = new StringBuilder();
-				StringBuilder stringBuilder3 = new StringBuilder(200);
-				object[] array = new object[6] { _oldPackList, jobName, mergeComment.ToString(), _modelerInfo.ControllerCMBVersion, str2, str };
-				stringBuilder2.AppendFormat("packCmbs \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" {5}", array);
+				StringBuilder packCommand = new StringBuilder();
+				StringBuilder reply = new StringBuilder(200);
+				packCommand.AppendFormat("packCmbs \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\" {5}", _oldPackList, jobName, mergeComment.ToString(), _modelerInfo.ControllerCMBVersion, orderByModeText, estimateOnlyText);
 				// The paths are sent to the command interpreter, so backslashes are turned into
 				// forward slashes.
-				stringBuilder2.Replace('\\', '/');
-				Module1.doSpdqCmd(stringBuilder2.ToString(), stringBuilder3, stringBuilder3.Capacity);
+				packCommand.Replace('\\', '/');
+				Module1.doSpdqCmd(packCommand.ToString(), reply, reply.Capacity);
 				// An empty reply means success. Any non-empty reply leaves the result as Success
 				// but skips updating the estimates.
-				if (stringBuilder3.Length == 0)
+				if (reply.Length == 0)
 				{
 					if (!estimateOnly)
 					{
@@ -339,34 +338,34 @@ namespace PackMethods
 						result = PackErrorCode.Success;
 						try
 						{
-							stringBuilder3.Clear();
-							Module1.doSpdqCmd("set ::cumulativeBuildTime", stringBuilder3, stringBuilder3.Capacity);
-							_cumulativeBuildTime = double.Parse(stringBuilder3.ToString(), CultureInfo.InvariantCulture);
-							stringBuilder3.Clear();
-							Module1.doSpdqCmd("set ::cmbModelAmount", stringBuilder3, stringBuilder3.Capacity);
-							_cumulativePartVolume = double.Parse(stringBuilder3.ToString(), CultureInfo.InvariantCulture);
-							stringBuilder3.Clear();
-							Module1.doSpdqCmd("set ::cmbSupportAmount", stringBuilder3, stringBuilder3.Capacity);
-							_cumulativeSupportVolume = double.Parse(stringBuilder3.ToString(), CultureInfo.InvariantCulture);
+							reply.Clear();
+							Module1.doSpdqCmd("set ::cumulativeBuildTime", reply, reply.Capacity);
+							_cumulativeBuildTime = double.Parse(reply.ToString(), CultureInfo.InvariantCulture);
+							reply.Clear();
+							Module1.doSpdqCmd("set ::cmbModelAmount", reply, reply.Capacity);
+							_cumulativePartVolume = double.Parse(reply.ToString(), CultureInfo.InvariantCulture);
+							reply.Clear();
+							Module1.doSpdqCmd("set ::cmbSupportAmount", reply, reply.Capacity);
+							_cumulativeSupportVolume = double.Parse(reply.ToString(), CultureInfo.InvariantCulture);
 							// In the estimate-only branch the pack list is deleted only after all
 							// three values parse. A parse failure is logged and leaves a mix of
 							// old and new totals.
 							File.Delete(_oldPackList);
 						}
-						catch (Exception ex2)
+						catch (Exception ex)
 						{
-							Debug.WriteLine(string.Format("CATEX: ** Excep in PackMethod.savePackFile reading estimates, [{0}]", ex2.ToString()));
+							Debug.WriteLine(string.Format("CATEX: ** Excep in PackMethod.savePackFile reading estimates, [{0}]", ex.ToString()));
 						}
 					}
 				}
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
 				if (File.Exists(_oldPackList))
 				{
 					File.Delete(_oldPackList);
 				}
-				Debug.WriteLine(string.Format("CATEX: ** Excep in PackMethod.savePackFile, [{0}]", ex3.ToString()));
+				Debug.WriteLine(string.Format("CATEX: ** Excep in PackMethod.savePackFile, [{0}]", ex.ToString()));
 				return PackErrorCode.PrintFailed;
 			}
 			return result;
@@ -388,29 +387,29 @@ namespace PackMethods
 			}
 			else
 			{
-				double[,] array = new double[2, 3];
-				PackBoundingBox(array);
-				if (bbox[0, 0] < array[0, 0])
+				double[,] packBox = new double[2, 3];
+				PackBoundingBox(packBox);
+				if (bbox[0, 0] < packBox[0, 0])
 				{
-					array[0, 0] = bbox[0, 0];
+					packBox[0, 0] = bbox[0, 0];
 				}
-				if (bbox[0, 1] < array[0, 1])
+				if (bbox[0, 1] < packBox[0, 1])
 				{
-					array[0, 1] = bbox[0, 1];
+					packBox[0, 1] = bbox[0, 1];
 				}
-				if (bbox[1, 0] > array[1, 0])
+				if (bbox[1, 0] > packBox[1, 0])
 				{
-					array[1, 0] = bbox[1, 0];
+					packBox[1, 0] = bbox[1, 0];
 				}
-				if (bbox[1, 1] > array[1, 1])
+				if (bbox[1, 1] > packBox[1, 1])
 				{
-					array[1, 1] = bbox[1, 1];
+					packBox[1, 1] = bbox[1, 1];
 				}
-				array[1, 0] -= array[0, 0];
-				array[1, 1] -= array[0, 1];
-				array[0, 0] = 0.0;
-				array[0, 1] = 0.0;
-				if (envelopeCheck(array) != PackErrorCode.Success)
+				packBox[1, 0] -= packBox[0, 0];
+				packBox[1, 1] -= packBox[0, 1];
+				packBox[0, 0] = 0.0;
+				packBox[0, 1] = 0.0;
+				if (envelopeCheck(packBox) != PackErrorCode.Success)
 				{
 					return PackErrorCode.OutOfEnvelope;
 				}
@@ -440,18 +439,15 @@ namespace PackMethods
 		/// </summary>
 		public PackErrorCode jobFits(int id)
 		{
-			StringBuilder stringBuilder = new StringBuilder();
-			StringBuilder stringBuilder2 = new StringBuilder(200);
-			double envelopeHeight = _envelopeHeight;
-			double envelopeWidth = _envelopeWidth;
-			stringBuilder.AppendFormat("SetEnvelopeSize {0} {1}", envelopeWidth.ToString(CultureInfo.InvariantCulture), envelopeHeight.ToString(CultureInfo.InvariantCulture));
-			Module1.doSpdqCmd(stringBuilder.ToString(), stringBuilder2, stringBuilder2.Capacity);
-			StringBuilder stringBuilder3 = new StringBuilder();
-			StringBuilder stringBuilder4 = new StringBuilder(200);
-			int num = id;
-			stringBuilder3.AppendFormat("CmbFits {0}", num.ToString(CultureInfo.InvariantCulture));
-			Module1.doSpdqCmd(stringBuilder3.ToString(), stringBuilder4, stringBuilder4.Capacity);
-			if (stringBuilder4.Length > 0 && stringBuilder4.ToString().Equals("cmbPackSuccess"))
+			StringBuilder envelopeCommand = new StringBuilder();
+			StringBuilder envelopeReply = new StringBuilder(200);
+			envelopeCommand.AppendFormat("SetEnvelopeSize {0} {1}", _envelopeWidth.ToString(CultureInfo.InvariantCulture), _envelopeHeight.ToString(CultureInfo.InvariantCulture));
+			Module1.doSpdqCmd(envelopeCommand.ToString(), envelopeReply, envelopeReply.Capacity);
+			StringBuilder fitsCommand = new StringBuilder();
+			StringBuilder fitsReply = new StringBuilder(200);
+			fitsCommand.AppendFormat("CmbFits {0}", id.ToString(CultureInfo.InvariantCulture));
+			Module1.doSpdqCmd(fitsCommand.ToString(), fitsReply, fitsReply.Capacity);
+			if (fitsReply.Length > 0 && fitsReply.ToString().Equals("cmbPackSuccess"))
 			{
 				return PackErrorCode.Success;
 			}
@@ -496,25 +492,25 @@ namespace PackMethods
 
 		public PackErrorCode envelopeCheck(double[,] bbox)
 		{
-			double num = bbox[0, 0];
-			double num2 = bbox[0, 1];
-			double num3 = bbox[1, 0];
-			double num4 = bbox[1, 1];
-			if (num < 0.0)
+			double minX = bbox[0, 0];
+			double minY = bbox[0, 1];
+			double maxX = bbox[1, 0];
+			double maxY = bbox[1, 1];
+			if (minX < 0.0)
 			{
 				return PackErrorCode.EnvelopeMinX;
 			}
 			// The maximum edges are allowed a tolerance of 1e-5 so that a part placed exactly at
 			// the edge still fits. The minimum edges have no tolerance.
-			if (num3 > _envelopeWidth + 1E-05)
+			if (maxX > _envelopeWidth + 1E-05)
 			{
 				return PackErrorCode.EnvelopeMaxX;
 			}
-			if (num2 < 0.0)
+			if (minY < 0.0)
 			{
 				return PackErrorCode.EnvelopeMinY;
 			}
-			if (num4 > _envelopeHeight + 1E-05)
+			if (maxY > _envelopeHeight + 1E-05)
 			{
 				return PackErrorCode.EnvelopeMaxY;
 			}
@@ -546,18 +542,18 @@ namespace PackMethods
 			{
 				_cmbList[i].overlap = false;
 			}
-			int[] array = new int[_cmbList.Count];
-			int[] array2 = new int[_cmbList.Count];
-			for (int j = 0; j < array2.Length; j++)
+			int[] overlapFlags = new int[_cmbList.Count];
+			int[] modelNumbers = new int[_cmbList.Count];
+			for (int j = 0; j < modelNumbers.Length; j++)
 			{
-				array2[j] = _cmbList[j].modelNumber;
+				modelNumbers[j] = _cmbList[j].modelNumber;
 			}
 			// The overlap flags come back in the same order as the model numbers sent. The result
 			// is the highest index that overlaps, or -1 if none do.
-			Module1.PackCmbOverlapAll(array.Length, array2, array);
-			for (int k = 0; k < array.Length; k++)
+			Module1.PackCmbOverlapAll(overlapFlags.Length, modelNumbers, overlapFlags);
+			for (int k = 0; k < overlapFlags.Length; k++)
 			{
-				if (array[k] != 0)
+				if (overlapFlags[k] != 0)
 				{
 					_cmbList[k].overlap = true;
 					result = k;
@@ -569,7 +565,7 @@ namespace PackMethods
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool isMergeNeeded(PointF currentLocation)
 		{
-			bool flag = false;
+			bool mergeNeeded = false;
 			if (_cmbList.Count < 1)
 			{
 				return false;
@@ -577,34 +573,34 @@ namespace PackMethods
 			// More than one part always needs a merge. A single part needs one if it is rotated,
 			// has been moved by more than 0.005, extends below zero, or has a newer file version
 			// than the controller.
-			flag = _cmbList.Count > 1;
+			mergeNeeded = _cmbList.Count > 1;
 			CmbInfo cmbInfo = _cmbList[0];
 			if (_cmbList.Count == 1)
 			{
 				if (cmbInfo.rotateAngle != 0.0)
 				{
-					flag = true;
+					mergeNeeded = true;
 				}
 				double x = cmbInfo.nodeLocation.X;
 				if (Math.Abs((float)(x - currentLocation.X)) > 0.005)
 				{
-					flag = true;
+					mergeNeeded = true;
 				}
 				double y = cmbInfo.nodeLocation.Y;
 				if (Math.Abs((float)(y - currentLocation.Y)) > 0.005)
 				{
-					flag = true;
+					mergeNeeded = true;
 				}
 				if (cmbInfo.footprintBbox[0, 0] < 0.0 || cmbInfo.footprintBbox[0, 1] < 0.0)
 				{
-					flag = true;
+					mergeNeeded = true;
 				}
 				if (cmbInfo.majorVersion > _modelerInfo.CMBMajorVersion || (cmbInfo.majorVersion == _modelerInfo.CMBMajorVersion && cmbInfo.minorVersion > _modelerInfo.CMBMinorVersion))
 				{
-					flag = true;
+					mergeNeeded = true;
 				}
 			}
-			return flag;
+			return mergeNeeded;
 		}
 
 		/// <summary>
@@ -615,43 +611,43 @@ namespace PackMethods
 		/// </summary>
 		public string findJobName([MarshalAs(UnmanagedType.U1)] bool needPack, string mergeComment)
 		{
-			StringBuilder stringBuilder = new StringBuilder(512);
-			Module1.doSpdqCmd("set ::tempFileDir", stringBuilder, stringBuilder.Capacity);
-			StringBuilder stringBuilder2 = new StringBuilder();
-			stringBuilder2.Append("");
+			StringBuilder tempDir = new StringBuilder(512);
+			Module1.doSpdqCmd("set ::tempFileDir", tempDir, tempDir.Capacity);
+			StringBuilder jobName = new StringBuilder();
+			jobName.Append("");
 			if (needPack)
 			{
 				if (File.Exists(_oldPackList))
 				{
-					string text = System.IO.Path.Combine(stringBuilder.ToString(), "newList.pck");
-					savePackList(text, excludeSacTower: false);
-					StringBuilder stringBuilder3 = new StringBuilder(200);
-					StringBuilder stringBuilder4 = new StringBuilder();
-					stringBuilder4.AppendFormat("areFilesIdentical {{{0}}} {{{1}}}", _oldPackList, text);
-					stringBuilder4.Replace('\\', '/');
-					Module1.doSpdqCmd(stringBuilder4.ToString(), stringBuilder3, stringBuilder3.Capacity);
-					if (stringBuilder3.ToString().IndexOf("true") != -1 && string.Equals(_lastCmbComment, mergeComment.ToString()))
+					string newPackList = System.IO.Path.Combine(tempDir.ToString(), "newList.pck");
+					savePackList(newPackList, excludeSacTower: false);
+					StringBuilder reply = new StringBuilder(200);
+					StringBuilder compareCommand = new StringBuilder();
+					compareCommand.AppendFormat("areFilesIdentical {{{0}}} {{{1}}}", _oldPackList, newPackList);
+					compareCommand.Replace('\\', '/');
+					Module1.doSpdqCmd(compareCommand.ToString(), reply, reply.Capacity);
+					if (reply.ToString().IndexOf("true") != -1 && string.Equals(_lastCmbComment, mergeComment.ToString()))
 					{
-						stringBuilder2.Append(_alreadyPacked);
+						jobName.Append(_alreadyPacked);
 					}
 					else
 					{
-						StringBuilder stringBuilder5 = new StringBuilder();
-						stringBuilder5.Append(Path.GetDirectoryName(_alreadyPacked));
-						stringBuilder5.Replace('\\', '/');
-						if (string.Equals(stringBuilder5.ToString(), stringBuilder.ToString()))
+						StringBuilder packedDir = new StringBuilder();
+						packedDir.Append(Path.GetDirectoryName(_alreadyPacked));
+						packedDir.Replace('\\', '/');
+						if (string.Equals(packedDir.ToString(), tempDir.ToString()))
 						{
 							File.Delete(_alreadyPacked);
 						}
-						stringBuilder2.Append("");
+						jobName.Append("");
 					}
-					File.Delete(text);
+					File.Delete(newPackList);
 				}
-				if (stringBuilder2.Length <= 1)
+				if (jobName.Length <= 1)
 				{
 					try
 					{
-						stringBuilder2.Append(System.IO.Path.Combine(stringBuilder.ToString(), "pack.cmb.gz"));
+						jobName.Append(System.IO.Path.Combine(tempDir.ToString(), "pack.cmb.gz"));
 					}
 					catch (Exception ex)
 					{
@@ -662,16 +658,16 @@ namespace PackMethods
 			}
 			else
 			{
-				stringBuilder2.Append(_cmbList[0].fullPath);
+				jobName.Append(_cmbList[0].fullPath);
 			}
-			stringBuilder2.Replace('\\', '/');
-			return stringBuilder2.ToString();
+			jobName.Replace('\\', '/');
+			return jobName.ToString();
 		}
 
 		public PackCompatInfo sendToModeler([MarshalAs(UnmanagedType.U1)] bool immediateBuild, string jobName, string modelerIP)
 		{
-			StringBuilder stringBuilder = new StringBuilder(512);
-			Module1.doSpdqCmd("set ::userName", stringBuilder, stringBuilder.Capacity);
+			StringBuilder userName = new StringBuilder(512);
+			Module1.doSpdqCmd("set ::userName", userName, userName.Capacity);
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
 			if (string.Compare(jobName, "") == 0)
 			{
@@ -685,27 +681,27 @@ namespace PackMethods
 				return packCompatInfo;
 			}
 			Module1.doSpdqCmd("establishConnection", null, 0);
-			bool flag = false;
-			string text = "";
+			bool copied = false;
+			string tempCopy = "";
 			// Paths containing a tilde or an apostrophe are copied to a temp name before sending;
 			// the copy is deleted afterwards. If the copy fails, the original path is sent.
 			if (Regex.IsMatch(jobName, "['~']+"))
 			{
-				string text2 = System.IO.Path.GetExtension(jobName).ToLower();
-				if (text2.Equals(".gz"))
+				string extension = System.IO.Path.GetExtension(jobName).ToLower();
+				if (extension.Equals(".gz"))
 				{
-					text2 = ".cmb.gz";
+					extension = ".cmb.gz";
 				}
-				StringBuilder stringBuilder2 = new StringBuilder(512);
-				Module1.doSpdqCmd($"tempFilename [file join [set ::tempFileDir] pack{text2}]", stringBuilder2, stringBuilder2.Capacity);
-				text = stringBuilder2.ToString();
-				if (!text.Equals(""))
+				StringBuilder tempName = new StringBuilder(512);
+				Module1.doSpdqCmd($"tempFilename [file join [set ::tempFileDir] pack{extension}]", tempName, tempName.Capacity);
+				tempCopy = tempName.ToString();
+				if (!tempCopy.Equals(""))
 				{
 					try
 					{
-						System.IO.File.Copy(jobName, text);
-						jobName = text;
-						flag = true;
+						System.IO.File.Copy(jobName, tempCopy);
+						jobName = tempCopy;
+						copied = true;
 					}
 					catch (Exception ex)
 					{
@@ -713,7 +709,7 @@ namespace PackMethods
 					}
 				}
 			}
-			CmbSendStatus cmbSendStatus = cmbUtil.sendCmb(modelerIP, jobName, stringBuilder.ToString(), _packName, immediateBuild);
+			CmbSendStatus cmbSendStatus = cmbUtil.sendCmb(modelerIP, jobName, userName.ToString(), _packName, immediateBuild);
 			if (cmbSendStatus == CmbSendStatus.cmbSend_Cantconnect)
 			{
 				packCompatInfo.PackStatus = PackErrorCode.UnableToConnect;
@@ -728,22 +724,21 @@ namespace PackMethods
 			}
 			else if (cmbInfo != null)
 			{
-				StringBuilder stringBuilder3 = new StringBuilder();
+				StringBuilder partIDs = new StringBuilder();
 				for (int i = 0; i < _cmbList.Count; i++)
 				{
-					int num = _cmbList[i].partID;
-					if (num < 0)
+					int partID = _cmbList[i].partID;
+					if (partID < 0)
 					{
-						int num2 = -num;
-						stringBuilder3.AppendFormat("I{0}", num2.ToString());
+						partIDs.AppendFormat("I{0}", (-partID).ToString());
 					}
 					else
 					{
-						stringBuilder3.Append(num.ToString());
+						partIDs.Append(partID.ToString());
 					}
 					if (i < _cmbList.Count - 1)
 					{
-						stringBuilder3.Append(",");
+						partIDs.Append(",");
 					}
 				}
 				bool useSacTower = false;
@@ -753,17 +748,17 @@ namespace PackMethods
 				{
 					_sacPartCB(ref useSacTower, ref towerHeight, ref fullHeightTower);
 				}
-				ModelServerTypes.MSTrace.Dbg2(commonnet.DuluthUtil.StrataDatadir, cmbInfo.machineType.ToString(), cmbInfo.partMaterial.ToString(), cmbInfo.partTip.ToString(), cmbInfo.supportMaterial.ToString(), cmbInfo.supportTip.ToString(), cmbInfo.sliceHeight, cmbInfo.boundingBox, cmbInfo.timeEstimate, cmbInfo.partVolume, cmbInfo.supportVolume, stringBuilder3.ToString(), useSacTower, towerHeight, fullHeightTower);
+				ModelServerTypes.MSTrace.Dbg2(commonnet.DuluthUtil.StrataDatadir, cmbInfo.machineType.ToString(), cmbInfo.partMaterial.ToString(), cmbInfo.partTip.ToString(), cmbInfo.supportMaterial.ToString(), cmbInfo.supportTip.ToString(), cmbInfo.sliceHeight, cmbInfo.boundingBox, cmbInfo.timeEstimate, cmbInfo.partVolume, cmbInfo.supportVolume, partIDs.ToString(), useSacTower, towerHeight, fullHeightTower);
 			}
-			if (flag)
+			if (copied)
 			{
 				try
 				{
-					System.IO.File.Delete(text);
+					System.IO.File.Delete(tempCopy);
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					Debug.WriteLine(string.Format("CATEX: ** Excep in PackMethod.sendToModeler doing file delete, [{0}]", ex2.ToString()));
+					Debug.WriteLine(string.Format("CATEX: ** Excep in PackMethod.sendToModeler doing file delete, [{0}]", ex.ToString()));
 				}
 			}
 			return packCompatInfo;
@@ -784,28 +779,26 @@ namespace PackMethods
 			for (int i = 0; i < count; i++)
 			{
 				CmbInfo cmbInfo = _cmbList[i];
-				int modelNumber = cmbInfo.modelNumber;
-				if (string.Compare(modelNumber.ToString(CultureInfo.InvariantCulture), partNumber) == 0)
+				if (string.Compare(cmbInfo.modelNumber.ToString(CultureInfo.InvariantCulture), partNumber) == 0)
 				{
 					_cmbList.RemoveAt(i);
-					StringBuilder stringBuilder = new StringBuilder();
-					StringBuilder stringBuilder2 = new StringBuilder(200);
-					modelNumber = cmbInfo.modelNumber;
-					stringBuilder.AppendFormat("RemoveCmb \"{0}\"", modelNumber.ToString(CultureInfo.InvariantCulture));
-					Module1.doSpdqCmd(stringBuilder.ToString(), stringBuilder2, stringBuilder2.Capacity);
+					StringBuilder command = new StringBuilder();
+					StringBuilder reply = new StringBuilder(200);
+					command.AppendFormat("RemoveCmb \"{0}\"", cmbInfo.modelNumber.ToString(CultureInfo.InvariantCulture));
+					Module1.doSpdqCmd(command.ToString(), reply, reply.Capacity);
 					break;
 				}
 			}
-			int count2 = _cmbList.Count;
+			int remainingCount = _cmbList.Count;
 			_cumulativeBuildTime = 0.0;
 			_cumulativePartVolume = 0.0;
 			_cumulativeSupportVolume = 0.0;
-			for (int j = 0; j < count2; j++)
+			for (int j = 0; j < remainingCount; j++)
 			{
-				CmbInfo cmbInfo2 = _cmbList[j];
-				_cumulativeBuildTime = cmbInfo2.timeEstimate + _cumulativeBuildTime;
-				_cumulativePartVolume = cmbInfo2.partVolume + _cumulativePartVolume;
-				_cumulativeSupportVolume = cmbInfo2.supportVolume + _cumulativeSupportVolume;
+				CmbInfo cmbInfo = _cmbList[j];
+				_cumulativeBuildTime = cmbInfo.timeEstimate + _cumulativeBuildTime;
+				_cumulativePartVolume = cmbInfo.partVolume + _cumulativePartVolume;
+				_cumulativeSupportVolume = cmbInfo.supportVolume + _cumulativeSupportVolume;
 			}
 			if (_cmbList.Count == 0)
 			{
@@ -910,12 +903,12 @@ namespace PackMethods
 
 		public double[,] BBoxAt(int partIndex)
 		{
-			double[,] array = new double[2, 3];
+			double[,] box = new double[2, 3];
 			if (partIndex >= 0 && partIndex < _cmbList.Count)
 			{
-				BBox.CopyBox(array, _cmbList[partIndex].footprintBbox);
+				BBox.CopyBox(box, _cmbList[partIndex].footprintBbox);
 			}
-			return array;
+			return box;
 		}
 
 		public void SetBBoxAt(int partIndex, double[,] boundingBox)
@@ -961,9 +954,9 @@ namespace PackMethods
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		protected bool raise_DisallowCmbPriorVersionEvent(string value0)
+		protected bool raise_DisallowCmbPriorVersionEvent(string cmbSWVersion)
 		{
-			return _disallowCmbPriorVersion?.Invoke(value0) ?? false;
+			return _disallowCmbPriorVersion?.Invoke(cmbSWVersion) ?? false;
 		}
 
 		public void ClearCumulativeEstimates()
@@ -1018,9 +1011,7 @@ namespace PackMethods
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool placeSacTowerFrontRight()
 		{
-			bool result = true;
-			result = !_modelerInfo.ModelerType.Equals("kapaa");
-			return result;
+			return !_modelerInfo.ModelerType.Equals("kapaa");
 		}
 
 		/// <summary>
@@ -1031,39 +1022,39 @@ namespace PackMethods
 		/// </summary>
 		public void positionSacrificialTower(double[,] box)
 		{
-			double[,] array = new double[2, 3];
-			double[,] array2 = new double[2, 3];
-			PackBoundingBox(array2);
-			double num = box[1, 0] - box[0, 0];
-			double num2 = box[1, 1] - box[0, 1];
-			array[0, 0] = array2[1, 0] - num;
+			double[,] towerBox = new double[2, 3];
+			double[,] packBox = new double[2, 3];
+			PackBoundingBox(packBox);
+			double width = box[1, 0] - box[0, 0];
+			double height = box[1, 1] - box[0, 1];
+			towerBox[0, 0] = packBox[1, 0] - width;
 			if (!_modelerInfo.ModelerType.Equals("kapaa"))
 			{
-				array[0, 1] = array2[0, 1];
+				towerBox[0, 1] = packBox[0, 1];
 			}
 			else
 			{
-				array[0, 1] = array2[1, 1] - num2;
+				towerBox[0, 1] = packBox[1, 1] - height;
 			}
-			array[0, 2] = box[0, 2];
-			array[1, 0] = array[0, 0] + num;
-			array[1, 1] = array[0, 1] + num2;
-			array[1, 2] = box[1, 2];
-			if (jobFits(array, _cmbList, checkOverlap: true, checkEnvelope: true) == PackErrorCode.Success)
+			towerBox[0, 2] = box[0, 2];
+			towerBox[1, 0] = towerBox[0, 0] + width;
+			towerBox[1, 1] = towerBox[0, 1] + height;
+			towerBox[1, 2] = box[1, 2];
+			if (jobFits(towerBox, _cmbList, checkOverlap: true, checkEnvelope: true) == PackErrorCode.Success)
 			{
-				BBox.CopyBox(box, array);
+				BBox.CopyBox(box, towerBox);
 				return;
 			}
-			array[0, 0] = array2[1, 0] + _gutterX + 0.005;
-			array[1, 0] = array[0, 0] + num;
-			if (jobFits(array, _cmbList, checkOverlap: true, checkEnvelope: !_shift) == PackErrorCode.Success)
+			towerBox[0, 0] = packBox[1, 0] + _gutterX + 0.005;
+			towerBox[1, 0] = towerBox[0, 0] + width;
+			if (jobFits(towerBox, _cmbList, checkOverlap: true, checkEnvelope: !_shift) == PackErrorCode.Success)
 			{
-				BBox.CopyBox(box, array);
+				BBox.CopyBox(box, towerBox);
 				return;
 			}
-			array[0, 0] = array2[1, 0] - num;
-			array[1, 0] = array2[1, 0];
-			BBox.CopyBox(box, array);
+			towerBox[0, 0] = packBox[1, 0] - width;
+			towerBox[1, 0] = packBox[1, 0];
+			BBox.CopyBox(box, towerBox);
 		}
 
 		public void SetSacPartParamsCB(SacPartParamDelegate cb)
@@ -1092,39 +1083,39 @@ namespace PackMethods
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool findJobLocation(int id, double[,] bbox, List<CmbInfo> jobList)
 		{
-			double[,] array = new double[2, 3];
-			double num = bbox[1, 0] - bbox[0, 0];
-			double num2 = bbox[1, 1] - bbox[0, 1];
-			array[0, 0] = 0.001;
-			array[0, 1] = 0.001;
-			array[0, 2] = bbox[0, 2];
-			array[1, 0] = array[0, 0] + num;
-			array[1, 1] = array[0, 1] + num2;
-			array[1, 2] = bbox[1, 2];
+			double[,] place = new double[2, 3];
+			double width = bbox[1, 0] - bbox[0, 0];
+			double height = bbox[1, 1] - bbox[0, 1];
+			place[0, 0] = 0.001;
+			place[0, 1] = 0.001;
+			place[0, 2] = bbox[0, 2];
+			place[1, 0] = place[0, 0] + width;
+			place[1, 1] = place[0, 1] + height;
+			place[1, 2] = bbox[1, 2];
 			if (_unrestrictedPack)
 			{
 				// Each unrestricted placement starts one unit further along the diagonal than the
 				// last. For example, after three parts the stagger is 3.0, so a 2 by 2 part is
 				// tried at (3,3)-(5,5).
-				array[0, 0] = _initialPackStagger;
-				array[1, 0] = array[0, 0] + num;
-				array[0, 1] = _initialPackStagger;
-				array[1, 1] = array[0, 1] + num2;
-				if (jobFits(array, jobList, checkOverlap: false) != PackErrorCode.Success)
+				place[0, 0] = _initialPackStagger;
+				place[1, 0] = place[0, 0] + width;
+				place[0, 1] = _initialPackStagger;
+				place[1, 1] = place[0, 1] + height;
+				if (jobFits(place, jobList, checkOverlap: false) != PackErrorCode.Success)
 				{
 					// When the stagger runs past the envelope it wraps back to 0.001 and the same
 					// spot is tried once more; if even that fails the part is rejected.
 					_initialPackStagger = 0.001;
-					array[0, 0] = 0.001;
-					array[1, 0] = array[0, 0] + num;
-					array[0, 1] = _initialPackStagger;
-					array[1, 1] = array[0, 1] + num2;
-					if (jobFits(array, jobList, checkOverlap: false) != PackErrorCode.Success)
+					place[0, 0] = 0.001;
+					place[1, 0] = place[0, 0] + width;
+					place[0, 1] = _initialPackStagger;
+					place[1, 1] = place[0, 1] + height;
+					if (jobFits(place, jobList, checkOverlap: false) != PackErrorCode.Success)
 					{
 						return false;
 					}
 				}
-				BBox.CopyBox(bbox, array);
+				BBox.CopyBox(bbox, place);
 				// The increment happens only after a successful placement, so a rejected part does
 				// not push later parts along.
 				_initialPackStagger += 1.0;
@@ -1134,13 +1125,13 @@ namespace PackMethods
 			{
 				// The first part of a restricted pack goes at the origin, since there is nothing
 				// to place it next to.
-				array[0, 0] = 0.0;
-				array[0, 1] = 0.0;
-				array[1, 0] = num + 0.0;
-				array[1, 1] = num2 + 0.0;
-				if (jobFits(array, jobList, checkOverlap: true, checkEnvelope: true) == PackErrorCode.Success)
+				place[0, 0] = 0.0;
+				place[0, 1] = 0.0;
+				place[1, 0] = width + 0.0;
+				place[1, 1] = height + 0.0;
+				if (jobFits(place, jobList, checkOverlap: true, checkEnvelope: true) == PackErrorCode.Success)
 				{
-					BBox.CopyBox(bbox, array);
+					BBox.CopyBox(bbox, place);
 					return true;
 				}
 				return false;
@@ -1148,45 +1139,45 @@ namespace PackMethods
 			// Each placed part yields seven candidate origins, so the array is sized at seven
 			// times the part count. It is sized from _cmbList rather than jobList, so jobList must
 			// not hold more entries than _cmbList or the writes run past the end.
-			PointF[] array2 = new PointF[_cmbList.Count * 7];
-			int num3 = 0;
+			PointF[] corners = new PointF[_cmbList.Count * 7];
+			int cornerCount = 0;
 			for (int i = 0; i < jobList.Count; i++)
 			{
 				CmbInfo cmbInfo = jobList[i];
-				array2[num3++] = new PointF(0f, 0f);
+				corners[cornerCount++] = new PointF(0f, 0f);
 				// Candidates lie to the right of, above, or on an axis beside each placed part.
 				// The extra 0.005 past the gutter keeps the candidate just clear of the strict
 				// less-than test in jobsOverlap.
-				array2[num3++] = new PointF((float)(cmbInfo.footprintBbox[1, 0] + _gutterX + 0.005), (float)(cmbInfo.footprintBbox[0, 1] + 0.0));
-				array2[num3++] = new PointF((float)(cmbInfo.footprintBbox[0, 0] + 0.0), (float)(cmbInfo.footprintBbox[1, 1] + _gutterY + 0.005));
-				array2[num3++] = new PointF((float)(cmbInfo.footprintBbox[1, 0] + _gutterX + 0.005), 0f);
-				array2[num3++] = new PointF(0f, (float)(cmbInfo.footprintBbox[1, 1] + _gutterY + 0.005));
-				array2[num3++] = new PointF(0f, (float)(cmbInfo.footprintBbox[0, 1] + _gutterY + 0.005));
-				array2[num3++] = new PointF((float)(cmbInfo.footprintBbox[0, 0] + _gutterX + 0.005), 0f);
+				corners[cornerCount++] = new PointF((float)(cmbInfo.footprintBbox[1, 0] + _gutterX + 0.005), (float)(cmbInfo.footprintBbox[0, 1] + 0.0));
+				corners[cornerCount++] = new PointF((float)(cmbInfo.footprintBbox[0, 0] + 0.0), (float)(cmbInfo.footprintBbox[1, 1] + _gutterY + 0.005));
+				corners[cornerCount++] = new PointF((float)(cmbInfo.footprintBbox[1, 0] + _gutterX + 0.005), 0f);
+				corners[cornerCount++] = new PointF(0f, (float)(cmbInfo.footprintBbox[1, 1] + _gutterY + 0.005));
+				corners[cornerCount++] = new PointF(0f, (float)(cmbInfo.footprintBbox[0, 1] + _gutterY + 0.005));
+				corners[cornerCount++] = new PointF((float)(cmbInfo.footprintBbox[0, 0] + _gutterX + 0.005), 0f);
 			}
-			List<BBox> list = new List<BBox>(num3);
-			for (int j = 0; j < num3; j++)
+			List<BBox> candidates = new List<BBox>(cornerCount);
+			for (int j = 0; j < cornerCount; j++)
 			{
-				double[,] array4 = new double[2, 3];
-				array4[0, 0] = array2[j].X;
-				array4[0, 1] = array2[j].Y;
-				array4[0, 2] = bbox[0, 2];
-				array4[1, 0] = array4[0, 0] + num;
-				array4[1, 1] = array4[0, 1] + num2;
-				array4[1, 2] = bbox[1, 2];
-				if (jobFits(array4, jobList, checkOverlap: true) == PackErrorCode.Success)
+				double[,] candidateBox = new double[2, 3];
+				candidateBox[0, 0] = corners[j].X;
+				candidateBox[0, 1] = corners[j].Y;
+				candidateBox[0, 2] = bbox[0, 2];
+				candidateBox[1, 0] = candidateBox[0, 0] + width;
+				candidateBox[1, 1] = candidateBox[0, 1] + height;
+				candidateBox[1, 2] = bbox[1, 2];
+				if (jobFits(candidateBox, jobList, checkOverlap: true) == PackErrorCode.Success)
 				{
-					list.Add(new BBox(id, array4));
+					candidates.Add(new BBox(id, candidateBox));
 				}
 			}
-			if (list.Count == 0)
+			if (candidates.Count == 0)
 			{
 				return false;
 			}
 			// Only candidates that pass both the envelope and the overlap checks are kept, and the
 			// sort picks one of them to use.
-			list.Sort(BBox.DistCompare);
-			BBox.CopyBox(bbox, list[0].Box);
+			candidates.Sort(BBox.DistCompare);
+			BBox.CopyBox(bbox, candidates[0].Box);
 			return true;
 		}
 
@@ -1199,11 +1190,11 @@ namespace PackMethods
 		private bool jobsOverlap(double[,] bbox, CmbInfo jobInfo)
 		{
 			bool result = false;
-			double num = bbox[0, 0];
-			double num2 = bbox[0, 1];
-			double num3 = bbox[1, 0];
-			double num4 = bbox[1, 1];
-			if (num < jobInfo.footprintBbox[1, 0] + _gutterX && jobInfo.footprintBbox[0, 0] < _gutterX + num3 && num2 < jobInfo.footprintBbox[1, 1] + _gutterY && jobInfo.footprintBbox[0, 1] < _gutterY + num4)
+			double minX = bbox[0, 0];
+			double minY = bbox[0, 1];
+			double maxX = bbox[1, 0];
+			double maxY = bbox[1, 1];
+			if (minX < jobInfo.footprintBbox[1, 0] + _gutterX && jobInfo.footprintBbox[0, 0] < _gutterX + maxX && minY < jobInfo.footprintBbox[1, 1] + _gutterY && jobInfo.footprintBbox[0, 1] < _gutterY + maxY)
 			{
 				result = true;
 			}
@@ -1218,8 +1209,8 @@ namespace PackMethods
 		private PackCompatInfo isModelCompatible(CmbInfo cmbOut)
 		{
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
-			StringBuilder stringBuilder = new StringBuilder(200);
-			string text2 = cmbOut.machineType.ToString();
+			StringBuilder reply = new StringBuilder(200);
+			string cmbType = cmbOut.machineType.ToString();
 			if (_modelerInfo.ModelerName.Length != 0 && _modelerInfo.ModelerIP.Length != 0)
 			{
 				// A machine-type mismatch can be excused by three option flags or by the VT2
@@ -1228,22 +1219,22 @@ namespace PackMethods
 				if (!string.Equals(_modelerInfo.ModelerType, cmbOut.machineType.ToString()))
 				{
 					packCompatInfo.PackStatus = PackErrorCode.IncompatibleModeler;
-					if (_rndOptions != null && _rndOptions.AllowTClassDownload && Module1.isModelerTNotVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerTNotVT2ClassChar(text2))
+					if (_rndOptions != null && _rndOptions.AllowTClassDownload && Module1.isModelerTNotVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerTNotVT2ClassChar(cmbType))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != PackErrorCode.Success && _rndOptions != null && _rndOptions.AllowTClassPMDAcroSharing && ((Module1.isModelerTNotVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2)) || (Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerTNotVT2ClassChar(text2))))
+					if (packCompatInfo.PackStatus != PackErrorCode.Success && _rndOptions != null && _rndOptions.AllowTClassPMDAcroSharing && ((Module1.isModelerTNotVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(cmbType)) || (Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerTNotVT2ClassChar(cmbType))))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != PackErrorCode.Success && _rndOptions != null && _rndOptions.AllowVT2Sharing && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2))
+					if (packCompatInfo.PackStatus != PackErrorCode.Success && _rndOptions != null && _rndOptions.AllowVT2Sharing && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(cmbType))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 					}
-					if (packCompatInfo.PackStatus != PackErrorCode.Success && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(text2) && Module1.isCompatibleVT2ModelerChar(_modelerInfo.ModelerType, text2))
+					if (packCompatInfo.PackStatus != PackErrorCode.Success && Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && Module1.isModelerVT2ClassChar(cmbType) && Module1.isCompatibleVT2ModelerChar(_modelerInfo.ModelerType, cmbType))
 					{
 						packCompatInfo.TypeMismatchAllowed = true;
 						packCompatInfo.PackStatus = PackErrorCode.Success;
@@ -1261,38 +1252,38 @@ namespace PackMethods
 						// The layer height is formatted with three decimals in the invariant culture,
 						// as the engine reads numbers.
 						string query = $"isConfigurationAllowed {_modelerInfo.ModelerType} {cmbOut.partMaterial} {cmbOut.partTip} {cmbOut.supportMaterial} {cmbOut.supportTip} {cmbOut.sliceHeight.ToString("N3", CultureInfo.InvariantCulture)}";
-						Module1.doInsightCmd(query, stringBuilder, stringBuilder.Capacity);
-						if (stringBuilder.Length > 0)
+						Module1.doInsightCmd(query, reply, reply.Capacity);
+						if (reply.Length > 0)
 						{
-							if (stringBuilder.ToString().Equals("slice"))
+							if (reply.ToString().Equals("slice"))
 							{
 								packCompatInfo.PackStatus = PackErrorCode.IncompatibleLayerResolution;
 								packCompatInfo.CMBMismatch = true;
 								packCompatInfo.CMBPrereq = string.Empty;
 								packCompatInfo.CMBActual = cmbOut.sliceHeight.ToString(CultureInfo.InvariantCulture);
 							}
-							else if (stringBuilder.ToString().Equals("model"))
+							else if (reply.ToString().Equals("model"))
 							{
 								packCompatInfo.PackStatus = PackErrorCode.IncompatiblePartMaterial;
 								packCompatInfo.CMBMismatch = true;
 								packCompatInfo.CMBPrereq = _modelerInfo.Materials;
 								packCompatInfo.CMBActual = cmbOut.partMaterial.ToString();
 							}
-							else if (stringBuilder.ToString().Equals("support"))
+							else if (reply.ToString().Equals("support"))
 							{
 								packCompatInfo.PackStatus = PackErrorCode.IncompatibleSupportMaterial;
 								packCompatInfo.CMBMismatch = true;
 								packCompatInfo.CMBPrereq = string.Empty;
 								packCompatInfo.CMBActual = cmbOut.supportMaterial.ToString();
 							}
-							else if (stringBuilder.ToString().Equals("modtip"))
+							else if (reply.ToString().Equals("modtip"))
 							{
 								packCompatInfo.PackStatus = PackErrorCode.IncompatiblePartTip;
 								packCompatInfo.CMBMismatch = true;
 								packCompatInfo.CMBPrereq = string.Empty;
 								packCompatInfo.CMBActual = cmbOut.partTip.ToString();
 							}
-							else if (stringBuilder.ToString().Equals("suptip"))
+							else if (reply.ToString().Equals("suptip"))
 							{
 								packCompatInfo.PackStatus = PackErrorCode.IncompatibleSupportTip;
 								packCompatInfo.CMBMismatch = true;
@@ -1304,22 +1295,22 @@ namespace PackMethods
 				}
 				if (packCompatInfo.PackStatus == PackErrorCode.Success)
 				{
-					PackCompatInfo packCompatInfo2 = isCmbMaterialAllowed(cmbOut);
-					if (packCompatInfo2.PackStatus != PackErrorCode.Success)
+					PackCompatInfo materialInfo = isCmbMaterialAllowed(cmbOut);
+					if (materialInfo.PackStatus != PackErrorCode.Success)
 					{
-						packCompatInfo = packCompatInfo2;
+						packCompatInfo = materialInfo;
 					}
 				}
 				// The part is moved to the origin before the envelope test, so this checks only
 				// its size and not where it sits.
 				if (packCompatInfo.PackStatus == PackErrorCode.Success)
 				{
-					double[,] array = new double[2, 3];
-					array[0, 0] = 0.0;
-					array[0, 1] = 0.0;
-					array[1, 0] = cmbOut.boundingBox[1, 0] - cmbOut.boundingBox[0, 0];
-					array[1, 1] = cmbOut.boundingBox[1, 1] - cmbOut.boundingBox[0, 1];
-					if (envelopeCheck(array) != PackErrorCode.Success)
+					double[,] sizeBox = new double[2, 3];
+					sizeBox[0, 0] = 0.0;
+					sizeBox[0, 1] = 0.0;
+					sizeBox[1, 0] = cmbOut.boundingBox[1, 0] - cmbOut.boundingBox[0, 0];
+					sizeBox[1, 1] = cmbOut.boundingBox[1, 1] - cmbOut.boundingBox[0, 1];
+					if (envelopeCheck(sizeBox) != PackErrorCode.Success)
 					{
 						packCompatInfo.PackStatus = PackErrorCode.PartLargerThanEnvelope;
 						packCompatInfo.CMBMismatch = true;
@@ -1336,25 +1327,25 @@ namespace PackMethods
 				// compares equal to what isBuildModeCompatible produces.
 				if (_cmbList.Count == 0)
 				{
-					PackCompatInfo packCompatInfo3 = isBuildNumberOK(cmbOut);
-					packCompatInfo.PriorVersionCMB = packCompatInfo3.PriorVersionCMB;
-					if (packCompatInfo3.PackStatus == PackErrorCode.Success)
+					PackCompatInfo buildNumberInfo = isBuildNumberOK(cmbOut);
+					packCompatInfo.PriorVersionCMB = buildNumberInfo.PriorVersionCMB;
+					if (buildNumberInfo.PackStatus == PackErrorCode.Success)
 					{
 						_packPartMaterial = cmbOut.partMaterial.ToString();
 						_packPartTip = cmbOut.partTip.ToString();
 						_packSupportMaterial = cmbOut.supportMaterial.ToString();
 						_packSupportTip = cmbOut.supportTip.ToString();
 						_packSliceHeight = cmbOut.sliceHeight;
-						string text3 = cmbOut.buildMode.ToString();
-						_packBuildMode = text3;
-						if (text3.Equals(""))
+						string buildMode = cmbOut.buildMode.ToString();
+						_packBuildMode = buildMode;
+						if (buildMode.Equals(""))
 						{
 							_packBuildMode = "none";
 						}
 					}
 					else
 					{
-						packCompatInfo = packCompatInfo3;
+						packCompatInfo = buildNumberInfo;
 					}
 				}
 				else
@@ -1407,11 +1398,11 @@ namespace PackMethods
 					// restricted mode. The first part always faces it.
 					if (packCompatInfo.PackStatus == PackErrorCode.Success && !_unrestrictedPack)
 					{
-						PackCompatInfo packCompatInfo4 = isBuildNumberOK(cmbOut);
-						packCompatInfo.PriorVersionCMB = packCompatInfo4.PriorVersionCMB;
-						if (packCompatInfo4.PackStatus != PackErrorCode.Success)
+						PackCompatInfo buildNumberInfo = isBuildNumberOK(cmbOut);
+						packCompatInfo.PriorVersionCMB = buildNumberInfo.PriorVersionCMB;
+						if (buildNumberInfo.PackStatus != PackErrorCode.Success)
 						{
-							packCompatInfo = packCompatInfo4;
+							packCompatInfo = buildNumberInfo;
 						}
 					}
 				}
@@ -1432,26 +1423,26 @@ namespace PackMethods
 		{
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
 			char[] separator = new char[1] { ' ' };
-			string[] array = _modelerInfo.Materials.Split(separator);
-			int num;
-			if (Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && ((num = array.Length) > 1 || (num == 1 && array[0].Length > 0)))
+			string[] materials = _modelerInfo.Materials.Split(separator);
+			int count;
+			if (Module1.isModelerVT2ClassChar(_modelerInfo.ModelerType) && ((count = materials.Length) > 1 || (count == 1 && materials[0].Length > 0)))
 			{
 				packCompatInfo.PackStatus = PackErrorCode.UnavailableMaterial;
-				string text = cmbIn.partMaterial.ToString();
+				string material = cmbIn.partMaterial.ToString();
 				// Two part-material names are first mapped to the names the printer lists. If the
 				// mapped name is not found, the raw name is tried as well, so either spelling is
 				// accepted. Matching ignores case.
-				if (text.Equals("ULTM-BLK"))
+				if (material.Equals("ULTM-BLK"))
 				{
-					text = "ULT9085";
+					material = "ULT9085";
 				}
-				else if (text.Equals("NYL12"))
+				else if (material.Equals("NYL12"))
 				{
-					text = "NYLON";
+					material = "NYLON";
 				}
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < materials.Length; i++)
 				{
-					if (string.Equals(array[i], text, StringComparison.InvariantCultureIgnoreCase))
+					if (string.Equals(materials[i], material, StringComparison.InvariantCultureIgnoreCase))
 					{
 						packCompatInfo.PackStatus = PackErrorCode.Success;
 						break;
@@ -1459,10 +1450,10 @@ namespace PackMethods
 				}
 				if (packCompatInfo.PackStatus == PackErrorCode.UnavailableMaterial)
 				{
-					text = cmbIn.partMaterial.ToString();
-					for (int i = 0; i < array.Length; i++)
+					material = cmbIn.partMaterial.ToString();
+					for (int i = 0; i < materials.Length; i++)
 					{
-						if (string.Equals(array[i], text, StringComparison.InvariantCultureIgnoreCase))
+						if (string.Equals(materials[i], material, StringComparison.InvariantCultureIgnoreCase))
 						{
 							packCompatInfo.PackStatus = PackErrorCode.Success;
 							break;
@@ -1487,27 +1478,25 @@ namespace PackMethods
 		private PackCompatInfo isBuildNumberOK(CmbInfo cmbOut)
 		{
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
-			bool flag = false;
+			bool disallow = false;
 			Version version = Assembly.GetEntryAssembly().GetName().Version;
 			int revision = version.Revision;
-			string text = cmbOut.buildVersion.ToString();
-			if (text.IndexOf(revision.ToString(CultureInfo.InvariantCulture)) < 0 && !cmbOut.sacrificePart)
+			string buildVersion = cmbOut.buildVersion.ToString();
+			if (buildVersion.IndexOf(revision.ToString(CultureInfo.InvariantCulture)) < 0 && !cmbOut.sacrificePart)
 			{
-				string cmbSWVersion = cmbOut.buildVersion.ToString();
 				DisallowCmbPriorVersionHandler disallowCmbPriorVersionHandler = _disallowCmbPriorVersion;
 				if (disallowCmbPriorVersionHandler != null)
 				{
 					// A prior-version part is rejected only when a DisallowCmbPriorVersion handler
 					// is attached and returns true; otherwise it is accepted with PriorVersionCMB
 					// set.
-					flag = disallowCmbPriorVersionHandler(cmbSWVersion);
-					if (flag)
+					disallow = disallowCmbPriorVersionHandler(buildVersion);
+					if (disallow)
 					{
 						packCompatInfo.PackStatus = PackErrorCode.PriorSWVersion;
 						packCompatInfo.CMBMismatch = true;
-						int num = revision;
-						packCompatInfo.CMBPrereq = num.ToString();
-						packCompatInfo.CMBActual = text;
+						packCompatInfo.CMBPrereq = revision.ToString();
+						packCompatInfo.CMBActual = buildVersion;
 						return packCompatInfo;
 					}
 				}
@@ -1519,15 +1508,15 @@ namespace PackMethods
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool isBuildModeCompatible(string buildMode)
 		{
-			bool flag = true;
-			string text = ((!buildMode.Equals("")) ? buildMode : "none");
+			bool compatible = true;
+			string mode = ((!buildMode.Equals("")) ? buildMode : "none");
 			// Build modes need to match only on printers that accept a build mode; on others any
 			// mode is compatible.
 			if (Module1.modelerCanAcceptBuildModeChar(_modelerInfo.ModelerType))
 			{
-				flag = string.Equals(_packBuildMode, text);
+				compatible = string.Equals(_packBuildMode, mode);
 			}
-			return flag;
+			return compatible;
 		}
 
 		/// <summary>
@@ -1539,65 +1528,65 @@ namespace PackMethods
 		{
 			// The group extents start from ±60, so all part coordinates are assumed to lie within
 			// that range.
-			double x = 60.0;
-			double y = 60.0;
-			double num = -60.0;
-			double num2 = -60.0;
+			double minX = 60.0;
+			double minY = 60.0;
+			double maxX = -60.0;
+			double maxY = -60.0;
 			for (int i = 0; i < _cmbList.Count; i++)
 			{
 				CmbInfo cmbInfo = _cmbList[i];
-				double num3 = cmbInfo.footprintBbox[1, 0] - cmbInfo.footprintBbox[0, 0];
-				double num4 = cmbInfo.footprintBbox[1, 1] - cmbInfo.footprintBbox[0, 1];
-				double num5 = cmbInfo.footprintBbox[0, 0];
-				double num6 = cmbInfo.footprintBbox[0, 1];
-				if (num5 < x)
+				double jobWidth = cmbInfo.footprintBbox[1, 0] - cmbInfo.footprintBbox[0, 0];
+				double jobHeight = cmbInfo.footprintBbox[1, 1] - cmbInfo.footprintBbox[0, 1];
+				double jobMinX = cmbInfo.footprintBbox[0, 0];
+				double jobMinY = cmbInfo.footprintBbox[0, 1];
+				if (jobMinX < minX)
 				{
-					x = num5;
+					minX = jobMinX;
 				}
-				double num7 = num5 + num3;
-				if (num7 > num)
+				double jobMaxX = jobMinX + jobWidth;
+				if (jobMaxX > maxX)
 				{
-					num = num7;
+					maxX = jobMaxX;
 				}
-				if (num6 < y)
+				if (jobMinY < minY)
 				{
-					y = num6;
+					minY = jobMinY;
 				}
-				double num8 = num6 + num4;
-				if (num8 > num2)
+				double jobMaxY = jobMinY + jobHeight;
+				if (jobMaxY > maxY)
 				{
-					num2 = num8;
+					maxY = jobMaxY;
 				}
 			}
-			double num9;
-			double num10;
+			double shiftX;
+			double shiftY;
 			if (string.Compare(location, "center") == 0)
 			{
 				// Centring example: with a 10.3 envelope and parts spanning x from 1 to 5, the
 				// shift is (10.3 - 4) * 0.5 - 1 = 2.15, so the parts then span 3.15 to 7.15.
-				num9 = (_envelopeWidth - (num - x)) * 0.5 - x;
+				shiftX = (_envelopeWidth - (maxX - minX)) * 0.5 - minX;
 				// On horizontal-class printers Y is moved to the bottom instead of being centred.
-				num10 = ((!Module1.isModelerHorizontalClassChar(_modelerInfo.ModelerType)) ? ((_envelopeHeight - (num2 - y)) * 0.5 - y) : (0.0 - y));
+				shiftY = ((!Module1.isModelerHorizontalClassChar(_modelerInfo.ModelerType)) ? ((_envelopeHeight - (maxY - minY)) * 0.5 - minY) : (0.0 - minY));
 			}
 			else
 			{
-				num9 = 0.0 - x;
-				num10 = 0.0 - y;
+				shiftX = 0.0 - minX;
+				shiftY = 0.0 - minY;
 			}
 			for (int j = 0; j < _cmbList.Count; j++)
 			{
-				CmbInfo cmbInfo2 = _cmbList[j];
-				cmbInfo2.footprintBbox[0, 0] += num9;
-				cmbInfo2.footprintBbox[1, 0] += num9;
-				cmbInfo2.footprintBbox[0, 1] += num10;
-				cmbInfo2.footprintBbox[1, 1] += num10;
+				CmbInfo cmbInfo = _cmbList[j];
+				cmbInfo.footprintBbox[0, 0] += shiftX;
+				cmbInfo.footprintBbox[1, 0] += shiftX;
+				cmbInfo.footprintBbox[0, 1] += shiftY;
+				cmbInfo.footprintBbox[1, 1] += shiftY;
 			}
 			if (_cmbList.Count > 0)
 			{
-				double num11 = 0.0 - num10;
-				double num12 = 0.0 - num9;
+				double originShiftY = 0.0 - shiftY;
+				double originShiftX = 0.0 - shiftX;
 				// The envelope origin is moved by the negated offsets, given in X then Y order.
-				Module1.doSpdqCmd($"MoveEnvelopeOrigin {num12.ToString(CultureInfo.InvariantCulture)} {num11.ToString(CultureInfo.InvariantCulture)}", null, 0);
+				Module1.doSpdqCmd($"MoveEnvelopeOrigin {originShiftX.ToString(CultureInfo.InvariantCulture)} {originShiftY.ToString(CultureInfo.InvariantCulture)}", null, 0);
 			}
 			if (File.Exists(_oldPackList))
 			{
@@ -1632,15 +1621,10 @@ namespace PackMethods
 				{
 					continue;
 				}
-				StringBuilder stringBuilder = new StringBuilder();
-				double num = cmbInfo.footprintBbox[0, 0];
-				double num2 = cmbInfo.footprintBbox[0, 1];
-				stringBuilder.AppendFormat("{{{0}}} {1} {2} ", cmbInfo.fullPath, num.ToString(CultureInfo.InvariantCulture), num2.ToString(CultureInfo.InvariantCulture));
-				float x = cmbInfo.shiftContours.X;
-				float y = cmbInfo.shiftContours.Y;
-				double rotateAngle = cmbInfo.rotateAngle;
-				stringBuilder.AppendFormat("{0} {1} {2}", rotateAngle.ToString(CultureInfo.InvariantCulture), x.ToString(CultureInfo.InvariantCulture), y.ToString(CultureInfo.InvariantCulture));
-				streamWriter.WriteLine(stringBuilder.ToString());
+				StringBuilder line = new StringBuilder();
+				line.AppendFormat("{{{0}}} {1} {2} ", cmbInfo.fullPath, cmbInfo.footprintBbox[0, 0].ToString(CultureInfo.InvariantCulture), cmbInfo.footprintBbox[0, 1].ToString(CultureInfo.InvariantCulture));
+				line.AppendFormat("{0} {1} {2}", cmbInfo.rotateAngle.ToString(CultureInfo.InvariantCulture), cmbInfo.shiftContours.X.ToString(CultureInfo.InvariantCulture), cmbInfo.shiftContours.Y.ToString(CultureInfo.InvariantCulture));
+				streamWriter.WriteLine(line.ToString());
 			}
 			streamWriter.Close();
 			fileStream.Close();
