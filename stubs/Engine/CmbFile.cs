@@ -1,5 +1,5 @@
 // Part of the engine stand-in (see Engine.cs): the CMB files it writes and reads, header records
-// as 001_TelnedexIO/src/CMB/CMB.cs reads them. The body holds no toolpath records.
+// as Telnedex.IO/CMB/CMB.cs reads them. The body holds no toolpath records.
 using System;
 using System.Collections.Generic;
 using System.IO;
