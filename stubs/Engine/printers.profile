@@ -1,5 +1,5 @@
 # Printer profiles of the engine stand-in: one [section] per printer type (a name from
-# 005_Telnedex/src/PrinterTypes.cs). "set <type>:<key>" answers a key; "vardata <var> -modes",
+# Telnedex/PrinterTypes.cs). "set <type>:<key>" answers a key; "vardata <var> -modes",
 # "vardata <var> -default" and "getPossibleValuesList <var> length" answer <var>.modes,
 # <var>.default and <var>.values of the current type. Lengths in inches, the envelope as width
 # depth height, the build limit as origin width depth.
