@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.InteropServices;
 
 namespace PackMethods
 {
@@ -25,7 +24,7 @@ namespace PackMethods
 		/// engine confirms the place in a restricted pack, and with automatic centring on the
 		/// pack is centred.
 		/// </summary>
-		public PackCompatInfo addModelToGrid(CmbInfo cmbInfo, [MarshalAs(UnmanagedType.U1)] bool selectedPart)
+		public PackCompatInfo addModelToGrid(CmbInfo cmbInfo, bool selectedPart)
 		{
 			PackCompatInfo packCompatInfo = new PackCompatInfo();
 			if (_cmbList.Count >= MaxPackCount)
@@ -101,7 +100,6 @@ namespace PackMethods
 		/// job that then sticks out of the tray is moved back inside; false, with the job left as
 		/// it was, when it still does not fit there.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool doRotateModel(string partNumber, double degrees)
 		{
 			CmbInfo cmbInfo = _cmbList.Find(c => c.modelNumber.ToString(CultureInfo.InvariantCulture) == partNumber);
@@ -139,7 +137,6 @@ namespace PackMethods
 		/// first, the sacrificial tower last; centres the pack when packing at the centre. When a
 		/// job finds no place, every job keeps its place and false is returned.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool autoPackJob()
 		{
 			List<CmbInfo> order = new List<CmbInfo>(_cmbList);

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using commonnet;
@@ -16,7 +15,6 @@ namespace PackMethods
 {
 	public partial class PackMethod : IDisposable
 	{
-		[return: MarshalAs(UnmanagedType.U1)]
 		public delegate bool DisallowCmbPriorVersionHandler(string cmbSWVersion);
 
 		private ModelerInfo _modelerInfo = new commonnet.ModelerInfo();
@@ -127,7 +125,6 @@ namespace PackMethods
 
 		public bool UnrestrictedPack
 		{
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				_unrestrictedPack = value;
@@ -136,12 +133,10 @@ namespace PackMethods
 
 		public bool Shift
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return _shift;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				_shift = value;
@@ -166,12 +161,10 @@ namespace PackMethods
 
 		public bool PostAddMergeNeeded
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return _postAddMergeNeeded;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				_postAddMergeNeeded = value;
@@ -180,12 +173,10 @@ namespace PackMethods
 
 		public bool AllowAutoRotate
 		{
-			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return _allowAutoRotate;
 			}
-			[param: MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				_allowAutoRotate = value;
@@ -274,7 +265,7 @@ namespace PackMethods
 		/// Writes the merged tray to jobName, or only reads estimates back when estimateOnly is
 		/// set. Fails if any part file has changed on disk since it was loaded.
 		/// </summary>
-		public PackErrorCode savePackFile(string jobName, string mergeComment, [MarshalAs(UnmanagedType.U1)] bool estimateOnly, [MarshalAs(UnmanagedType.U1)] bool excludeSacTower, [MarshalAs(UnmanagedType.U1)] bool orderByMode)
+		public PackErrorCode savePackFile(string jobName, string mergeComment, bool estimateOnly, bool excludeSacTower, bool orderByMode)
 		{
 			PackErrorCode result = PackErrorCode.Success;
 			string estimateOnlyText = (estimateOnly ? "true" : "false");
@@ -376,7 +367,7 @@ namespace PackMethods
 		/// combined width and height must fit in the envelope. This allows moves that are checked
 		/// later by shifting the whole group.
 		/// </summary>
-		public PackErrorCode jobFits(double[,] bbox, List<CmbInfo> jobList, [MarshalAs(UnmanagedType.U1)] bool checkOverlap, [MarshalAs(UnmanagedType.U1)] bool checkEnvelope)
+		public PackErrorCode jobFits(double[,] bbox, List<CmbInfo> jobList, bool checkOverlap, bool checkEnvelope)
 		{
 			if (checkEnvelope)
 			{
@@ -428,7 +419,7 @@ namespace PackMethods
 			return PackErrorCode.Success;
 		}
 
-		public PackErrorCode jobFits(double[,] bbox, List<CmbInfo> jobList, [MarshalAs(UnmanagedType.U1)] bool checkOverlap)
+		public PackErrorCode jobFits(double[,] bbox, List<CmbInfo> jobList, bool checkOverlap)
 		{
 			return jobFits(bbox, jobList, checkOverlap, checkEnvelope: true);
 		}
@@ -530,7 +521,7 @@ namespace PackMethods
 			_unrestrictedPack = true;
 		}
 
-		public void packAtCenter([MarshalAs(UnmanagedType.U1)] bool center)
+		public void packAtCenter(bool center)
 		{
 			_packAtCenter = center;
 		}
@@ -562,7 +553,6 @@ namespace PackMethods
 			return result;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool isMergeNeeded(PointF currentLocation)
 		{
 			bool mergeNeeded = false;
@@ -609,7 +599,7 @@ namespace PackMethods
 		/// returns the default pack path. With needPack false the first part's path is returned
 		/// directly, so the list must not be empty.
 		/// </summary>
-		public string findJobName([MarshalAs(UnmanagedType.U1)] bool needPack, string mergeComment)
+		public string findJobName(bool needPack, string mergeComment)
 		{
 			StringBuilder tempDir = new StringBuilder(512);
 			Module1.doSpdqCmd("set ::tempFileDir", tempDir, tempDir.Capacity);
@@ -664,7 +654,7 @@ namespace PackMethods
 			return jobName.ToString();
 		}
 
-		public PackCompatInfo sendToModeler([MarshalAs(UnmanagedType.U1)] bool immediateBuild, string jobName, string modelerIP)
+		public PackCompatInfo sendToModeler(bool immediateBuild, string jobName, string modelerIP)
 		{
 			StringBuilder userName = new StringBuilder(512);
 			Module1.doSpdqCmd("set ::userName", userName, userName.Capacity);
@@ -807,7 +797,6 @@ namespace PackMethods
 			}
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool isPartPacked(string cmbPath)
 		{
 			bool result = false;
@@ -943,7 +932,6 @@ namespace PackMethods
 			return null;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool overlapAt(int partIndex)
 		{
 			if (partIndex >= 0 && partIndex < _cmbList.Count)
@@ -953,7 +941,6 @@ namespace PackMethods
 			return false;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		protected bool raise_DisallowCmbPriorVersionEvent(string cmbSWVersion)
 		{
 			return _disallowCmbPriorVersion?.Invoke(cmbSWVersion) ?? false;
@@ -1008,7 +995,6 @@ namespace PackMethods
 			}
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool placeSacTowerFrontRight()
 		{
 			return !_modelerInfo.ModelerType.Equals("kapaa");
@@ -1080,7 +1066,6 @@ namespace PackMethods
 		/// otherwise candidate corners next to each placed part are tried and the one
 		/// BBox.DistCompare sorts first wins.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool findJobLocation(int id, double[,] bbox, List<CmbInfo> jobList)
 		{
 			double[,] place = new double[2, 3];
@@ -1186,7 +1171,6 @@ namespace PackMethods
 		/// axes, so parts that only touch across a gap smaller than the gutter are still rejected.
 		/// The comparisons are strict, so a gap of exactly the gutter is allowed.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool jobsOverlap(double[,] bbox, CmbInfo jobInfo)
 		{
 			bool result = false;
@@ -1505,7 +1489,6 @@ namespace PackMethods
 			return packCompatInfo;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool isBuildModeCompatible(string buildMode)
 		{
 			bool compatible = true;
@@ -1601,7 +1584,7 @@ namespace PackMethods
 		/// the old list first. If the file cannot be created, nothing is written and no error
 		/// reaches the caller.
 		/// </summary>
-		private void savePackList(string packListName, [MarshalAs(UnmanagedType.U1)] bool excludeSacTower)
+		private void savePackList(string packListName, bool excludeSacTower)
 		{
 			FileStream fileStream = null;
 			try
@@ -1630,7 +1613,7 @@ namespace PackMethods
 			fileStream.Close();
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 		}
 
