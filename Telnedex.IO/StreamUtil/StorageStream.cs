@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Telnedex.IO.StreamUtil
 {
     /// <summary>
-    /// A managed implementation of the System.IO.Stream abstract base class that wraps a COM type&lt;void&gt;** (*ppv or ppStrm in MIDL) as would typically be exposed by members of System.Runtime.InteropServices.ComTypes such as IComQuickActivation.GetUnmarshalClass or IPersistStream.Load (or by IStream-aware native APIs such as OleLoadFromStream or CoReleaseMarshalData).
+    /// A managed implementation of the System.IO.Stream abstract base class that wraps a COM IStream (System.Runtime.InteropServices.ComTypes.IStream), as IStream-aware native APIs such as OleLoadFromStream or CoReleaseMarshalData use it.
     /// </summary>
     public class StorageStream
         : System.IO.Stream, IDisposable
